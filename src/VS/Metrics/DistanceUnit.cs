@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace VS.Metrics
+{
+	public enum DistanceUnit
+	{
+		Meter,
+		VSMeter,
+		Kilometer,
+		Astronomical,
+		Lightyear,
+		Parsec
+	}
+}

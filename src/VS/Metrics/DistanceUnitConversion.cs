@@ -1,0 +1,9 @@
+namespace VS.Metrics
+{
+	public struct DistanceUnitConversion
+	{
+		public string str;
+
+		public float modFromVSDist;
+	}
+}

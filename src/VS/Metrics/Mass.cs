@@ -1,0 +1,100 @@
+using UnityEngine;
+
+namespace VS.Metrics
+{
+	public class Mass
+	{
+		public Mass()
+		{
+		}
+
+		/// <summary>
+		/// Picks a display unit from the raw value: above 1e7 megatonnes, above 1e4 tonnes, above 1
+		/// kilograms, otherwise grams, including zero and negatives. Example: 50000 times 0.01
+		/// gives 500 t.
+		/// </summary>
+		public static MassUnitConversion GetMassSmartConversion(float value)
+		{
+			MassUnitConversion massUnitConversion = new MassUnitConversion();
+			if (value > 1.0E+07f)
+			{
+				massUnitConversion = Mass.GetMassUnitConversion(MassUnit.Megatonne);
+			}
+			else
+			{
+                if (value > 10000f)
+				{
+					massUnitConversion = Mass.GetMassUnitConversion(MassUnit.Tonne);
+				}
+				else
+				{
+					if (value > 1f)
+					{
+						massUnitConversion = Mass.GetMassUnitConversion(MassUnit.Kilogram);
+					}
+					else
+					{
+						massUnitConversion = Mass.GetMassUnitConversion(MassUnit.Gram);
+					}
+				}
+			}
+			return massUnitConversion;
+		}
+
+		/// <summary>
+		/// Multiply the raw value by modFromVSMass to get the labelled amount; for g, kg and t one
+		/// raw unit is 10 kg. Gigatonne, VSGram and Solar come only from a direct request. An
+		/// unlisted value returns a null str and 0.
+		/// </summary>
+		public static MassUnitConversion GetMassUnitConversion(MassUnit unit)
+		{
+			MassUnitConversion massUnitConversion = new MassUnitConversion();
+			switch (unit)
+			{
+				case MassUnit.Gram:
+				{
+					massUnitConversion.str = "g";
+					massUnitConversion.modFromVSMass = 10000f;
+					break;
+				}
+				case MassUnit.Kilogram:
+				{
+					massUnitConversion.str = "kg";
+					massUnitConversion.modFromVSMass = 10f;
+					break;
+				}
+				case MassUnit.VSGram:
+				{
+					massUnitConversion.str = "?";
+					massUnitConversion.modFromVSMass = 1f;
+					break;
+				}
+				case MassUnit.Tonne:
+				{
+					massUnitConversion.str = "t";
+					massUnitConversion.modFromVSMass = 0.01f;
+					break;
+				}
+				case MassUnit.Megatonne:
+				{
+					massUnitConversion.str = "mt";
+					massUnitConversion.modFromVSMass = 1E-05f;
+					break;
+				}
+				case MassUnit.Gigatonne:
+				{
+					massUnitConversion.str = "gt";
+					massUnitConversion.modFromVSMass = 1E-08f;
+					break;
+				}
+				case MassUnit.Solar:
+				{
+					massUnitConversion.str = "M" + '☉';
+					massUnitConversion.modFromVSMass = 1.98892f * Mathf.Pow(10f, 29f);
+					break;
+				}
+			}
+			return massUnitConversion;
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace VS.Metrics
+{
+	public enum MassUnit
+	{
+		Gram,
+		Kilogram,
+		VSGram,
+		Tonne,
+		Megatonne,
+		Gigatonne,
+		Solar
+	}
+}

@@ -1,0 +1,9 @@
+namespace VS.Metrics
+{
+	public struct MassUnitConversion
+	{
+		public string str;
+
+		public float modFromVSMass;
+	}
+}

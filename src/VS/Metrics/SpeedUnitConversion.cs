@@ -1,0 +1,9 @@
+namespace VS.Metrics
+{
+	public struct SpeedUnitConversion
+	{
+		public string str;
+
+		public float modFromMetresPerSecond;
+	}
+}

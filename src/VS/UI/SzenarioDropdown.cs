@@ -1,0 +1,35 @@
+using UnityEngine;
+using System.Collections.Generic;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using VS.Universe;
+
+namespace VS.UI
+{
+	public class SzenarioDropdown : MonoBehaviour
+	{
+		public Dropdown dropDown;
+
+		void Start()
+		{
+			List<string> s = new List<string>();
+			// Fills the dropdown with the scenario names, in the same order, so an option index is
+			// a list index.
+			for (int i=0; i<TitleScreenMenu.inst.szenarios.Count; i++)
+			{
+				Szenario sz = TitleScreenMenu.inst.szenarios[i];
+				s.Add( sz.name );
+			}
+			dropDown.onValueChanged.AddListener( ChangeSzenario );
+			dropDown.AddOptions( s );
+
+			// Defaults to the first scenario, so the list must not be empty.
+			Engine.szenario = TitleScreenMenu.inst.szenarios[0];
+		}
+
+		void ChangeSzenario(int ddid)
+		{
+			Engine.szenario = TitleScreenMenu.inst.szenarios[ddid];
+		}
+	}
+}
