@@ -109,9 +109,8 @@ public class AsteroidGenerator : MonoBehaviour
         float t = Time.time;
         thread.Start();
 
-        // Polls once per frame; a thread that has not yet entered Running would make this loop
-        // exit early.
-        while (thread.ThreadState == ThreadState.Running)
+        // Polls once per frame until the worker has finished.
+        while (thread.IsAlive)
         {
             yield return new WaitForEndOfFrame();
         }

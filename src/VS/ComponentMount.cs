@@ -6,7 +6,7 @@ using System;
 
 namespace VS
 {
-    [VS.Assets.VSAsset]
+    [VS.Assets.@VSAsset]
 	[Serializable]
 	public class ComponentMount : ShipHeatedComponent
 	{

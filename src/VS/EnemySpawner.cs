@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
-using UI;
 using System;
 using VS.Ships;
 using VS.AI.Ships;

@@ -18,7 +18,7 @@ namespace VS
         public ItemStack(ShipComponent type, uint amount) { this.type = type; this.amount = amount; }
     }
 
-    [System.Serializable][VSAsset]
+    [System.Serializable][@VSAsset]
     public class Inventory : ShipComponent, ISerializableCustom
     {
         public Inventory(){

@@ -145,7 +145,7 @@ namespace VS
                 targetOutOfScreenTextures = CreateFactionedSprite(targetOutOfScreen);
             }
 
-            if (statusTextures != null)
+            if (targetStatusTexture != null)
             {
                 statusTextures = new StatusSprite(targetStatusTexture);
             }
@@ -281,7 +281,7 @@ namespace VS
             Player nearPlayer = null;
             for(int i = 0; i < Engine.inst.players.Count; i++)
             {
-                if(Engine.inst.players[i].ship != null && Vector3.Distance(Engine.inst.players[i].ship.transform.position, p) < 10f) {
+                if(Engine.inst.players[i] != this && Engine.inst.players[i].ship != null && Vector3.Distance(Engine.inst.players[i].ship.transform.position, p) < 10f) {
                     nearPlayer = Engine.inst.players[i];
                     break;
                 }

@@ -35,7 +35,7 @@ namespace VS
 
         public static SmoothFollow inst;
 
-        void Start()
+        void Awake()
         {
             inst = this;
         }

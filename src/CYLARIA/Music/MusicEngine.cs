@@ -1,11 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using CYLARIA.Ships;
-using CYLARIA.Sensor;
+using VS.Ships;
+using VS.Sensor;
 using UnityEngine.Events;
 
-namespace CYLARIA.Music {
+namespace VS.Music {
 
     /// <summary>
     /// Serializable so each list of clips can be filled in the Inspector on MusicEngine.
@@ -70,7 +70,7 @@ namespace CYLARIA.Music {
                     styleChanged = ChangeStyle(MusicStyle.DANGER);
                 } else if (danger >= 0.5f) {
                     styleChanged = ChangeStyle(MusicStyle.ANTICIPATION);
-                } else if (PlayerShipUI.local != null) {
+                } else if (PlayerShipUI.local != null && PlayerShipUI.local.motor != null) {
                     if (PlayerShipUI.local.motor.rb.velocity.magnitude > 100) {
                         styleChanged = ChangeStyle(MusicStyle.TRAVEL);
                     } else {
@@ -144,7 +144,8 @@ namespace CYLARIA.Music {
         /// of 0, where the sum becomes infinite.
         /// </summary>
         float CalcDanger() {
-            if (PlayerShipUI.local == null) { return 0f; }
+            // While the player's ship is destroyed its motor is gone too.
+            if (PlayerShipUI.local == null || PlayerShipUI.local.motor == null) { return 0f; }
             List<SensorBehaviour.Target> dangers = PlayerShipUI.local.sensor.targets.FindAll(a => a.enemy);
             float danger = 0f;
             for (int i = 0; i < dangers.Count; i++) {

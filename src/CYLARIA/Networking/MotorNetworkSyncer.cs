@@ -1,11 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using CYLARIA.Ships;
+using VS.Ships;
 using UnityEngine.Networking;
-using CYLARIA.Universe;
+using VS.Universe;
 
-namespace CYLARIA.Networking {
+namespace VS.Networking {
     [RequireComponent(typeof(ShipMotor))]
     public class MotorNetworkSyncer : NetworkBehaviour {
         public float syncTimeout = 0.05f;
@@ -23,7 +23,7 @@ namespace CYLARIA.Networking {
             }
             // Positions are kept relative to the UniverseTranslator's origin, so the value sent
             // stays the same when that origin moves.
-            syncedPosition = transform.position + UniverseTranslator.inst.transform.position;
+            syncedPosition = transform.position - UniverseTranslator.inst.transform.position;
             syncedRotation = transform.rotation;
             syncedVelocity = motor.rb.velocity;
             syncedAngularVelocity = motor.rb.angularVelocity;
@@ -35,17 +35,18 @@ namespace CYLARIA.Networking {
             if (hasAuthority) { return; }
             // The lerp factor is deltaTime / syncTimeout. At 60 fps with 0.05 that is about 0.33
             // per frame, and any frame of 0.05 s or longer snaps straight to the target.
-            transform.position = Vector3.Lerp(transform.position, syncedPosition, Time.deltaTime / syncTimeout) + UniverseTranslator.inst.transform.position;
+            transform.position = Vector3.Lerp(transform.position, syncedPosition + UniverseTranslator.inst.transform.position, Time.deltaTime / syncTimeout);
             transform.rotation = Quaternion.Lerp(transform.rotation, syncedRotation, Time.deltaTime/ syncTimeout);
             motor.rb.velocity = Vector3.Lerp(motor.rb.velocity, syncedVelocity, Time.deltaTime / syncTimeout);
             motor.rb.angularVelocity = Vector3.Lerp(motor.rb.angularVelocity, syncedAngularVelocity, Time.deltaTime / syncTimeout);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState) {
-            if (!hasAuthority && motor.rb != null) {
+            if (motor.rb != null) {
                 base.OnDeserialize(reader, initialState);
                 // The read order must match the write order in OnSerialize: position, rotation,
-                // velocity, angular velocity.
+                // velocity, angular velocity. The owner reads them too, so the stream stays in step
+                // (its Update does not use them).
                 syncedPosition = reader.ReadVector3();
                 syncedRotation = reader.ReadQuaternion();
                 syncedVelocity = reader.ReadVector3();

@@ -3,15 +3,15 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.Networking;
-using CYLARIA;
-using CYLARIA.Metrics;
-using CYLARIA.Ships;
-using CYLARIA.Sensor;
-using CYLARIA.Shields;
-using CYLARIA.Weapons;
-using CYLARIA.UI;
+using VS;
+using VS.Metrics;
+using VS.Ships;
+using VS.Sensor;
+using VS.Shields;
+using VS.Weapons;
+using VS.UI;
 
-namespace CYLARIA.Ships {
+namespace VS.Ships {
 
 	public class PlayerShipUI : NetworkBehaviour {
 
@@ -544,7 +544,7 @@ namespace CYLARIA.Ships {
 						// exceeds 10,000,000, when it switches to Mm.
 						float distance = sensor.GetDistance(t) * 10f;
 						if (distance > 10000000000f) {
-							((Text)sensorItemPrefab.transform.parent.FindChild(transformId.ToString()).FindChild("TextR").GetComponent<Text>()).text = string.Format("{0:0.###}ly", CYLARIA.VSMath.Math.MetresToLightYear(distance));
+							((Text)sensorItemPrefab.transform.parent.FindChild(transformId.ToString()).FindChild("TextR").GetComponent<Text>()).text = string.Format("{0:0.###}ly", VS.VSMath.Math.MetresToLightYear(distance));
 						}else if (distance > 10000000f) {
 							((Text)sensorItemPrefab.transform.parent.FindChild(transformId.ToString()).FindChild("TextR").GetComponent<Text>()).text = string.Format("{0:0.##}Mm", distance * 0.000001f);
 						}else if (distance > 10000f) {
@@ -740,7 +740,7 @@ namespace CYLARIA.Ships {
 				if (spd >= 1000f) {
 	                // Speeds of 1000 and above are shown as a percentage of HDS instead of in the
 	                // chosen speed unit.
-	                speedText.text = string.Format("{0:0.00%} HDS", (spd / CYLARIA.VSMath.Math.HDS * 1000d));
+	                speedText.text = string.Format("{0:0.00%} HDS", (spd / VS.VSMath.Math.HDS * 10d));
             	}else{
 					speedText.text = (spd * speedConv.modFromMetresPerSecond).ToString("0.0") + " " + speedConv.str;
 				}

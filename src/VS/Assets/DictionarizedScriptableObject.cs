@@ -42,10 +42,9 @@ namespace VS.Assets
             while (enumerator.MoveNext())
             {
                 KeyValuePair<string, DictionarizedScriptableObject> current = enumerator.Current;
-                // Prefix match on the key: asking for Weapon also returns WeaponMount entries.
-                // Subclass assets are keyed by their own type name, so asking for a base type does
-                // not find them.
-                if (current.Key.StartsWith(type.Name))
+                // The type part of the key must match whole. Subclass assets are keyed by their own
+                // type name, so asking for a base type does not find them.
+                if (current.Key.StartsWith(type.Name + ":"))
                 {
                     dictionarizedScriptableObjects.Add(current.Value);
                 }
@@ -59,9 +58,9 @@ namespace VS.Assets
             while (enumerator.MoveNext())
             {
                 KeyValuePair<string, DictionarizedScriptableObject> current = enumerator.Current;
-                // Suffix match: "Laser" also matches "Weapon:HeavyLaser". With several matches,
+                // The name part of the key must match whole. With several types holding that name,
                 // the result depends on dictionary enumeration order.
-                if (current.Key.EndsWith(name))
+                if (current.Key.EndsWith(":" + name))
                 {
                     return current.Value;
                 }

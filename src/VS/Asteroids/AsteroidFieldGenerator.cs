@@ -65,13 +65,12 @@ namespace VS.Asteroids
 
             // Computed once and shared by every asteroid, since all of them deform the same sphere
             // topology.
-            uvEdgeVertIDs = AsteroidGenerator.GetEdgeVertIDs(mesh);
+            uvEdgeVertIDs = AsteroidGenerator.GetEdgeVertIDs(octaMesh);
 
             Debug.Log("Generating " + nAsteroids + " Asteroids in field: " + gameObject.name);
 
-            // The non-convex point is chosen once, so every asteroid in a non-convex field starts
-            // at this same position.
-            Vector3 midPoint = SelectRandomMeshPoints.GetRandomPointInsideNonConvex(mesh, SelectRandomMeshPoints.GetCenterPoint(mesh));
+            // Fallback for a non-convex field when no random point inside is found.
+            Vector3 midPoint = SelectRandomMeshPoints.GetCenterPoint(mesh);
 
             GameObject asteroid = null;
             for (var i = 0; i < nAsteroids; i++)
@@ -80,7 +79,7 @@ namespace VS.Asteroids
                     asteroid = CreateAsteroid(SelectRandomMeshPoints.GetRandomPointInsideConvex(mesh));
                 }
                 else{
-                    asteroid = CreateAsteroid(midPoint);
+                    asteroid = CreateAsteroid(SelectRandomMeshPoints.GetRandomPointInsideNonConvex(mesh, midPoint));
                 }
 
                 asteroids.Add(asteroid);
@@ -108,9 +107,9 @@ namespace VS.Asteroids
             asteroidGenerator.distortions = 3;
             asteroidGenerator.distortion = Random.Range(generationData.distortion.x, generationData.distortion.y);
             asteroidGenerator.r = new System.Random(asteroidGenerator.seed.val);
-            // The shared sphere is handed over and its vertices are overwritten later, so
-            // asteroids do not own separate base meshes.
-            asteroidGenerator.mesh = octaMesh;
+            // Each asteroid gets its own copy of the shared sphere, since its vertices are
+            // overwritten later.
+            asteroidGenerator.mesh = Instantiate(octaMesh);
             asteroidGenerator.uvEdgeVertIDs = uvEdgeVertIDs;
             asteroidGenerator.Generate();
 

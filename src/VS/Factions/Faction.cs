@@ -4,7 +4,7 @@ using VS.Assets;
 
 namespace VS.Factions
 {
-    [System.Serializable][VSAsset]
+    [System.Serializable][@VSAsset]
     public class Faction : DictionarizedScriptableObject
     {
         public static List<Faction> factions;

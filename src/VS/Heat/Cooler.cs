@@ -3,7 +3,7 @@ using UnityEngine;
 using VS.Assets;
 
 namespace VS.Heat {
-    [System.Serializable][VSAsset]
+    [System.Serializable][@VSAsset]
     public class Cooler : ShipHeatedComponent {
         public float rate = 1;
         public float powerEffeciency = 5;

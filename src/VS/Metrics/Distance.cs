@@ -48,7 +48,7 @@ namespace VS.Metrics
 		}
 
 		/// <summary>
-		/// Multiply by modFromVSDist; for m, km and au one raw unit is 10 m. VSMeter is returned
+		/// Multiply by modFromVSDist; for every unit one raw unit is 10 m. VSMeter is returned
 		/// only on request. An unlisted value yields a null str and 0.
 		/// </summary>
 		public static DistanceUnitConversion GetDistanceUnitConversion(DistanceUnit unit)
@@ -83,13 +83,13 @@ namespace VS.Metrics
 				case DistanceUnit.Lightyear:
 				{
 					distanceUnitConversion.str = "ly";
-					distanceUnitConversion.modFromVSDist = 1.05700083E-16f;
+					distanceUnitConversion.modFromVSDist = 1.05700083E-15f;
 					break;
 				}
 				case DistanceUnit.Parsec:
 				{
 					distanceUnitConversion.str = "pc";
-					distanceUnitConversion.modFromVSDist = 3.240779E-17f;
+					distanceUnitConversion.modFromVSDist = 3.240779E-16f;
 					break;
 				}
 			}

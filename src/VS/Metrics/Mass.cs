@@ -42,7 +42,7 @@ namespace VS.Metrics
 		}
 
 		/// <summary>
-		/// Multiply the raw value by modFromVSMass to get the labelled amount; for g, kg and t one
+		/// Multiply the raw value by modFromVSMass to get the labelled amount; for every unit one
 		/// raw unit is 10 kg. Gigatonne, VSGram and Solar come only from a direct request. An
 		/// unlisted value returns a null str and 0.
 		/// </summary>
@@ -78,19 +78,19 @@ namespace VS.Metrics
 				case MassUnit.Megatonne:
 				{
 					massUnitConversion.str = "mt";
-					massUnitConversion.modFromVSMass = 1E-05f;
+					massUnitConversion.modFromVSMass = 1E-08f;
 					break;
 				}
 				case MassUnit.Gigatonne:
 				{
 					massUnitConversion.str = "gt";
-					massUnitConversion.modFromVSMass = 1E-08f;
+					massUnitConversion.modFromVSMass = 1E-11f;
 					break;
 				}
 				case MassUnit.Solar:
 				{
 					massUnitConversion.str = "M" + '☉';
-					massUnitConversion.modFromVSMass = 1.98892f * Mathf.Pow(10f, 29f);
+					massUnitConversion.modFromVSMass = 1f / (1.98892f * Mathf.Pow(10f, 29f));
 					break;
 				}
 			}

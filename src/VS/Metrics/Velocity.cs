@@ -51,7 +51,7 @@ namespace VS.Metrics
 
 		/// <summary>
 		/// Multiply the raw value by the factor; m/s, km/h, km/s and mph all put one raw unit at 10
-		/// m/s. The two percent units use float copies of HDS and C. An unlisted value yields a
+		/// m/s, and so do the two percent units (float copies of HDS and C). An unlisted value yields a
 		/// null str and 0.
 		/// </summary>
 		public static SpeedUnitConversion GetSpeedUnitConversion(SpeedUnit unit)
@@ -86,13 +86,13 @@ namespace VS.Metrics
 				case SpeedUnit.HyperdriveSpeed:
 				{
 					speedUnitConversion.str = "%HDS";
-					speedUnitConversion.modFromMetresPerSecond = 10000f / (float)VS.VSMath.Math.HDS;
+					speedUnitConversion.modFromMetresPerSecond = 1000f / (float)VS.VSMath.Math.HDS;
 					break;
 				}
 				case SpeedUnit.Lightspeed:
 				{
 					speedUnitConversion.str = "%LS";
-					speedUnitConversion.modFromMetresPerSecond = 10000f / (float)VS.VSMath.Math.C;
+					speedUnitConversion.modFromMetresPerSecond = 1000f / (float)VS.VSMath.Math.C;
 					break;
 				}
 			}

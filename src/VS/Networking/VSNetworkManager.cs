@@ -29,6 +29,10 @@ namespace VS.Networking
             {
                 Debug.Log("Received broadcast from " + fromAdress);
                 VSNetworkManager.instance.networkAddress = fromAdress;
+                // The client started in Start tried the old address: it starts over with the host's.
+                VSNetworkManager.instance.StopClient();
+                VSNetworkManager.instance.StartClient();
+                VSNetworkManager.instance.SetupClient();
             }
         }
     }

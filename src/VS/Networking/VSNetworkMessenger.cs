@@ -110,7 +110,6 @@ namespace VS.Networking
       // Applies the reparent before either inventory is rebuilt, so the rebuilt UI shows the new
       // hierarchy.
       ReparentMessageCallback(nmsg);
-      ReparentMessage msg = nmsg.ReadMessage<ReparentAndRebuildUIMessage>();
       if (ShipInfoUI.inst.Focused())
         ShipInfoUI.inst.RebuildInventory();
       // Each UI is rebuilt only when it is focused.

@@ -6,7 +6,7 @@ using VS.Assets;
 namespace VS.Power
 {
   [Serializable]
-  [VSAsset]
+  [@VSAsset]
   public class PowerCore : ShipHeatedComponent
   {
     /// <summary>

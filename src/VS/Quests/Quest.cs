@@ -5,7 +5,7 @@ using VS.Assets;
 namespace VS.Quests
 {
   [Serializable]
-  [VSAsset]
+  [@VSAsset]
   public class Quest : DictionarizedSerializedScriptableObject
   {
     public string title;

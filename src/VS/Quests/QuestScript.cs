@@ -9,7 +9,7 @@ namespace VS.Quests
   /// Base class for quest scripts that Quest resolves by name and attaches.
   /// </summary>
   [Serializable]
-  [VSAsset]
+  [@VSAsset]
   public class QuestScript : DictionarizedSerializedMonoBehaviour
   {
   }

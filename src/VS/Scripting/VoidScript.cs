@@ -77,10 +77,10 @@ namespace VS.Scripting{
             CompilerResults result = provider.CompileAssemblyFromSource(compilerParams, codeBuilder.ToString());
 
             //Compiling failed, throw with the first error
-            if(result.Errors.Count > 0){
-                // Any error entry stops compilation, and only the first one is reported along with
-                // the whole generated source.
-                throw new InvalidDataException(string.Format("Error ({0}) evaluating: {1}", result.Errors[0].ErrorText, codeBuilder.ToString()));
+            if(result.Errors.HasErrors){
+                // Warnings (such as the unreachable appended return) do not stop it; only the first
+                // error is reported along with the whole generated source.
+                throw new InvalidDataException(string.Format("Error ({0}) evaluating: {1}", result.Errors.Cast<CompilerError>().First(e => !e.IsWarning).ErrorText, codeBuilder.ToString()));
             }
             
             //Get assembly

@@ -6,7 +6,7 @@ using VS.Ships;
 namespace VS.Sensor
 {
   [Serializable]
-  [VSAsset]
+  [@VSAsset]
   public class Sensor : ScriptableObject
   {
     /// <summary>

@@ -1,8 +1,6 @@
 using UnityEngine;
 using VS.Ships;
 using VS.Quests;
-using VS.Utils;
-using VS.World;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 

@@ -4,7 +4,7 @@ using VS.Heat;
 
 namespace VS.Shields
 {
-	[VS.Assets.VSAsset]
+	[VS.Assets.@VSAsset]
 	[System.Serializable]
 	public class Shield : ShipHeatedComponent
 	{

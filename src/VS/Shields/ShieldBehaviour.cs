@@ -201,5 +201,7 @@ namespace VS.Shields
 
 			timeSinceLastHit += Time.deltaTime;
 		}
+
+		public float NetworkcurrAmount { get { return currAmount; } set { SetSyncVar (value, ref currAmount, 1u); } }
 	}
 }

@@ -42,7 +42,7 @@ namespace VS.Ships
 	
 	
 	[Serializable]
-	[VSAsset]
+	[@VSAsset]
 	public class Ship : DictionarizedScriptableObject 
 	{
 		public static List<Ship> templates;

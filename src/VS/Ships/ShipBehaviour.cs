@@ -270,7 +270,7 @@ namespace VS.Ships {
 
 			for (int i = 0; i < ship.mounts.Count; i++) {
 				ship.mounts [i] = ShipComponent.CreateInstanceFrom<ComponentMount>(ship.mounts [i]);
-				ship.mounts [i].Init (this, null);
+				ship.mounts [i].Init (this, (ShipComponent)null);
 			}
 		}
 

@@ -5,7 +5,7 @@ using VS.Assets;
 
 namespace VS.Ships
 {
-    [VSAsset]
+    [@VSAsset]
     [System.Serializable]
     public class ShipLoadout : ScriptableObject
     {

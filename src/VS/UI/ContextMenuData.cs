@@ -5,7 +5,7 @@ using VS.Assets;
 using VS.Scripting;
 
 namespace VS.UI {
-	[VSAsset]
+	[@VSAsset]
 	public class ContextMenuData : ScriptableObject
 	{
 		public List<ContextMenuItem> items;
@@ -62,7 +62,7 @@ namespace VS.UI {
 				{
 					if (!string.IsNullOrEmpty(code))
 					{
-						var sc = VoidScript.Compile(code);
+						var sc = VoidScript.Compile(code, null);
 						o = sc.instance;
 						run = sc.runMethod;
 					}

@@ -135,7 +135,7 @@ namespace VS.UI{
         }
 
         //If the condition matches, the next page is set
-        public static Page[] CreateLinkedPages(string page, string nextPage, Predicate<object[]> condition, object[] parameters){
+        public static Page[] CreateLinkedPages(string page, string nextPage, Predicate<object[]> condition, object[] parameters = null){
             // Needs inst set, which happens in Start; the first page moves to the second when
             // condition(parameters) is true.
             var pageArray = new Page[]{inst.AddPage(new Dialog.Page(page)), inst.AddPage(new Dialog.Page(nextPage))};
@@ -143,7 +143,7 @@ namespace VS.UI{
 
             return pageArray;
         }
-        public static Page[] AddLinkedPage(Page alreadyCreatedPage, string nextPage, Predicate<object[]> condition, object[] parameters){
+        public static Page[] AddLinkedPage(Page alreadyCreatedPage, string nextPage, Predicate<object[]> condition, object[] parameters = null){
             var pageArray = new Page[]{alreadyCreatedPage, inst.AddPage(new Dialog.Page(nextPage))};
             pageArray[0].AddSkip(condition, parameters, pageArray[1].GetID());
 

@@ -148,7 +148,9 @@ namespace VS.UI
 
 		protected virtual void ShowInfo()
 		{
-			StartCoroutine(ComponentInfoExtension.CreateInfo(component, ShipInfoUI.inst.infoContentContainer, infoGUISkin, this, ShipInfoUI.inst.audioOnWrite));
+			// Typed by the info window: a slot destroyed by a rebuild (a double click) would stop it
+			// halfway and leave every later info waiting.
+			ShipInfoUI.inst.StartCoroutine(ComponentInfoExtension.CreateInfo(component, ShipInfoUI.inst.infoContentContainer, infoGUISkin, ShipInfoUI.inst, ShipInfoUI.inst.audioOnWrite));
 		}
 
 		/// <summary>
@@ -210,7 +212,7 @@ namespace VS.UI
 
 		public virtual void OnDrag(PointerEventData eventData)
 		{
-			
+			OnDrag();
 		}
 
 		public virtual void OnDrop(PointerEventData eventData)

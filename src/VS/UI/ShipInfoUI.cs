@@ -77,8 +77,10 @@ namespace VS.UI
 			previewShip.transform.position = Vector3.zero;
 			previewShip.transform.LookAt( new Vector3( 100, -50, -100 ) );
 			// The network syncer is turned off so the local copy is not driven by network state,
-			// then the ship is set up.
+			// and the ship behaviour so it never starts as a live ship (a sensor contact); then the
+			// ship is set up.
 			previewShip.GetComponent<MotorNetworkSyncer>().enabled = false;
+			previewShip.enabled = false;
 			previewShip.SetupShip();
 		}
 
@@ -122,6 +124,13 @@ namespace VS.UI
 
 		#region Overrides
 
+		public override void RebuildInventory()
+		{
+			// The old slots' preview buttons go with them.
+			previewTransform.ClearChildren();
+			base.RebuildInventory();
+		}
+
 		public override ItemSlotUI AddItemSlot ( ShipComponent component, Transform target, uint amount )
 		{
 			ItemSlotUI s = base.AddItemSlot( component, target, amount );
@@ -143,7 +152,9 @@ namespace VS.UI
 			CreatePreview( ship );
 			SetPreviewCameraZoom( 1.2f );
 			ShowShipInventory( ship );
-			StartCoroutine( ComponentInfoExtension.CreateShipInfo( ship, ShipInfoUI.inst.infoContentContainer, infoGUISkin, this, audioOnWrite ) );
+			// A ship prefab (not in the scene) is described through its set-up preview copy, so the
+			// prefab itself is never set up.
+			StartCoroutine( ComponentInfoExtension.CreateShipInfo( ship.gameObject.activeInHierarchy ? ship : previewShip, ShipInfoUI.inst.infoContentContainer, infoGUISkin, this, audioOnWrite ) );
 		}
 
 		public void ShowShip ( Ship shipData )

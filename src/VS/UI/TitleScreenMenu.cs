@@ -110,12 +110,12 @@ namespace VS.UI {
         }
 
         /// <summary>
-        /// Maps a possibly negative current to an item index. With 5 items and current = -1, ((2 -
-        /// -1) + 1) % 5 = 4, which is the last item. The trailing % guards non-negative values of
+        /// Maps a possibly negative current to the item index Update highlights: with 5 items,
+        /// current = -1 is item 4 and -2 is item 3. The trailing % guards non-negative values of
         /// current that are past the end.
         /// </summary>
         void Enter() {
-            items[(current >= 0 ? current : (((items.Length / 2) - current) + 1) % items.Length) % items.Length].onClick.Invoke();
+            items[(current >= 0 ? current : current + items.Length) % items.Length].onClick.Invoke();
         }
 
         public void QuitApplication() {

@@ -8,7 +8,7 @@ using VS.Ships;
 namespace VS.Universe
 {
     [Serializable]
-    [VSAsset]
+    [@VSAsset]
     public class Szenario : DictionarizedScriptableObject
     {
         public string name;

@@ -18,7 +18,7 @@ namespace VS.Universe
             inst = this;
         }
 
-        void OnDestory()
+        void OnDestroy()
         {
             Debug.Log("DESTROY UNIVERSETRANS!");
         }

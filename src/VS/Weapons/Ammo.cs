@@ -5,7 +5,7 @@ using VS.Assets;
 namespace VS.Weapons
 {
     [Serializable]
-    [VSAsset]
+    [@VSAsset]
     public class Ammo : ShipComponent
     {
         public Ammo()

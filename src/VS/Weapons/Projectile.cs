@@ -6,7 +6,7 @@ using VS.Assets;
 namespace VS.Weapons
 {
   [Serializable]
-  [VSAsset]
+  [@VSAsset]
   public class Projectile : ScriptableObject
   {
     /// <summary>

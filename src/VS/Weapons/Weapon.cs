@@ -7,7 +7,7 @@ using VS.Ships;
 namespace VS.Weapons
 {
     [Serializable]
-    [VSAsset]
+    [@VSAsset]
     public class Weapon : ShipComponent
     {
         public WeaponClass classification;

@@ -7,7 +7,7 @@ using VS.Ships;
 namespace VS.Weapons
 {
     [Serializable]
-    [VSAsset]
+    [@VSAsset]
     public class WeaponMount : ComponentMount
     {
         public Weapon MountedWeapon

@@ -7,17 +7,16 @@ namespace VS.Economy.Shops
     /// A shop's stock: each entry sells a component at a price, optionally taking other components
     /// in trade.
     /// </summary>
-    [System.Serializable][VSAsset]
+    [System.Serializable][@VSAsset]
     public class ShopData : ScriptableObject
     {
         [System.Serializable]
         public class Entry
         {
             /// <summary>
-            /// uint.MaxValue as the default stock, so a new entry starts with the largest count the
-            /// field can hold.
+            /// int.MaxValue as the default stock, the count the shop slots show as unlimited.
             /// </summary>
-            public uint quantityLeft   = uint.MaxValue;
+            public uint quantityLeft   = int.MaxValue;
             public uint quantityBought = 1;
             public ShipComponent component;
             public uint cost;

@@ -85,7 +85,7 @@ namespace VS.Quests.Data {
 					Player.local.shipData=Engine.szenario.playerShip;
 					// SpawnAs comes before the camera lines because they read Player.local.ship.
 					Player.local.SpawnAs(Engine.szenario.playerShip);
-					SmoothFollow.inst=Camera.current.GetComponent<SmoothFollow>();
+					SmoothFollow.inst=Camera.main.GetComponent<SmoothFollow>();
 					SmoothFollow.inst.target=Player.local.ship.transform;
 					Engine.inst.gameBlend.FadeOut();
 				}

@@ -65,10 +65,9 @@ namespace VS.UI.Windows
 				for (int i = 0; i<ship.ship.mounts.Count; i++)
 				{
 					ComponentMount cm = ship.ship.mounts[i];
-					// ship.mounts is indexed both here and in the weapon loop above, so its order
-					// has to match both lists.
-					if ( cm.MountedComponent != null ) AddItemSlot( cm.MountedComponent, ship.mounts[i].spot, 1 );
-					else AddItemSlot( cm, ship.mounts[i].spot, 1 );
+					// A component mount is pinned to its own mount spot.
+					if ( cm.MountedComponent != null ) AddItemSlot( cm.MountedComponent, cm.mountSpot, 1 );
+					else AddItemSlot( cm, cm.mountSpot, 1 );
 				}
 			}
 			// Display the contents of the selected component (includes ship components, but not inventory)

@@ -6,7 +6,6 @@ using System;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
 using VS.Economy;
-using VS.Ships.Performance;
 using VS.Economy.Shops;
 
 namespace VS.UI.Windows {
