@@ -11,7 +11,6 @@ public class Sun : MonoBehaviour
     void FixedUpdate()
     {
         // Turns the sun to face the main camera every physics step.
-        if (Camera.main == null) return;
         transform.LookAt(Camera.main.transform);
     }
 }

@@ -1,4 +1,3 @@
-using System.Linq;
 using Example;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -10,13 +9,13 @@ using Xunit;
 public class QuestTests
 {
     // J19: New Game with the tutorial: its quest starts QS_Tutorial under the quest engine; the dialog's timed pages
-    // run (about 29 s) through the fade and the spawn of the scenario's ship (once, chase camera on it) to the page
-    // after it, whose text is on screen.
+    // run through the fade and the spawn of the scenario's ship (about 33 s in: once, chase camera on it) to the next
+    // text page (shown from about 36 s for 3 s), which is on screen.
     [Fact]
     public void TutorialSpawnsTheShipOnceAndGoesOn()
     {
         Game.Start();
-        Game.Run("frames 10", "key DownArrow", "key Return", "frames 30", "press Start", "frames 1800");
+        Game.Run("frames 10", "key DownArrow", "key Return", "frames 30", "press Start", "frames 1850");
 
         Assert.IsType<VS.Quests.Data.QS_Tutorial>(QuestEngine.inst.questsTransform.GetChild(0).GetComponent<QuestScript>());
         Assert.Equal("In dieser Sequenz fliegen Sie eine Chimera.", Dialog.inst.CurrentPage.text);

@@ -27,6 +27,7 @@ public class WorldTests
         return Player.local;
     }
 
+    // A hostile ship the given distance ahead of the player, listed by the player's sensor.
     static ShipBehaviour Contact(Player player, float distance)
     {
         var enemy = Engine.inst.spawner.SpawnEnemyEntryAtPosition(Assets.ships[1], player.ship.transform.position + new Vector3(0, 0, distance), Quaternion.identity, false);

@@ -107,6 +107,7 @@ namespace VS
 			int numChildren = br.ReadInt32 ();
 			
 			Debug.Log("Mount has " + numChildren + " children.");
+			List<ShipComponent> present = new List<ShipComponent>(this.children);
 			
 			for (int i=0; i<numChildren; ++i) {
 				string childID = br.ReadString ();
@@ -114,6 +115,13 @@ namespace VS
 				// Empty IDs mark null children written by WriteMount and are skipped.
 				if(!string.IsNullOrEmpty(childID))
 				{
+					// A child the ship's setup already mounted (from its prefab) is saved too: it is
+					// matched, not added twice.
+					ShipComponent mounted = present.Find(c => c != null && c.SerializedID == childID);
+					if (mounted != null) {
+						present.Remove(mounted);
+						continue;
+					}
 					Debug.Log("Trying to instantiate: " + childID);
 					VS.ShipComponent childOriginal = ShipComponent.GetByID (childID);
 					if (childOriginal == null) {
@@ -121,7 +129,7 @@ namespace VS
 					}
 					// Logs but continues on a missing original, so Instantiate may then throw;
 					// Ship.ReadMounts catches that.
-					VS.ShipComponent childInstance = GameObject.Instantiate (childOriginal) as ShipComponent;
+					VS.ShipComponent childInstance = ShipComponent.CreateInstanceFrom (childOriginal);
 					if (childInstance == null) {
 						Debug.LogError ("NULL INSTANCE!");
 					}

@@ -67,10 +67,13 @@ namespace VS{
 			var path = Application.persistentDataPath+Path.DirectorySeparatorChar+"Saves"+Path.DirectorySeparatorChar+Player.local.name+Path.DirectorySeparatorChar+string.Format("{0:yyyyy-MM-dd-HH-mm-ss}", DateTime.Now)+".vss";
 			SaveGame save = SaveGame.WriteToFile(path);
 			lastSavedGame = path;
+			// Written here too: at quit, Engine.OnDestroy may run before the player's OnDestroy saves.
 		}
 
 		public void Load(string path){
 			SaveGame load = SaveGame.ReadFromFile(path);
+			if(load == null)
+				Debug.LogError("No save game at " + path);
 		}
 
 		//Engine settings; "lastSavedGame=Some Path"
@@ -140,6 +143,7 @@ namespace VS{
 
 		void Awake(){
 			inst = this;
+			ReadSettings();
 
 			VoidScriptDefinition.Initialize();
 

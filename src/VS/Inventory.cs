@@ -187,7 +187,8 @@ namespace VS
             item.SetParent(this);
 
             ItemStack existing = FindAvailableItemStack(item);
-            if (existing != null)
+            // A stack with room is topped up only while the whole amount fits in it.
+            if (existing != null && existing.amount + amount <= item.maxStackSize)
             {
                 Debug.Log("EXISTING STACK: " + existing.type.name);
                 existing.amount += amount;

@@ -117,6 +117,9 @@ namespace VS
             money = reader.ReadInt32();
 
             shipData = Ship.Read(stream);
+            // A player saved without a ship (Write's single 0) gets none and can buy one.
+            if (shipData == null)
+                return;
             SpawnAs(shipData);
             shipBehaviour.ship.ReadMounts(stream);
             shipBehaviour.Read(stream);
@@ -191,7 +194,7 @@ namespace VS
                 local = this;
         }
 
-        void Start()
+        IEnumerator Start()
         {
             if(!isLocalPlayer)
             {
@@ -206,6 +209,8 @@ namespace VS
 
                 if(!String.IsNullOrEmpty(VS.UI.PlayMenu.saveToLoad))
                 {
+                    // One frame later: SpawnAs needs RTSCamera.inst, which the camera's Start sets.
+                    yield return null;
                     Engine.inst.Load(VS.UI.PlayMenu.saveToLoad);
                 }
                 else if(Engine.szenario != null)

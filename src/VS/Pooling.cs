@@ -41,8 +41,8 @@ namespace VS{
         }
 
         /// <summary>
-        /// When the pool is full it grows by amount/10, kept between 2 and 10, but still returns
-        /// null for this call.
+        /// When the pool is full it grows by amount/10, kept between 2 and 10, and hands out one of
+        /// the new instances.
         /// </summary>
         public GameObject GetAvailable(){
 
@@ -57,7 +57,7 @@ namespace VS{
 
                 Debug.LogWarning("Pool of "+prefab.name+" is out of storage. Expanding Pool...");
                 Expand(Mathf.Clamp(amount/10, 2, 10));
-                return null;
+                return GetAvailable();
 
             }
             
@@ -66,10 +66,10 @@ namespace VS{
         private void Expand(int amount){
 
             // The new instances reach this pool only through AddPooled, which searches for empty
-            // slots, so the array resize has to come right after.
+            // slots, so the array is resized first.
+            Array.Resize(ref this.instances, this.amount+amount);
             SetupPartly(this.amount, this.amount+amount);
             this.amount += amount;
-            Array.Resize(ref this.instances, this.amount);
 
         }
 
@@ -95,12 +95,12 @@ namespace VS{
 
         /// <summary>
         /// The instance must belong to this pool; otherwise the index is -1 and the array access
-        /// throws.
+        /// throws. It swaps places with the last handed-out instance, so it is handed out next.
         /// </summary>
         public void Restore(GameObject pooled){
             
-            instances[GetInstanceID(pooled)] = null;
-            numInUse--;
+            instances[GetInstanceID(pooled)] = instances[--numInUse];
+            instances[numInUse] = pooled;
 
         }
 
@@ -214,8 +214,7 @@ namespace VS{
         }
 
         /// <summary>
-        /// Takes the prefab as its key; GetAvailable returns null on a full pool, so the SetActive
-        /// call throws on that frame.
+        /// Takes the prefab as its key; a full pool grows before it hands out an instance.
         /// </summary>
         public static GameObject Instantiate(GameObject pooled){
             

@@ -275,9 +275,11 @@ namespace VS
 
             string id = br.ReadString();
             
-            // Children are added to the object that the dictionary returns for this ID, so a list
-            // that already holds entries keeps them.
+            // As a bought item is, a component of a type that is not a reference type is a new
+            // instance, so the shared asset is not put in (or parented to) the inventory.
             ShipComponent c = GetByID(id);
+            if (!referenceTypes.Contains(c.GetType()))
+                c = CreateInstanceFrom(c);
 
             int componentsCount = br.ReadInt32();
 

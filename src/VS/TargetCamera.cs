@@ -26,7 +26,7 @@ namespace VS
 
 		void Update()
 		{
-			if ( Ships.PlayerShipUI.local != null && Ships.PlayerShipUI.local.targets.Count > 0 )
+			if ( Ships.PlayerShipUI.local.targets.Count > 0 )
 			{
 				// With several targets the last one wins; the camera sits 2 units in front of it
 				// on the side facing the player ship.

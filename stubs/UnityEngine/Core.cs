@@ -57,7 +57,7 @@ namespace UnityEngine
         {
             return FindObjectsOfType<T>().FirstOrDefault();
         }
-        public static T[] FindObjectsOfType<T>() where T : Object
+        internal static T[] FindObjectsOfType<T>() where T : Object
         {
             var list = new List<T>();
             foreach (var go in GameObject.all.ToArray())
@@ -70,11 +70,11 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Serialization.Clone(original, null, false, Vector3.zero, Quaternion.identity); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Serialization.Clone(original, parent, false, Vector3.zero, Quaternion.identity); }
+        internal static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Serialization.Clone(original, parent, false, Vector3.zero, Quaternion.identity); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Serialization.Clone(original, null, true, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Serialization.Clone(original, parent, true, position, rotation); }
-        public static Object Instantiate(Object original) { return Serialization.Clone(original, null, false, Vector3.zero, Quaternion.identity); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Serialization.Clone(original, null, true, position, rotation); }
+        internal static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Serialization.Clone(original, parent, true, position, rotation); }
+        internal static Object Instantiate(Object original) { return Serialization.Clone(original, null, false, Vector3.zero, Quaternion.identity); }
+        internal static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Serialization.Clone(original, null, true, position, rotation); }
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -88,9 +88,9 @@ namespace UnityEngine
         internal bool active = true;
         string objectTag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
+        internal GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name)
+        internal GameObject(string name, params Type[] components) : this(name)
         {
             foreach (var t in components) AddComponent(t);
         }
@@ -107,7 +107,7 @@ namespace UnityEngine
         public Transform transform { get { return (Transform)components[0]; } }
         public int layer { get; set; }
         public string tag { get { return objectTag; } set { objectTag = value; } }
-        public bool activeSelf { get { return active; } }
+        internal bool activeSelf { get { return active; } }
         public bool activeInHierarchy
         {
             get
@@ -117,7 +117,7 @@ namespace UnityEngine
                 return p == null ? !asset : p.gameObject.activeInHierarchy;
             }
         }
-        public bool CompareTag(string t) { return objectTag == t; }
+        internal bool CompareTag(string t) { return objectTag == t; }
 
         public void SetActive(bool value)
         {
@@ -153,17 +153,17 @@ namespace UnityEngine
             return c;
         }
 
-        public Component GetComponent(Type type)
+        internal Component GetComponent(Type type)
         {
             foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
+        internal T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
         public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+        internal T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        internal T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
             Collect(list, includeInactive);
@@ -176,7 +176,7 @@ namespace UnityEngine
             list.AddRange(GetComponents<T>());
             foreach (var child in transform.children) child.gameObject.Collect(list, includeInactive);
         }
-        public T GetComponentInParent<T>()
+        internal T GetComponentInParent<T>()
         {
             for (var t = transform; t != null; t = t.parent)
             {
@@ -198,8 +198,8 @@ namespace UnityEngine
             return all.FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+        internal void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+        internal void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
@@ -226,16 +226,16 @@ namespace UnityEngine
         internal override string GetName() { return go == null ? "" : go.name; }
         internal override void SetName(string value) { if (go != null) go.name = value; }
         public string tag { get { return go.tag; } set { go.tag = value; } }
-        public bool CompareTag(string t) { return go.tag == t; }
+        internal bool CompareTag(string t) { return go.tag == t; }
 
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
+        internal Component GetComponent(Type type) { return go.GetComponent(type); }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
+        internal T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
+        internal T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
+        internal T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
+        internal T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
+        internal void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
 
         internal virtual void OnCreatedInternal() { }
         internal virtual void OnDestroyedInternal() { }
@@ -255,13 +255,13 @@ namespace UnityEngine
                 else if (!value && awoken && go != null && go.activeInHierarchy) Loop.Send(this, "OnDisable");
             }
         }
-        public bool isActiveAndEnabled { get { return on && go != null && go.activeInHierarchy; } }
+        internal bool isActiveAndEnabled { get { return on && go != null && go.activeInHierarchy; } }
     }
 
     public class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-        public static ScriptableObject CreateInstance(Type type)
+        internal static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
             Serialization.FillDefaults(so, 0);
@@ -280,15 +280,15 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)] public abstract class PropertyAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+    public sealed class RangeAttribute : PropertyAttribute { internal readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
+    public class TooltipAttribute : PropertyAttribute { internal readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1;
+        internal Type m_Type0, m_Type1;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+        internal RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 
@@ -301,9 +301,9 @@ namespace UnityEngine
         public static float time { get { return inFixedStep ? fixedNow : now; } }
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameTime * timeScale; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get { return frames; } }
-        public static float realtimeSinceStartup { get { return now; } }
+        internal static float timeScale { get; set; } = 1f;
+        internal static int frameCount { get { return frames; } }
+        internal static float realtimeSinceStartup { get { return now; } }
     }
 
     public static class Application

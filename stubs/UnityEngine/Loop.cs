@@ -21,22 +21,22 @@ namespace UnityEngine
             co.Step();
             return co;
         }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
+        internal Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+        internal Coroutine StartCoroutine(string methodName, object value)
         {
             var m = Loop.FindMessage(GetType(), methodName);
             return m == null ? null : StartCoroutine((IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }));
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in Loop.coroutines) if (c.routine == routine) c.done = true; }
-        public void StopCoroutine(string methodName) { foreach (var c in Loop.coroutines) if (c.owner == this && c.method == methodName) c.done = true; }
+        internal void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
+        internal void StopCoroutine(IEnumerator routine) { foreach (var c in Loop.coroutines) if (c.routine == routine) c.done = true; }
+        internal void StopCoroutine(string methodName) { foreach (var c in Loop.coroutines) if (c.owner == this && c.method == methodName) c.done = true; }
         public void StopAllCoroutines() { foreach (var c in Loop.coroutines) if (c.owner == this) c.done = true; }
     }
 
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
+    internal sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -83,15 +83,16 @@ namespace UnityEngine
     {
         internal float progressValue;
         internal bool finished;
-        public bool isDone { get { return finished; } }
+        internal bool isDone { get { return finished; } }
         public float progress { get { return progressValue; } }
-        public bool allowSceneActivation { get; set; } = true;
+        internal bool allowSceneActivation { get; set; } = true;
     }
 
     internal static class Loop
     {
         internal enum Phase { Update, Fixed, EndOfFrame }
         internal static bool quit;
+        static readonly HashSet<string> reported = new HashSet<string>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<Type, Dictionary<string, MethodInfo>> messages = new Dictionary<Type, Dictionary<string, MethodInfo>>();
@@ -112,7 +113,12 @@ namespace UnityEngine
         {
             while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
             var at = (e.StackTrace ?? "").Split('\n').Select(s => s.Trim()).FirstOrDefault(s => s.Length > 0);
-            Debug.LogError(e.GetType().Name + ": " + e.Message + (at == null ? "" : " (" + at + ")"));
+            var line = e.GetType().Name + ": " + e.Message + (at == null ? "" : " (" + at + ")");
+            // As Unity's console collapses them, an exception already shown is not printed again.
+            bool quiet = Debug.quiet;
+            Debug.quiet |= !reported.Add(line);
+            Debug.LogError(line);
+            Debug.quiet = quiet;
         }
 
         internal static object Call(object target, MethodInfo m, object[] args)
@@ -303,7 +309,7 @@ namespace UnityEngine.SceneManagement
         static AsyncOperation operation;
         const int loadFrames = 10;
 
-        public static void LoadScene(string sceneName)
+        internal static void LoadScene(string sceneName)
         {
             Action build;
             if (!builders.TryGetValue(sceneName, out build)) { Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings"); return; }

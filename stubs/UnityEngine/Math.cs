@@ -20,14 +20,14 @@ namespace UnityEngine
         public static Vector2 one { get { return new Vector2(1f, 1f); } }
         public static Vector2 up { get { return new Vector2(0f, 1f); } }
         public static Vector2 down { get { return new Vector2(0f, -1f); } }
-        public static Vector2 left { get { return new Vector2(-1f, 0f); } }
+        internal static Vector2 left { get { return new Vector2(-1f, 0f); } }
         public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
-        public float sqrMagnitude { get { return x * x + y * y; } }
-        public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
-        public Vector2 normalized { get { var v = this; v.Normalize(); return v; } }
+        internal float sqrMagnitude { get { return x * x + y * y; } }
+        internal float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
+        internal Vector2 normalized { get { var v = this; v.Normalize(); return v; } }
 
-        public void Normalize()
+        internal void Normalize()
         {
             float m = magnitude;
             if (m > 1e-5f) { x /= m; y /= m; } else { x = 0f; y = 0f; }
@@ -38,8 +38,8 @@ namespace UnityEngine
             t = Mathf.Clamp01(t);
             return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
         }
-        public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-        public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
+        internal static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
+        internal static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
@@ -62,15 +62,15 @@ namespace UnityEngine
 
     public struct Vector3 : IEquatable<Vector3>
     {
-        public const float kEpsilon = 1e-5f;
+        internal const float kEpsilon = 1e-5f;
         public float x;
         public float y;
         public float z;
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
+        internal Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
-        public float this[int index]
+        internal float this[int index]
         {
             get
             {
@@ -103,12 +103,12 @@ namespace UnityEngine
         public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
         public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
 
-        public float sqrMagnitude { get { return x * x + y * y + z * z; } }
+        internal float sqrMagnitude { get { return x * x + y * y + z * z; } }
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
         public Vector3 normalized { get { return Normalize(this); } }
 
         public void Normalize() { this = Normalize(this); }
-        public static Vector3 Normalize(Vector3 v)
+        internal static Vector3 Normalize(Vector3 v)
         {
             float m = v.magnitude;
             return m > kEpsilon ? v / m : zero;
@@ -134,27 +134,27 @@ namespace UnityEngine
             return v;
         }
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
-        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
+        internal static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
         {
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
-        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+        internal static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
         {
             Vector3 d = target - current;
             float sq = d.sqrMagnitude;
             if (sq == 0f || (maxDistanceDelta >= 0f && sq <= maxDistanceDelta * maxDistanceDelta)) return target;
             return current + d / (float)Math.Sqrt(sq) * maxDistanceDelta;
         }
-        public static Vector3 Project(Vector3 v, Vector3 onNormal)
+        internal static Vector3 Project(Vector3 v, Vector3 onNormal)
         {
             float sq = Dot(onNormal, onNormal);
             if (sq < Mathf.Epsilon) return zero;
             return onNormal * (Dot(v, onNormal) / sq);
         }
-        public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-        public void Scale(Vector3 s) { x *= s.x; y *= s.y; z *= s.z; }
-        public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
-        public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
+        internal static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
+        internal void Scale(Vector3 s) { x *= s.x; y *= s.y; z *= s.z; }
+        internal static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
+        internal static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
@@ -169,7 +169,7 @@ namespace UnityEngine
         public override bool Equals(object o) { return o is Vector3 && Equals((Vector3)o); }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
         public override string ToString() { return ToString("F1"); }
-        public string ToString(string format)
+        internal string ToString(string format)
         {
             return "(" + Fmt.F(x, format) + ", " + Fmt.F(y, format) + ", " + Fmt.F(z, format) + ")";
         }
@@ -177,28 +177,28 @@ namespace UnityEngine
 
     public struct Quaternion : IEquatable<Quaternion>
     {
-        public const float kEpsilon = 1e-6f;
-        public float x;
-        public float y;
-        public float z;
-        public float w;
+        internal const float kEpsilon = 1e-6f;
+        internal float x;
+        internal float y;
+        internal float z;
+        internal float w;
 
-        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+        internal Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-        public Quaternion normalized { get { return Normalize(this); } }
-        public void Normalize() { this = Normalize(this); }
-        public static Quaternion Normalize(Quaternion q)
+        internal Quaternion normalized { get { return Normalize(this); } }
+        internal void Normalize() { this = Normalize(this); }
+        internal static Quaternion Normalize(Quaternion q)
         {
             float m = (float)Math.Sqrt(Dot(q, q));
             if (m < Mathf.Epsilon) return identity;
             return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
         }
 
-        public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
+        internal static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
+        internal static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             Vector3 n = axis.normalized;
             if (n.sqrMagnitude == 0f) return identity;
@@ -251,29 +251,29 @@ namespace UnityEngine
             return f;
         }
 
-        public static Quaternion Inverse(Quaternion q)
+        internal static Quaternion Inverse(Quaternion q)
         {
             float n = Dot(q, q);
             if (n < Mathf.Epsilon) return identity;
             return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
         }
 
-        public static float Angle(Quaternion a, Quaternion b)
+        internal static float Angle(Quaternion a, Quaternion b)
         {
             float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
             return d > 1f - kEpsilon ? 0f : (float)(Math.Acos(d) * 2.0 * (180.0 / Math.PI));
         }
 
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
-        public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
+        internal static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
             var r = new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
             return Normalize(r);
         }
 
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
+        internal static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
+        internal static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             a = Normalize(a); b = Normalize(b);
             double cos = Dot(a, b);
@@ -284,14 +284,14 @@ namespace UnityEngine
             return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
         }
 
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
+        internal static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
         {
             float angle = Angle(from, to);
             if (angle == 0f) return to;
             return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
         }
 
-        public static Quaternion FromToRotation(Vector3 from, Vector3 to)
+        internal static Quaternion FromToRotation(Vector3 from, Vector3 to)
         {
             Vector3 f = from.normalized, t = to.normalized;
             if (f.sqrMagnitude == 0f || t.sqrMagnitude == 0f) return identity;
@@ -308,7 +308,7 @@ namespace UnityEngine
         }
 
         public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+        internal static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
             Vector3 f = forward.normalized;
             if (f.sqrMagnitude == 0f) return identity;
@@ -388,13 +388,13 @@ namespace UnityEngine
         public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1f; }
 
         public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
-        public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
-        public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
+        internal static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
+        internal static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
-        public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
-        public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
-        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-        public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
+        internal static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
+        internal static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
+        internal static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
+        internal static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
         public static Color Lerp(Color a, Color b, float t)
         {
@@ -424,23 +424,23 @@ namespace UnityEngine
 
         public float x { get { return m_X; } set { m_X = value; } }
         public float y { get { return m_Y; } set { m_Y = value; } }
-        public float width { get { return m_Width; } set { m_Width = value; } }
+        internal float width { get { return m_Width; } set { m_Width = value; } }
         public float height { get { return m_Height; } set { m_Height = value; } }
 
-        public float xMin { get { return Math.Min(m_X, m_X + m_Width); } set { float old = xMax; m_X = value; m_Width = old - m_X; } }
-        public float yMin { get { return Math.Min(m_Y, m_Y + m_Height); } set { float old = yMax; m_Y = value; m_Height = old - m_Y; } }
-        public float xMax { get { return Math.Max(m_X, m_X + m_Width); } set { m_Width = value - m_X; } }
-        public float yMax { get { return Math.Max(m_Y, m_Y + m_Height); } set { m_Height = value - m_Y; } }
+        internal float xMin { get { return Math.Min(m_X, m_X + m_Width); } set { float old = xMax; m_X = value; m_Width = old - m_X; } }
+        internal float yMin { get { return Math.Min(m_Y, m_Y + m_Height); } set { float old = yMax; m_Y = value; m_Height = old - m_Y; } }
+        internal float xMax { get { return Math.Max(m_X, m_X + m_Width); } set { m_Width = value - m_X; } }
+        internal float yMax { get { return Math.Max(m_Y, m_Y + m_Height); } set { m_Height = value - m_Y; } }
 
-        public Vector2 position { get { return new Vector2(m_X, m_Y); } set { m_X = value.x; m_Y = value.y; } }
-        public Vector2 size { get { return new Vector2(m_Width, m_Height); } set { m_Width = value.x; m_Height = value.y; } }
-        public Vector2 center
+        internal Vector2 position { get { return new Vector2(m_X, m_Y); } set { m_X = value.x; m_Y = value.y; } }
+        internal Vector2 size { get { return new Vector2(m_Width, m_Height); } set { m_Width = value.x; m_Height = value.y; } }
+        internal Vector2 center
         {
             get { return new Vector2(m_X + m_Width / 2f, m_Y + m_Height / 2f); }
             set { m_X = value.x - m_Width / 2f; m_Y = value.y - m_Height / 2f; }
         }
 
-        public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
+        internal bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
 
         public override string ToString()
         {
@@ -452,31 +452,31 @@ namespace UnityEngine
     {
         private Vector3 m_Center, m_Extents;
 
-        public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
+        internal Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
 
-        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+        internal Vector3 center { get { return m_Center; } set { m_Center = value; } }
         public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
         public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
         public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
         public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
 
-        public void SetMinMax(Vector3 min, Vector3 max)
+        internal void SetMinMax(Vector3 min, Vector3 max)
         {
             m_Extents = (max - min) * 0.5f;
             m_Center = min + m_Extents;
         }
 
-        public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
-        public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
+        internal void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
+        internal void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
 
-        public bool Contains(Vector3 p)
+        internal bool Contains(Vector3 p)
         {
             Vector3 lo = min, hi = max;
             return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
         }
 
         // Slab test; like Unity, distance is negative when the ray starts inside.
-        public bool IntersectRay(Ray ray, out float distance)
+        internal bool IntersectRay(Ray ray, out float distance)
         {
             Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
             double tmin = double.NegativeInfinity, tmax = double.PositiveInfinity;
@@ -496,7 +496,7 @@ namespace UnityEngine
             distance = double.IsNegativeInfinity(tmin) ? 0f : (float)tmin;
             return true;
         }
-        public bool IntersectRay(Ray ray) { float d; return IntersectRay(ray, out d); }
+        internal bool IntersectRay(Ray ray) { float d; return IntersectRay(ray, out d); }
 
         public override string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }
     }
@@ -507,7 +507,7 @@ namespace UnityEngine
 
         public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
 
-        public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
+        internal Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
         public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
 
         public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
@@ -520,18 +520,18 @@ namespace UnityEngine
         private Vector3 m_Normal;
         private float m_Distance;
 
-        public Plane(Vector3 inNormal, float d) { m_Normal = inNormal.normalized; m_Distance = d; }
-        public Plane(Vector3 inNormal, Vector3 inPoint) { m_Normal = inNormal.normalized; m_Distance = -Vector3.Dot(m_Normal, inPoint); }
+        internal Plane(Vector3 inNormal, float d) { m_Normal = inNormal.normalized; m_Distance = d; }
+        internal Plane(Vector3 inNormal, Vector3 inPoint) { m_Normal = inNormal.normalized; m_Distance = -Vector3.Dot(m_Normal, inPoint); }
         public Plane(Vector3 a, Vector3 b, Vector3 c)
         {
             m_Normal = Vector3.Cross(b - a, c - a).normalized;
             m_Distance = -Vector3.Dot(m_Normal, a);
         }
 
-        public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-        public float distance { get { return m_Distance; } set { m_Distance = value; } }
+        internal Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
+        internal float distance { get { return m_Distance; } set { m_Distance = value; } }
 
-        public float GetDistanceToPoint(Vector3 p) { return Vector3.Dot(m_Normal, p) + m_Distance; }
+        internal float GetDistanceToPoint(Vector3 p) { return Vector3.Dot(m_Normal, p) + m_Distance; }
         public bool GetSide(Vector3 p) { return Vector3.Dot(m_Normal, p) + m_Distance > 0f; }
 
         public override string ToString() { return "(normal:" + m_Normal + ", distance:" + Fmt.F(m_Distance, "F1") + ")"; }
@@ -540,56 +540,56 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float PI = (float)Math.PI;
-        public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
-        public static readonly float Epsilon = float.Epsilon;
+        internal const float Infinity = float.PositiveInfinity;
+        internal const float NegativeInfinity = float.NegativeInfinity;
+        internal static readonly float Epsilon = float.Epsilon;
         public const float Deg2Rad = (float)(Math.PI / 180.0);
         public const float Rad2Deg = (float)(180.0 / Math.PI);
 
         public static float Abs(float f) { return Math.Abs(f); }
         public static int Abs(int value) { return Math.Abs(value); }
-        public static float Sin(float f) { return (float)Math.Sin(f); }
+        internal static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
-        public static float Tan(float f) { return (float)Math.Tan(f); }
-        public static float Asin(float f) { return (float)Math.Asin(f); }
-        public static float Acos(float f) { return (float)Math.Acos(f); }
+        internal static float Tan(float f) { return (float)Math.Tan(f); }
+        internal static float Asin(float f) { return (float)Math.Asin(f); }
+        internal static float Acos(float f) { return (float)Math.Acos(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
-        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
-        public static float Round(float f) { return (float)Math.Round(f); }
-        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-        public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-        public static int RoundToInt(float f) { return (int)Math.Round(f); }
+        internal static float Ceil(float f) { return (float)Math.Ceiling(f); }
+        internal static float Round(float f) { return (float)Math.Round(f); }
+        internal static int FloorToInt(float f) { return (int)Math.Floor(f); }
+        internal static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+        internal static int RoundToInt(float f) { return (int)Math.Round(f); }
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 
-        public static float Min(float a, float b) { return a < b ? a : b; }
+        internal static float Min(float a, float b) { return a < b ? a : b; }
         public static int Min(int a, int b) { return a < b ? a : b; }
-        public static float Max(float a, float b) { return a > b ? a : b; }
-        public static int Max(int a, int b) { return a > b ? a : b; }
-        public static float Min(params float[] values)
+        internal static float Max(float a, float b) { return a > b ? a : b; }
+        internal static int Max(int a, int b) { return a > b ? a : b; }
+        internal static float Min(params float[] values)
         {
             if (values.Length == 0) return 0f;
             float m = values[0];
             for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
             return m;
         }
-        public static int Min(params int[] values)
+        internal static int Min(params int[] values)
         {
             if (values.Length == 0) return 0;
             int m = values[0];
             for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
             return m;
         }
-        public static float Max(params float[] values)
+        internal static float Max(params float[] values)
         {
             if (values.Length == 0) return 0f;
             float m = values[0];
             for (int i = 1; i < values.Length; i++) if (values[i] > m) m = values[i];
             return m;
         }
-        public static int Max(params int[] values)
+        internal static int Max(params int[] values)
         {
             if (values.Length == 0) return 0;
             int m = values[0];
@@ -602,30 +602,30 @@ namespace UnityEngine
         public static float Clamp01(float value) { return value < 0f ? 0f : (value > 1f ? 1f : value); }
 
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-        public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
-        public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
-        public static float LerpAngle(float a, float b, float t)
+        internal static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
+        internal static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
+        internal static float LerpAngle(float a, float b, float t)
         {
             float d = Repeat(b - a, 360f);
             if (d > 180f) d -= 360f;
             return a + d * Clamp01(t);
         }
-        public static float MoveTowards(float current, float target, float maxDelta)
+        internal static float MoveTowards(float current, float target, float maxDelta)
         {
             if (Math.Abs(target - current) <= maxDelta) return target;
             return current + Sign(target - current) * maxDelta;
         }
-        public static bool Approximately(float a, float b)
+        internal static bool Approximately(float a, float b)
         {
             return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
         }
-        public static float Repeat(float t, float length) { return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length); }
-        public static float PingPong(float t, float length)
+        internal static float Repeat(float t, float length) { return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length); }
+        internal static float PingPong(float t, float length)
         {
             t = Repeat(t, length * 2f);
             return length - Math.Abs(t - length);
         }
-        public static float DeltaAngle(float current, float target)
+        internal static float DeltaAngle(float current, float target)
         {
             float d = Repeat(target - current, 360f);
             if (d > 180f) d -= 360f;
@@ -633,7 +633,7 @@ namespace UnityEngine
         }
 
         // Unity's overloads without deltaTime read Time.deltaTime; here it must be passed.
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
+        internal static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
         {
             smoothTime = Math.Max(0.0001f, smoothTime);
             float omega = 2f / smoothTime;
@@ -682,7 +682,7 @@ namespace UnityEngine
                 default: return -y;
             }
         }
-        public static float PerlinNoise(float x, float y)
+        internal static float PerlinNoise(float x, float y)
         {
             double fx = Math.Floor(x), fy = Math.Floor(y);
             int xi = (int)((long)fx & 255), yi = (int)((long)fy & 255);
@@ -735,7 +735,7 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 insideUnitSphere
+        internal static Vector3 insideUnitSphere
         {
             get { return onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0); }
         }

@@ -477,7 +477,7 @@ namespace VS.Ships {
 				foreach (SensorBehaviour.Target t in sensor.targets) {
 					if (t.transform == null) {
 						shouldKeep = false;
-					}else if (t.transform.gameObject.name == sensorContent.GetChild(i).gameObject.name) {
+					}else if (t.transform.GetInstanceID().ToString() == sensorContent.GetChild(i).gameObject.name) {
                         shouldKeep = true;
  		               	break;
 	                }
@@ -487,8 +487,9 @@ namespace VS.Ships {
 				}
 			}
 			int del = 0;
+			// Destroy takes effect at the end of the frame, so the indices stay valid.
 			foreach (int i in removalList) {
-				Destroy(sensorContent.GetChild(i - del).gameObject);
+				Destroy(sensorContent.GetChild(i).gameObject);
 				del++;
 			}
 			if (del > 0) {
@@ -516,11 +517,14 @@ namespace VS.Ships {
 			if (sensor == null) {
 				return;
 			}
+			// Rows of contacts the sensor no longer lists are removed first.
+			ClearSensor();
 
 			foreach (SensorBehaviour.Target t in sensor.targets) {
 				if (t.transform != null && t.transform.gameObject != null) {
-					int transformId = Engine.GetShipID(t.ship);
-					// Each row is named by ship ID. A missing row is created on the first pass,
+					int transformId = t.transform.GetInstanceID();
+					// Each row is named by the contact's instance ID (ship IDs shift when a ship is
+					// removed). A missing row is created on the first pass,
 					// and later passes only refresh its distance text.
 					if (sensorItemPrefab.transform.parent.FindChild(transformId.ToString()) == null) {
 						GameObject go = (GameObject) GameObject.Instantiate(sensorItemPrefab);

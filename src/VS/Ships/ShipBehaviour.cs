@@ -250,7 +250,13 @@ namespace VS.Ships {
 			for (int i = 0; i < ship.weaponMounts.Count; i++) {
 				ship.weaponMounts [i] = ShipComponent.CreateInstanceFrom<WeaponMount>(ship.weaponMounts [i]);
 				if (ship.weaponMounts [i].MountedComponent != null) {
-					ship.weaponMounts [i].MountedWeapon = ShipComponent.CreateInstanceFrom<Weapon>(ship.weaponMounts [i].MountedWeapon);
+					Weapon original = ship.weaponMounts [i].MountedWeapon;
+					ship.weaponMounts [i].MountedWeapon = ShipComponent.CreateInstanceFrom<Weapon>(original);
+					// The setter only mounts the clone: it also takes the original's place among the
+					// mount's children, with the mount as its parent, so the per-frame update reaches it.
+					ship.weaponMounts [i].children.Remove (original);
+					ship.weaponMounts [i].children.Add (ship.weaponMounts [i].MountedWeapon);
+					ship.weaponMounts [i].MountedWeapon.Init (this, ship.weaponMounts [i]);
 				}
 				ship.weaponMounts [i].mountSpot = mounts [i].spot;
 				ship.weaponMounts [i].SetParent (null);
@@ -324,6 +330,8 @@ namespace VS.Ships {
 
 				if (Player.local.ship == gameObject) {
 					Player.local.StartCoroutine (Player.local.EnableRespawn(1.5f));
+					// Shows the respawn prompt: once it has faded in, a click respawns (PlayerShipUI).
+					PlayerShipUI.local.ShowRespawnMessage (true);
 				}
 			}
 			if (isLocalPlayer) {

@@ -27,6 +27,9 @@ namespace VS.Weapons
     {
       // Assumes owner was set through SetOwner before Start runs.
       rb = GetComponent<Rigidbody>();
+      // The base Start does not run for this class, so the first hit cast starts here, not at
+      // the world origin.
+      lastPos = transform.position;
       var ownerVel = owner.GetComponent<Rigidbody>().velocity;
       // The backward offset is capped at the owner's speed. For example, with an owner speed of 10
       // and acceleration 20, the offset would be 16 but is clamped to 10, giving a start velocity
@@ -64,6 +67,9 @@ namespace VS.Weapons
         Destroy(deathEff, 5);
       }
 
+      // Its collider goes off at once, so a contact in this physics step (HardProjectileCollision)
+      // does not detonate it a second time.
+      collider.enabled = false;
       // Removing the Rigidbody first stops movement while any trailing children live on for
       // another second.
       Destroy(GetComponent<Rigidbody>());

@@ -191,7 +191,9 @@ namespace VS.Weapons
               projectile != null &&
               weapon != null)
         {
-          if (other != null)
+          // As on the shield, a ship already at 0 hull takes no more damage, so two hits in one
+          // step kill it once.
+          if (other != null && other.GetHull() > 0)
             other.Damage(ownerShipBehaviour, weapon, projectile, weapon.damage, false);
           if (otherHitbox != null)
             otherHitbox.Damage(ownerShipBehaviour, weapon, projectile, weapon.damage, false);
