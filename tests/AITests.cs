@@ -38,7 +38,6 @@ public class AITests
         Engine.inst.spawnFrequency = 10000f; // the roll always wins
         Game.Run("frames 1");
         Engine.inst.spawnerEnabled = false;
-        Game.Run("frames 2");
 
         var enemy = Engine.inst.activeShips.Last();
         Assert.Equal(2, Engine.inst.activeShips.Count);
@@ -163,7 +162,8 @@ public class AITests
     {
         var me = Launch();
         var enemy = Engine.inst.spawner.SpawnEnemyEntryAtPosition(Assets.ships[1], me.transform.position + new Vector3(0, 0, 100), Quaternion.identity, false);
-        Game.Run("frames 80", "press " + Row(enemy.transform).name, "frames 2");
+        Game.Run("frames 80");
+        Game.Run("press " + Row(enemy.transform).name, "frames 2");
         var target = PlayerShipUI.local.targets.Single();
         Assert.Same(enemy.transform, target.t);
         Assert.True(target.targetCursorImage.activeSelf);
@@ -183,13 +183,13 @@ public class AITests
         var components = Engine.inst.componentDictionary;
         me.AutoEquipItem(ShipComponent.CreateInstanceFrom(components.GetByComponentName("Chaingun")));
         me.inventory.AddItem(components.GetByComponentName("Chaingun 120mm NATO"), 800);
-        Game.Run("frames 2");
+        Game.Run("mouse 640 360", "frames 50"); // the chase camera settles, aiming ahead
         var row = PlayerShipUI.local.weaponTrackers.Single();
         Assert.Equal("Chaingun", row.transform.Find("TextL").GetComponent<Text>().text);
         Assert.Equal("800", row.ammo.text);
 
         Input.PressMouse(1);
-        Game.Run("frames 1");
+        Game.Run("frames 2");
         Input.ReleaseMouse(1);
         Assert.Equal("799", row.ammo.text);
         Assert.True(row.timeout.anchorMax.x < 0.5f);
@@ -197,14 +197,14 @@ public class AITests
     }
 
     // J12 check: the row of a contact that leaves the sensor range goes, and so does the row of a killed contact,
-    // while the other contact keeps its own row.
+    // while the other contact keeps its own row (ship ids shift when a killed ship leaves Engine.activeShips).
     [Fact]
     public void RowsOfLostContactsAreRemoved()
     {
         var me = Launch();
         var spawner = Engine.inst.spawner;
-        var a = spawner.SpawnEnemyEntryAtPosition(Assets.ships[1], me.transform.position + new Vector3(0, 0, 100), Quaternion.identity, false);
-        var b = spawner.SpawnEnemyEntryAtPosition(Assets.ships[0], me.transform.position + new Vector3(0, 0, 200), Quaternion.identity, false);
+        var a = spawner.SpawnEnemyEntryAtPosition(Assets.ships[0], me.transform.position + new Vector3(0, 0, 100), Quaternion.identity, false);
+        var b = spawner.SpawnEnemyEntryAtPosition(Assets.ships[1], me.transform.position + new Vector3(0, 0, 200), Quaternion.identity, false);
         var c = spawner.SpawnEnemyEntryAtPosition(Assets.ships[0], me.transform.position + new Vector3(0, 0, 300), Quaternion.identity, false);
         Game.Run("frames 80");
         Assert.NotNull(Row(a.transform));

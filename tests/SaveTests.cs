@@ -22,10 +22,12 @@ public class SaveTests
         Engine.inst.spawnerEnabled = false;
     }
 
-    // A later run on the same data: the stand-in and the assets start over, the saves and engine.cfg stay.
+    // A later run on the same data: the stand-in and the assets start over (RTSCamera.inst too, as in a new process),
+    // the saves and engine.cfg stay.
     static void Restart(string dataPath)
     {
         Game.Start();
+        RTSCamera.inst = null;
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataPath);
         PlayMenu.saveDir = Path.Combine(dataPath, "Saves") + Path.DirectorySeparatorChar;
         Game.DataPath = dataPath;

@@ -102,10 +102,10 @@ public class WindowTests
         var ship = Start();
         ship.ApplyLoadout(Assets.loadouts[1]);
         var s = ship.ship;
-        Assert.Equal("Chaingun", s.weaponMounts[0].MountedWeapon.name);
-        Assert.Equal("Rocket Pod", s.weaponMounts[1].MountedWeapon.name);
-        Assert.Equal("Shield 1", s.mounts[0].MountedComponent.name);
-        Assert.Contains(s.weaponMounts[1].children, c => c.name == "FREEZER!");
+        Assert.Equal("Chaingun(Clone)", s.weaponMounts[0].MountedWeapon.name);
+        Assert.Equal("Rocket Pod(Clone)", s.weaponMounts[1].MountedWeapon.name);
+        Assert.Equal("Shield 1(Clone)", s.mounts[0].MountedComponent.name);
+        Assert.Contains(s.weaponMounts[1].children, c => c.name == "FREEZER!(Clone)");
         Assert.False(s.mounts[1].AddChild(New("Shield 1")));
         Assert.True(s.mounts[1].AddChild(New("Cooler Mk1")));
 
@@ -117,8 +117,8 @@ public class WindowTests
     }
 
     // J15: the shop tab lists the entries with price and stock (an entry left at the default stock shows as
-    // unlimited); selecting sums the price; Trade & equip mounts the gun, Trade puts the cooler in the cargo; each
-    // takes its price.
+    // unlimited); Trade & equip mounts the gun; Ctrl adds the cooler to the selection, the prices summed, and Trade
+    // puts both in the cargo; each trade takes its price.
     [Fact]
     public void ShopTradesForMoneyAndEquipsOnRequest()
     {
@@ -137,10 +137,13 @@ public class WindowTests
         Assert.Equal("Chaingun", ship.ship.weaponMounts[0].MountedWeapon.name.Replace("(Clone)", ""));
         Assert.Equal("Chaingun", Names(shop.equipmentList)[1]);
 
-        Game.Run("press ShopList/Viewport/Content/ItemShopSlot(Clone)#5", "frames 2", "press Trade");
-        Assert.Equal("1500", shop.priceTotal.text);
-        Assert.Equal(76500, Player.local.money);
-        Assert.Equal("FREEZER!", ship.inventory.items.Single().type.name.Replace("(Clone)", ""));
+        Input.PressKey(KeyCode.LeftControl);
+        Game.Run("press ShopList/Viewport/Content/ItemShopSlot(Clone)#5", "frames 2");
+        Input.ReleaseKey(KeyCode.LeftControl);
+        Assert.Equal("3500", shop.priceTotal.text);
+        Game.Run("press Trade");
+        Assert.Equal(74500, Player.local.money);
+        Assert.Equal(new[] { "Chaingun", "FREEZER!" }, ship.inventory.items.Select(i => i.type.name.Replace("(Clone)", "")));
     }
 
     // J15 check: with too little money the Trade button is off, and a purchase sent anyway buys nothing.

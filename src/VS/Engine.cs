@@ -68,6 +68,7 @@ namespace VS{
 			SaveGame save = SaveGame.WriteToFile(path);
 			lastSavedGame = path;
 			// Written here too: at quit, Engine.OnDestroy may run before the player's OnDestroy saves.
+			WriteSettings();
 		}
 
 		public void Load(string path){

@@ -180,11 +180,14 @@ namespace VS
             if (item == null)
                 return;
 
-            // The item is detached from any other parent before joining this inventory.
-            if (item.Parent != null && item.Parent != this) {
-                item.Parent.RemoveChild(item);
+            // The item is detached from any other parent before joining this inventory; a reference
+            // type (ammo) is shared by every inventory that holds it and stays where it is.
+            if (!referenceTypes.Contains(item.GetType())) {
+                if (item.Parent != null && item.Parent != this) {
+                    item.Parent.RemoveChild(item);
+                }
+                item.SetParent(this);
             }
-            item.SetParent(this);
 
             ItemStack existing = FindAvailableItemStack(item);
             // A stack with room is topped up only while the whole amount fits in it.

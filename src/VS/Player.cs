@@ -374,10 +374,10 @@ namespace VS
             if(isLocalPlayer)
             {
                 PlayerShipController shipController = this.GetComponent<PlayerShipController>();
-                Destroy(shipController);
+                DestroyImmediate(shipController);
 
                 PlayerShipUI shipUi = this.GetComponent<PlayerShipUI>();
-                Destroy(shipUi);
+                DestroyImmediate(shipUi);
             }
         }
 

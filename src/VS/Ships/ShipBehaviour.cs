@@ -666,7 +666,7 @@ namespace VS.Ships {
 
 		public void ApplyLoadout (ShipLoadout loadout) {
 			for (int i = 0; i < loadout.equipped.Count; i++) {
-				AutoEquipItem (loadout.equipped [i]);
+				AutoEquipItem (ShipComponent.CreateInstanceFrom(loadout.equipped [i]));
 			}
 			for (int i = 0; i < loadout.inventory.Count; i++) {
 				if (ShipComponent.referenceTypes.Contains (loadout.inventory[i].type.GetType())) {

@@ -57,6 +57,11 @@ namespace VS.Weapons
 
     public void Detonate(Transform who)
     {
+      // Detonates once: its collider goes off, so a second contact in the same physics step (another
+      // collider of the ship hit, HardProjectileCollision) or a second hit does nothing.
+      if (!collider.enabled)
+        return;
+      collider.enabled = false;
       if (projectile.prefabOnHit != null)
       {
         GameObject deathEff = Instantiate(projectile.prefabOnHit, transform.position, Quaternion.LookRotation(transform.forward)) as GameObject;
@@ -67,9 +72,6 @@ namespace VS.Weapons
         Destroy(deathEff, 5);
       }
 
-      // Its collider goes off at once, so a contact in this physics step (HardProjectileCollision)
-      // does not detonate it a second time.
-      collider.enabled = false;
       // Removing the Rigidbody first stops movement while any trailing children live on for
       // another second.
       Destroy(GetComponent<Rigidbody>());
