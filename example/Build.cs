@@ -57,11 +57,6 @@ namespace Example
             return b;
         }
 
-        public static T Get<T>(this GameObject go) where T : Component
-        {
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
-        }
-
         // A blank texture: missing art is a blank placeholder.
         public static Texture2D Texture(int size = 8)
         {

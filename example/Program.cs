@@ -63,6 +63,7 @@ namespace Example
                 {
                     case "frames/2": Frames(int.Parse(w[1])); break;
                     case "key/2": Input.PressKey(Key(w[1])); Frames(1); Input.ReleaseKey(Key(w[1])); Frames(1); break;
+                    case "chord/3": Input.PressKey(Key(w[1])); Input.PressKey(Key(w[2])); Frames(1); Input.ReleaseKey(Key(w[1])); Input.ReleaseKey(Key(w[2])); Frames(1); break;
                     case "hold/3": Input.PressKey(Key(w[1])); Frames(int.Parse(w[2])); Input.ReleaseKey(Key(w[1])); Frames(1); break;
                     case "axis/3": Input.SetAxis(w[1], Num(w[2])); break;
                     case "button/2": Input.PressButton(w[1]); Frames(1); break;

@@ -84,6 +84,34 @@ public class AITests
         Assert.True(moved.x > 1f && Mathf.Abs(moved.y) < 0.1f && Mathf.Abs(moved.z) < 0.1f);
     }
 
+    // J11: a killed enemy goes back to its pool (inactive, under the pool object) and the next spawn hands out that same
+    // ship set up anew: full hull, its loadout's shield and weapons, one AI, the enemy faction, an active ship again.
+    [Fact]
+    public void AKilledEnemyGoesBackToItsPoolAndIsHandedOutAgain()
+    {
+        var me = Launch();
+        var spawner = Engine.inst.spawner;
+        var enemy = spawner.SpawnEnemyEntryAtPosition(Assets.ships[1], me.transform.position + new Vector3(0, 0, 300), Quaternion.identity);
+        Game.Run("frames 5");
+        Debug.history.Clear();
+        enemy.Damage(me, null, null, 1000000000, true);
+        Game.Run("frames 2");
+        Assert.False(enemy.gameObject.activeSelf);
+        Assert.Same(PoolingManager.GetPool(Assets.ships[1].shipPrefab).poolObject.transform, enemy.transform.parent);
+        Assert.DoesNotContain(enemy, Engine.inst.activeShips);
+
+        var again = spawner.SpawnEnemyEntryAtPosition(Assets.ships[1], me.transform.position + new Vector3(0, 0, 300), Quaternion.identity);
+        Game.Run("frames 5");
+        Assert.Same(enemy, again);
+        Assert.Equal(enemy.ship.armor, enemy.armor);
+        Assert.Single(enemy.GetComponents<DefaultShipAIController>());
+        Assert.Single(enemy.GetComponents<VS.Shields.ShieldBehaviour>());
+        Assert.All(enemy.ship.weaponMounts, m => Assert.Same(m, m.MountedWeapon.Parent));
+        Assert.Same(Assets.enemyFaction, enemy.faction);
+        Assert.Contains(enemy, Engine.inst.activeShips);
+        Assert.DoesNotContain(Debug.history, l => l.StartsWith("[Error]") || l.StartsWith("[Warning]"));
+    }
+
     // J11 check: a pool hands out each instance once, grows when used up and still hands one out, and hands a returned
     // instance out again.
     [Fact]

@@ -12,22 +12,12 @@ using Xunit;
 
 public class CombatTests
 {
-    // Free Flight's main scene as New Game loads it (host mode), the spawner off.
-    static void Main()
-    {
-        Game.Start();
-        PlayMenu.saveToLoad = null;
-        Engine.szenario = Assets.szenarios[1];
-        SceneManager.LoadScene("main");
-        Host.Frames(60);
-        Engine.inst.spawnerEnabled = false;
-    }
-
     // The Chimera launched and armed as the tutorial arms it (two chainguns, 800 rounds), and a Wraith spawned by the
     // game's spawner 60 units ahead, facing it, without AI (its loadout: shield, chaingun, rocket pod).
     static ShipBehaviour Fight(out ShipBehaviour target)
     {
-        Main();
+        Game.FreeFlight();
+        Engine.inst.spawnerEnabled = false;
         Player.local.SpawnAs(Assets.ships[0]);
         var me = Player.local.shipBehaviour;
         me.AutoEquipItem(ShipComponent.CreateInstanceFrom(Assets.Component("Chaingun")));
@@ -152,7 +142,7 @@ public class CombatTests
 
     // J10: the player's guns bring the target's shield and armor to 0 and it dies once (both guns' rounds hit in the
     // same steps): the killer's ship gets OnKillObject, the player the reward (the Wraith's price), the kill list a
-    // line (victim, killer); the ship leaves Engine.activeShips and is destroyed.
+    // line (victim, killer); the ship leaves Engine.activeShips and goes back to its pool (inactive).
     [Fact]
     public void AKillPaysTheRewardOnceAndRemovesTheShip()
     {
@@ -164,7 +154,7 @@ public class CombatTests
         var killed = target;
 
         Game.Run("hold Mouse1 300", "frames 10");
-        Assert.True(target == null);
+        Assert.False(target.gameObject.activeSelf);
         Assert.Equal(new[] { me }, Engine.inst.activeShips);
         Assert.Same(killed, kills.killed);
         Assert.Equal(money + 35000, Player.local.money);
@@ -270,7 +260,8 @@ public class CombatTests
     [Fact]
     public void AWeaponMountedByTheShipTypeIsItsMountsChild()
     {
-        Main();
+        Game.FreeFlight();
+        Engine.inst.spawnerEnabled = false;
         var type = Object.Instantiate(Assets.ships[1]);
         type.weaponMounts[1] = Object.Instantiate(type.weaponMounts[1]);
         type.weaponMounts[1].MountedComponent = Assets.Component("Chaingun");

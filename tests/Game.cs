@@ -19,6 +19,27 @@ static class Game
         Host.Start();
     }
 
+    // Free Flight's main scene as New Game loads it (host mode, past the host search).
+    public static void FreeFlight()
+    {
+        Start();
+        VS.UI.PlayMenu.saveToLoad = null;
+        VS.Engine.szenario = Assets.szenarios[1];
+        UnityEngine.SceneManagement.SceneManager.LoadScene("main");
+        Host.Frames(60);
+    }
+
+    // Free Flight through the title menu, the spawner off, the Chimera launched as ShipSelectionDialog.Launch does.
+    public static VS.Player Launch()
+    {
+        Start();
+        Run("frames 5", "key S", "key Return", "frames 40", "press Szenario", "press Item 1: Free Flight", "press Start", "frames 200");
+        VS.Engine.inst.spawnerEnabled = false;
+        VS.Player.local.SpawnAs(Assets.ships[0]);
+        Run("frames 5");
+        return VS.Player.local;
+    }
+
     public static string Run(params string[] lines)
     {
         var output = new StringWriter();

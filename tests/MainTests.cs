@@ -45,7 +45,8 @@ public class MainTests
     }
 
     // J5: F2, pick the Chimera, Buy (money down by its price, ship set), Launch: spawned at the start position, set up
-    // (its cooler mounted), in Engine.activeShips with its faction and power core, flown by the local player.
+    // (its cooler mounted), in Engine.activeShips with its faction and power core, flown by the local player; the
+    // dialog closed, edge panning is on again.
     [Fact]
     public void BuyAndLaunchSpawnsASetUpShip()
     {
@@ -64,6 +65,7 @@ public class MainTests
         Assert.Same(ship, player.GetComponent<PlayerShipController>().behaviour);
         Assert.Same(ship, PlayerShipUI.local.behaviour);
         Assert.Same(ship.transform, SmoothFollow.inst.target);
+        Assert.False(RTSCamera.inst.disableMousePanning);
     }
 
     // J5 check: with less money than the price the Buy button is off; pressing it buys nothing, so nothing launches.

@@ -27,22 +27,13 @@ public class QuestTests
         Assert.Same(ship.transform, SmoothFollow.inst.target);
     }
 
-    // The main scene with the scenario that starts no quest, past the host search.
-    static void StartFreeFlight()
-    {
-        Game.Start();
-        PlayMenu.saveToLoad = null;
-        Engine.szenario = Assets.szenarios[1];
-        SceneManager.LoadScene("main");
-        Host.Frames(60);
-    }
 
     // A page stays while its condition is false and moves to the next page (its text shown) in the frame it holds; the
     // skip's action runs once, as the page is left.
     [Fact]
     public void DialogAdvancesWhenTheConditionHolds()
     {
-        StartFreeFlight();
+        Game.FreeFlight();
         bool done = false;
         int actions = 0;
         var pages = Dialog.CreateLinkedPages("first", "second", p => done);
@@ -65,7 +56,7 @@ public class QuestTests
     [Fact]
     public void QuestLogStartsTheScriptOncePerStart()
     {
-        StartFreeFlight();
+        Game.FreeFlight();
         var quest = Assets.szenarios[0].startQuests[0];
         QuestEngine.inst.StartQuest(quest);
         Assert.Equal(1, QuestEngine.inst.questsTransform.childCount);

@@ -30,24 +30,12 @@ public class RulesTests
 
     // ---- J25 units: one raw unit is 10 m, 10 kg, 10 m/s ----
 
-    // Free Flight in host mode (no host answers, so the network manager becomes it), the Chimera launched as
-    // ShipSelectionDialog.Launch does; the spawner is off so no enemy comes by chance.
-    static Player Launch()
-    {
-        Game.Start();
-        Game.Run("frames 5", "key S", "key Return", "frames 40", "press Szenario", "press Item 1: Free Flight", "press Start", "frames 200");
-        Engine.inst.spawnerEnabled = false;
-        Player.local.SpawnAs(Assets.ships[0]);
-        Game.Run("frames 5");
-        return Player.local;
-    }
-
     // J25: the HUD shows the speed in the chosen unit, from 1000 raw units on as a percentage of HDS, and a contact's
     // distance in km.
     [Fact]
     public void HudShowsSpeedsAndSensorDistancesInUnits()
     {
-        var player = Launch();
+        var player = Game.Launch();
         var ui = PlayerShipUI.local;
         var rb = player.ship.GetComponent<Rigidbody>();
         ui.speedUnit = SpeedUnit.KilometresPerHour;
@@ -143,7 +131,7 @@ public class RulesTests
     [Fact]
     public void LaunchedShipUsesRegistriesAndFactions()
     {
-        var player = Launch();
+        var player = Game.Launch();
         Assert.Same(Assets.playerFaction, player.shipBehaviour.faction);
         Assert.True(player.shipBehaviour.faction.isHostileTowards(Assets.enemyFaction));
         Assert.Same(player, PlayerReference.GetFor(player.ship));
@@ -358,7 +346,7 @@ public class RulesTests
     [Fact]
     public void MessagesReachTheirHandlersWithTheirContent()
     {
-        var player = Launch();
+        var player = Game.Launch();
         var ammo = Assets.Component("Chaingun 120mm NATO");
         int money = player.money;
         uint before = player.shipBehaviour.inventory.GetAmount(ammo);

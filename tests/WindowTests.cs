@@ -189,18 +189,24 @@ public class WindowTests
         Assert.True(info.shipViewRenderTextureCamera.transform.position.z > z + 0.5f);
     }
 
-    // J16 rules: the own ship's preview is no live ship (no sensor contact); component mounts, here more than weapon
-    // mounts, are pinned to their own spots (none); a rebuilt list keeps one preview button per weapon mount.
+    // J16 rules: the own ship's preview is no live ship (no sensor contact) and, a gun mounted, leaves the live mounts'
+    // children and the HUD's one weapon row alone; component mounts, here more than weapon mounts, are pinned to their
+    // own spots (none); a rebuilt list keeps one preview button per weapon mount.
     [Fact]
     public void OwnShipPreviewIsNoContactAndKeepsOneButtonPerSpot()
     {
         Start(false);
         Assets.ships[0].mounts.Add(Assets.Component("Utility Mount") as ComponentMount);
         var ship = Launch();
+        ship.AutoEquipItem(New("Chaingun"));
+        var children = ship.ship.weaponMounts.Select(m => m.children.ToArray()).ToArray();
         Game.Run("key F2", "press MyShip", "frames 30");
         var info = ShipInfoUI.inst;
         Assert.DoesNotContain(info.PreviewShip, Engine.inst.activeShips);
         Assert.DoesNotContain(ship.GetComponent<SensorBehaviour>().targets, t => t.ship == info.PreviewShip);
+        Assert.Equal(children, ship.ship.weaponMounts.Select(m => m.children.ToArray()));
+        Assert.Single(PlayerShipUI.local.weaponTrackers);
+        Assert.False(Game.Logged(" has no "));
         Assert.Equal(6, Slots(info.equipmentList).Length);
         Game.Run("press " + Slot, "press " + Slot, "point EquipmentList", "key Backspace");
         Assert.Equal(2, info.previewTransform.childCount);

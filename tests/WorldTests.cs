@@ -16,17 +16,6 @@ using Xunit;
 
 public class WorldTests
 {
-    // Free Flight through the title menu (host mode), the spawner off, the Chimera launched at (0, 0, 500).
-    static Player Launch()
-    {
-        Game.Start();
-        Game.Run("frames 5", "key S", "key Return", "frames 40", "press Szenario", "press Item 1: Free Flight", "press Start", "frames 200");
-        Engine.inst.spawnerEnabled = false;
-        Player.local.SpawnAs(Assets.ships[0]);
-        Game.Run("frames 5");
-        return Player.local;
-    }
-
     // A hostile ship the given distance ahead of the player, listed by the player's sensor.
     static ShipBehaviour Contact(Player player, float distance)
     {
@@ -49,7 +38,7 @@ public class WorldTests
     [Fact]
     public void HostileContactBringsDangerMusicAfterAFade()
     {
-        var player = Launch();
+        var player = Game.Launch();
         var music = Camera.main.GetComponent<MusicEngine>();
         var src = music.GetComponent<AudioSource>();
         Game.Run("frames 60");
@@ -74,7 +63,7 @@ public class WorldTests
     [Fact]
     public void ContactDistanceSetsTheTension()
     {
-        var player = Launch();
+        var player = Game.Launch();
         var music = Camera.main.GetComponent<MusicEngine>();
         var enemy = Contact(player, 1000);
         Game.Run("frames 60");
@@ -90,7 +79,7 @@ public class WorldTests
     [Fact]
     public void SpeedBringsTravelMusicAndItGoesOnAfterTheShipIsLost()
     {
-        var player = Launch();
+        var player = Game.Launch();
         var music = Camera.main.GetComponent<MusicEngine>();
         player.ship.GetComponent<ShipMotor>().hyperdrive = true;
         Game.Run("frames 60");
@@ -109,7 +98,7 @@ public class WorldTests
     [Fact]
     public void FarFromTheOriginTheUniverseMovesBack()
     {
-        var player = Launch();
+        var player = Game.Launch();
         var ship = player.ship.transform;
         var universe = UniverseTranslator.inst.transform;
         var sun = universe.Find("Sun");
@@ -132,7 +121,7 @@ public class WorldTests
     [Fact]
     public void PlanetOrbitsTheSunWhichFacesTheCamera()
     {
-        Launch();
+        Game.Launch();
         var planet = GameObject.Find("Planet").transform;
         var sun = GameObject.Find("Sun").transform;
         var from = planet.position - sun.position;
@@ -150,7 +139,7 @@ public class WorldTests
     [Fact]
     public void NebulaFogFollowsTheCameraDepth()
     {
-        var player = Launch();
+        var player = Game.Launch();
         var nebula = UnityEngine.Object.FindObjectOfType<NebulaBehaviour>();
         Game.Run("frames 2");
         Assert.False(RenderSettings.fog);
@@ -213,7 +202,7 @@ public class WorldTests
     [Fact]
     public void FieldAsteroidsEachHaveTheirOwnShapeInsideTheField()
     {
-        Launch();
+        Game.Launch();
         var field = GameObject.Find("AsteroidField").transform;
         var asteroids = field.GetComponentsInChildren<AsteroidGenerator>();
         Until(() => asteroids.All(x => x.GetComponent<MeshCollider>() != null));
@@ -249,7 +238,7 @@ public class WorldTests
     [Fact]
     public void InvertNormalsTurnsTheMeshInsideOut()
     {
-        Launch();
+        Game.Launch();
         var dome = UnityEngine.Object.FindObjectOfType<InvertNormals>();
         var sphere = OctahedronSphereCreator.Create(3);
         var mesh = dome.meshFilter.mesh;
@@ -267,7 +256,7 @@ public class WorldTests
     [Fact]
     public void GameBlendFadesOutAndBackIn()
     {
-        Launch();
+        Game.Launch();
         var blend = Engine.inst.gameBlend;
         var cg = blend.GetComponent<CanvasGroup>();
         Assert.Equal(0f, cg.alpha);
@@ -283,7 +272,7 @@ public class WorldTests
     [Fact]
     public void KillListShowsKillsForTenSeconds()
     {
-        Launch();
+        Game.Launch();
         var list = KillUI.local.transform;
         KillUI.AddMessage("Alice", "Bob");
         Game.Run("frames 100");
@@ -307,7 +296,7 @@ public class WorldTests
     [Fact]
     public void HudAndTurretUpdateEachFrame()
     {
-        var player = Launch();
+        var player = Game.Launch();
         Contact(player, 300);
         Contact(player, 600);
         PlayerShipUI.local.ForceUpdate();

@@ -122,8 +122,10 @@ namespace VS
             // Clones the inventory so pooled instances do not share item state.
             shipBehaviour.inventory = GameObject.Instantiate(shipBehaviour.inventory);
             shipBehaviour.ApplyLoadout(loadout);
-            // Authority goes to the local player's object, not the targeted player.
-            NetworkServer.SpawnWithClientAuthority(enemyShip, Player.local.gameObject);
+            // Authority goes to the local player's object, not the targeted player; a ship handed out
+            // again by its pool is spawned (with that authority) already.
+            if (!shipBehaviour.hasAuthority)
+                NetworkServer.SpawnWithClientAuthority(enemyShip, Player.local.gameObject);
             RpcSetupAI(enemyShip, player.ship, UnityEngine.Random.Range(2f, 15f));
         }
 
@@ -142,7 +144,8 @@ namespace VS
             shipBehaviour.SetupShip();
             shipBehaviour.inventory = GameObject.Instantiate(shipBehaviour.inventory);
             shipBehaviour.ApplyLoadout(loadout);
-            NetworkServer.SpawnWithClientAuthority(enemyShip, Player.local.gameObject);
+            if (!shipBehaviour.hasAuthority)
+                NetworkServer.SpawnWithClientAuthority(enemyShip, Player.local.gameObject);
             if (ai)
             {
                 RpcSetupAI(enemyShip, Player.local.ship, UnityEngine.Random.Range(8f, 30f));

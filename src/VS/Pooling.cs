@@ -137,7 +137,7 @@ namespace VS{
         /// <summary>
         /// Compares only the first amount slots, by reference.
         /// </summary>
-        protected int GetInstanceID(GameObject pooled){
+        public int GetInstanceID(GameObject pooled){
             for(int i = 0; i < amount; i++){
                 if(instances[i] == pooled)
                     return i;
@@ -227,10 +227,10 @@ namespace VS{
 
         }
 
-        //pooled = new Clone pooled to get pool from pooled object
+        //pooled = a clone handed out by a pool: the pool holding it takes it back
         public static void Destroy(GameObject pooled){
             
-            var pool = GetPool(pooled);
+            var pool = new List<Pool>(inst.pools.Values).Find(p => p.GetInstanceID(pooled) >= 0);
 
             //Is not a pooled object, destroy it
             if(pool == null){

@@ -96,9 +96,10 @@ namespace VS
 
                 actualAnchor -= delta * zoom * 0.05f * panningSensivity;
 
-                // Manual panning releases the tracked object, otherwise FixedUpdate would snap
-                // actualAnchor back to it.
+                // Manual panning releases the tracked object and stops tracking, otherwise
+                // FixedUpdate would track the first target again and snap actualAnchor back to it.
                 trackedObject = null;
+                tracking = false;
             }
 
             if (!tracking && !disableMousePanning)
@@ -175,13 +176,13 @@ namespace VS
                     {
                         // All bounds are strict, so a ship exactly on an edge counts as outside.
                         if(ship.screenPos.x > boxStart.x && ship.screenPos.x < boxFinish.x
-                            && ship.screenPos.y > boxStart.y && ship.screenPos.y < boxFinish.y)
+                            && Screen.height - ship.screenPos.y > boxStart.y && Screen.height - ship.screenPos.y < boxFinish.y)
                         {
                             unitsInSelectBox.Add(ship);
                         }
                     }
                     else if(!(ship.screenPos.x > boxStart.x) || !(ship.screenPos.x < boxFinish.x)
-                        || !(ship.screenPos.y > boxStart.y) || !(ship.screenPos.y < boxFinish.y))
+                        || !(Screen.height - ship.screenPos.y > boxStart.y) || !(Screen.height - ship.screenPos.y < boxFinish.y))
                     {
                         unitsInSelectBox.Remove(ship);
                     }
@@ -454,7 +455,7 @@ namespace VS
 
             boxStartPointer = Input.mousePosition;
             // The y value is flipped because Input.mousePosition starts at the bottom, while OnGUI
-            // and ship screenPos here are compared in top-left coordinates.
+            // draws top-down; ship screenPos (bottom-up too) is flipped where it is compared.
             boxStartPointer.y = Screen.height - boxStartPointer.y;
             boxFinishPointer = Input.mousePosition;
             boxFinishPointer.y = Screen.height - boxFinishPointer.y;

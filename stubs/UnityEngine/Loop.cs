@@ -180,7 +180,8 @@ namespace UnityEngine
 
         static void Broadcast(string message)
         {
-            foreach (var b in Live()) if (b.started) Send(b, message);
+            // As Unity's behaviour lists: one enabled during this pass gets the message from the next pass on.
+            foreach (var b in Live().ToList()) if (b.started && b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) Send(b, message);
         }
 
         static void RunStarts()

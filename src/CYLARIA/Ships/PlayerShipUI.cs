@@ -372,7 +372,8 @@ namespace VS.Ships {
 				if (t.targetCursorImage == null) {
 					continue;
 				}
-				if (t.t == null) {
+				// A target that is gone, or back in its pool, is cleared.
+				if (t.t == null || !t.t.gameObject.activeInHierarchy) {
 					ClearTarget(t);
 					return;
 				}

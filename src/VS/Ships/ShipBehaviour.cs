@@ -92,6 +92,19 @@ namespace VS.Ships {
 
 		//Initilization
 
+		// A pooled ship handed out again after its death starts over, at rest, as its prefab's ship with
+		// its cargo (SetupShip sets it up again), and is an active ship again.
+		void OnEnable() {
+			if (!setup)
+				return;
+			ShipBehaviour prefab = ship.shipPrefab.GetComponent<ShipBehaviour> ();
+			ship = prefab.ship;
+			inventory = prefab.inventory;
+			setup = false;
+			GetComponent<Rigidbody> ().velocity = GetComponent<Rigidbody> ().angularVelocity = Vector3.zero;
+			Engine.inst.activeShips.Add (this);
+		}
+
 		void Start() {
 			Engine.inst.activeShips.Add (this);
 			motor = GetComponent<ShipMotor> ();
@@ -251,9 +264,11 @@ namespace VS.Ships {
 				ship.weaponMounts [i] = ShipComponent.CreateInstanceFrom<WeaponMount>(ship.weaponMounts [i]);
 				if (ship.weaponMounts [i].MountedComponent != null) {
 					Weapon original = ship.weaponMounts [i].MountedWeapon;
-					ship.weaponMounts [i].MountedWeapon = ShipComponent.CreateInstanceFrom<Weapon>(original);
-					// The setter only mounts the clone: it also takes the original's place among the
-					// mount's children, with the mount as its parent, so the per-frame update reaches it.
+					// Not through the MountedWeapon setter: it would add a HUD weapon row for the copied mount's
+					// old ship (for a preview, the live one).
+					ship.weaponMounts [i].MountedComponent = ShipComponent.CreateInstanceFrom<Weapon>(original);
+					// The clone also takes the original's place among the mount's children, with the mount
+					// as its parent, so the per-frame update reaches it.
 					ship.weaponMounts [i].children.Remove (original);
 					ship.weaponMounts [i].children.Add (ship.weaponMounts [i].MountedWeapon);
 					ship.weaponMounts [i].MountedWeapon.Init (this, ship.weaponMounts [i]);
@@ -270,7 +285,8 @@ namespace VS.Ships {
 						continue;
 					
 					wmm.components [j] = ShipComponent.CreateInstanceFrom(wmm.components [j]);
-					wmm.components [j].Init (this, ship.weaponMounts[i].heat);
+					// With its mount as parent: the copy kept the original's (for a preview, the live mount).
+					wmm.components [j].Init (this, ship.weaponMounts[i]);
 				} 
 			}
 
@@ -364,7 +380,14 @@ namespace VS.Ships {
 			KillUI.AddMessage (killerName, killedName);
 
 			Engine.inst.activeShips.Remove (this);
-			Destroy (gameObject);
+			// A pooled enemy goes back to its pool, without the AI and shield its spawn added (a new spawn
+			// adds them again); any other ship is destroyed.
+			Destroy (GetComponent<DefaultShipAIController> ());
+			ShieldBehaviour shieldBehaviour = GetComponent<ShieldBehaviour> ();
+			if (shieldBehaviour != null)
+				Destroy (shieldBehaviour.shieldObject);
+			Destroy (shieldBehaviour);
+			PoolingManager.Destroy (gameObject);
 		}
 
 		bool CheckArmor () {

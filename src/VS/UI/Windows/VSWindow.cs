@@ -85,6 +85,11 @@ namespace VS.UI.Windows {
                 StackPop();
             }
 
+            // Showing a window turned edge panning off; with no window left it comes back.
+            if(disablesMousePanning && current == null && RTSCamera.inst != null) {
+                RTSCamera.inst.disableMousePanning = false;
+            }
+
             OnMinimize();
         }
 
