@@ -120,4 +120,19 @@ public class SaveTests
         Assert.True(Game.Logged("[Error] No save game at " + PlayMenu.saveToLoad));
         Assert.Equal("LastSavedGame=", File.ReadAllLines(Path.Combine(Game.DataPath, "engine.cfg"))[0]);
     }
+
+    // A ship's place is written relative to the universe's origin and read back relative to it.
+    [Fact]
+    public void AShipsPlaceIsReadBackRelativeToTheUniverse()
+    {
+        var ship = Game.Launch().shipBehaviour;
+        UniverseTranslator.inst.transform.position = new Vector3(0, 0, -1000);
+        ship.transform.position = new Vector3(5, 0, -900);
+        var stream = new MemoryStream();
+        ship.Write(stream);
+        stream.Position = 0;
+        ship.transform.position = Vector3.zero;
+        ship.Read(stream);
+        Assert.Equal(new Vector3(5, 0, -900), ship.transform.position);
+    }
 }

@@ -134,7 +134,8 @@ namespace VS.Ships {
 		public void Read (Stream stream) {
 			BinaryReader br = new BinaryReader (stream);
 
-			transform.position = new Vector3 (br.ReadSingle (), br.ReadSingle (), br.ReadSingle ());
+			// Written relative to the universe's origin, so it is read back relative to it.
+			transform.position = new Vector3 (br.ReadSingle (), br.ReadSingle (), br.ReadSingle ()) + UniverseTranslator.inst.transform.position;
 			transform.rotation = Quaternion.Euler (new Vector3 (br.ReadSingle (), br.ReadSingle (), br.ReadSingle ()));
 
 			inventory.Read (stream);
