@@ -3,7 +3,8 @@ using System.IO;
 using Example;
 using UnityEngine;
 
-// A fresh game per test: the stand-in starts over, saves go to a new temporary folder, the host loads "title".
+// A fresh game per test, as a new process: the stand-in and the game's statics start over, saves go to a new
+// temporary folder, the host loads "title".
 static class Game
 {
     public static string DataPath;
@@ -15,6 +16,8 @@ static class Game
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
         VS.UI.PlayMenu.saveDir = Path.Combine(DataPath, "Saves") + Path.DirectorySeparatorChar;
         VS.UI.PlayMenu.saveToLoad = null;
+        VS.UI.Windows.VSWindow.current = null;
+        VS.UI.Windows.VSWindow.stack.Clear();
         Debug.quiet = true;
         Host.Start();
     }

@@ -18,12 +18,10 @@ public class WindowTests
     const string Slot = "EquipmentList/Viewport/Content/ItemSlot(Clone)";
 
     // Free Flight (100000) in host mode, as the title's New Game loads it; with a ship, the Chimera bought (20000) and
-    // launched. The windows' and the info writer's statics start over with the game.
+    // launched. The info writer's static starts over with the game.
     static ShipBehaviour Start(bool launch = true)
     {
         Game.Start();
-        VSWindow.current = null;
-        VSWindow.stack.Clear();
         typeof(ComponentInfoExtension).GetField("writing", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
         Engine.szenario = Assets.szenarios[1];
         SceneManager.LoadScene("main");
