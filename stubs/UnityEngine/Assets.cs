@@ -132,15 +132,6 @@ namespace UnityEngine
         // Unity reorders the data for the GPU's vertex cache; there is no GPU here, so the order is kept.
         public void Optimize() { }
 
-        internal void Clear()
-        {
-            m_Vertices = new Vector3[0];
-            m_Normals = new Vector3[0];
-            m_Uv = new Vector2[0];
-            m_Triangles = new[] { new int[0] };
-            m_Bounds = new Bounds(Vector3.zero, Vector3.zero);
-        }
-
         internal Mesh Copy()
         {
             var m = new Mesh();
@@ -201,8 +192,6 @@ namespace UnityEngine
             }
             set { m_Mesh = value; m_Owned = true; }
         }
-
-        internal Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; m_Owned = false; } }
     }
 
     public class Renderer : Component
@@ -226,33 +215,6 @@ namespace UnityEngine
                 return m_Material;
             }
             set { m_Material = value; m_Owned = false; }
-        }
-
-        internal Material sharedMaterial { get { return m_Material; } set { m_Material = value; m_Owned = false; } }
-
-        internal Material[] materials
-        {
-            get { return new[] { material }; }
-            set { material = value != null && value.Length > 0 ? value[0] : null; }
-        }
-
-        internal Bounds bounds
-        {
-            get
-            {
-                var f = GetComponent<MeshFilter>();
-                Mesh m = f != null ? f.sharedMesh : null;
-                if (m == null) return new Bounds(transform.position, Vector3.zero);
-                Bounds lb = m.bounds;
-                Vector3 lo = lb.min, hi = lb.max;
-                var b = new Bounds(transform.TransformPoint(lo), Vector3.zero);
-                for (int i = 1; i < 8; i++)
-                {
-                    var corner = new Vector3((i & 1) != 0 ? hi.x : lo.x, (i & 2) != 0 ? hi.y : lo.y, (i & 4) != 0 ? hi.z : lo.z);
-                    b.Encapsulate(transform.TransformPoint(corner));
-                }
-                return b;
-            }
         }
     }
 
@@ -298,24 +260,15 @@ namespace UnityEngine
             offsets = new Dictionary<string, Vector2>(source.offsets);
         }
 
-        internal Shader shader { get { return m_Shader; } set { m_Shader = value; } }
-
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        internal Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
         public float GetFloat(string name) { float v; return floats.TryGetValue(name, out v) ? v : 0f; }
         public void SetFloat(string name, float value) { floats[name] = value; }
         public Vector2 GetTextureOffset(string name) { Vector2 v; return offsets.TryGetValue(name, out v) ? v : Vector2.zero; }
         public void SetTextureOffset(string name, Vector2 value) { offsets[name] = value; }
-        internal Color GetColor(string name) { Color v; return colors.TryGetValue(name, out v) ? v : Color.white; }
-        internal void SetColor(string name, Color value) { colors[name] = value; }
         internal Texture GetTexture(string name) { Texture v; return textures.TryGetValue(name, out v) ? v : null; }
         internal void SetTexture(string name, Texture value) { textures[name] = value; }
-        internal bool HasProperty(string name)
-        {
-            return floats.ContainsKey(name) || colors.ContainsKey(name) || textures.ContainsKey(name) || offsets.ContainsKey(name);
-        }
     }
 
     public enum TextureFormat
@@ -351,8 +304,6 @@ namespace UnityEngine
 
         Texture2D() { }
 
-        internal Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             m_Width = Math.Max(0, width);
@@ -374,20 +325,6 @@ namespace UnityEngine
             dirty = true;
         }
 
-        // Coordinates wrap around like Unity's default Repeat wrap mode.
-        internal Color GetPixel(int x, int y)
-        {
-            if (pixels.Length == 0) return Color.clear;
-            return pixels[Wrap(y, m_Height) * m_Width + Wrap(x, m_Width)];
-        }
-
-        internal void SetPixel(int x, int y, Color color)
-        {
-            if (pixels.Length == 0) return;
-            pixels[Wrap(y, m_Height) * m_Width + Wrap(x, m_Width)] = color;
-            dirty = true;
-        }
-
         // There is no GPU copy to upload to; Apply marks the pixel data as uploaded.
         public void Apply() { dirty = false; }
 
@@ -406,61 +343,37 @@ namespace UnityEngine
     public class Sprite : Object
     {
         Texture2D m_Texture;
-        Rect m_Rect;
-        Vector2 m_Pivot;
-        float m_PixelsPerUnit;
 
         internal Sprite() { }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = pivot, m_PixelsPerUnit = pixelsPerUnit };
+            return new Sprite { m_Texture = texture };
         }
 
-        internal static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-
         public Texture2D texture { get { return m_Texture; } }
-        internal Rect rect { get { return m_Rect; } }
-        internal Vector2 pivot { get { return m_Pivot; } }
-        internal float pixelsPerUnit { get { return m_PixelsPerUnit; } }
     }
 
     public class AudioClip : Object
     {
         int m_Channels = 1, m_Samples, m_Frequency = 44100;
-        float[] data;
 
         internal AudioClip() { }
 
         public int channels { get { return m_Channels; } }
         public int samples { get { return m_Samples; } }
         internal int frequency { get { return m_Frequency; } }
-        internal float length { get { return m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0f; } }
 
         internal static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             return new AudioClip { name = name, m_Samples = Math.Max(0, lengthSamples), m_Channels = Math.Max(1, channels), m_Frequency = Math.Max(1, frequency) };
         }
 
-        // Copies interleaved samples from offsetSamples on, wrapping to the start at the end; a clip without data is silence.
+        // A clip's data is blank (missing sound is a blank placeholder): silence.
         public bool GetData(float[] data, int offsetSamples)
         {
             if (data == null) return false;
-            int total = m_Samples * m_Channels;
-            if (this.data == null || total == 0) { Array.Clear(data, 0, data.Length); return true; }
-            int start = ((offsetSamples * m_Channels) % total + total) % total;
-            for (int i = 0; i < data.Length; i++) data[i] = this.data[(start + i) % total];
-            return true;
-        }
-
-        internal bool SetData(float[] data, int offsetSamples)
-        {
-            if (data == null) return false;
-            int total = m_Samples * m_Channels;
-            if (total == 0) return false;
-            if (this.data == null) this.data = new float[total];
-            int start = ((offsetSamples * m_Channels) % total + total) % total;
-            for (int i = 0; i < data.Length; i++) this.data[(start + i) % total] = data[i];
+            Array.Clear(data, 0, data.Length);
             return true;
         }
     }
@@ -470,7 +383,6 @@ namespace UnityEngine
         AudioClip m_Clip;
         float m_Volume = 1f, m_Pitch = 1f;
         public bool loop;
-        internal bool mute;
         internal bool playOnAwake = true;
 
         // Playback position in samples at baseTime; it advances with game time at pitch * frequency.
@@ -528,14 +440,6 @@ namespace UnityEngine
             paused = false;
         }
 
-        internal void Pause()
-        {
-            if (!isPlaying) return;
-            basePos = loop && m_Clip.samples > 0 ? Position() % m_Clip.samples : Position();
-            playing = false;
-            paused = true;
-        }
-
         public void Stop() { playing = false; paused = false; basePos = 0; }
 
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
@@ -570,8 +474,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public float intensity { get; set; } = 1f;
-        internal Color color = Color.white;
-        internal float range = 10f;
     }
 
     public class Gradient
@@ -591,55 +493,6 @@ namespace UnityEngine
             StableSort(a, k => k.time);
             m_ColorKeys = c.ToArray();
             m_AlphaKeys = a.ToArray();
-        }
-
-        internal GradientColorKey[] colorKeys { get { return (GradientColorKey[])m_ColorKeys.Clone(); } set { SetKeys(value, m_AlphaKeys); } }
-        internal GradientAlphaKey[] alphaKeys { get { return (GradientAlphaKey[])m_AlphaKeys.Clone(); } set { SetKeys(m_ColorKeys, value); } }
-
-        // Linear blend between neighbouring keys, holding the first and last key's value outside their range.
-        internal Color Evaluate(float time)
-        {
-            Color c = Color.white;
-            int n = m_ColorKeys.Length;
-            if (n > 0)
-            {
-                if (time <= m_ColorKeys[0].time) c = m_ColorKeys[0].color;
-                else if (time >= m_ColorKeys[n - 1].time) c = m_ColorKeys[n - 1].color;
-                else
-                {
-                    for (int i = 0; i < n - 1; i++)
-                    {
-                        GradientColorKey k0 = m_ColorKeys[i], k1 = m_ColorKeys[i + 1];
-                        if (time <= k1.time)
-                        {
-                            float span = k1.time - k0.time;
-                            c = span > 0f ? Color.Lerp(k0.color, k1.color, (time - k0.time) / span) : k1.color;
-                            break;
-                        }
-                    }
-                }
-            }
-            float a = 1f;
-            n = m_AlphaKeys.Length;
-            if (n > 0)
-            {
-                if (time <= m_AlphaKeys[0].time) a = m_AlphaKeys[0].alpha;
-                else if (time >= m_AlphaKeys[n - 1].time) a = m_AlphaKeys[n - 1].alpha;
-                else
-                {
-                    for (int i = 0; i < n - 1; i++)
-                    {
-                        GradientAlphaKey k0 = m_AlphaKeys[i], k1 = m_AlphaKeys[i + 1];
-                        if (time <= k1.time)
-                        {
-                            float span = k1.time - k0.time;
-                            a = span > 0f ? Mathf.Lerp(k0.alpha, k1.alpha, (time - k0.time) / span) : k1.alpha;
-                            break;
-                        }
-                    }
-                }
-            }
-            return new Color(c.r, c.g, c.b, a);
         }
 
         static void StableSort<T>(List<T> list, Func<T, float> key)
@@ -677,11 +530,9 @@ namespace UnityEngine
         public Color startColor = Color.white;
         public float startSize = 1f;
         internal float startLifetime = 5f;
-        internal float startSpeed = 5f;
         bool m_EnableEmission = true;
         internal float emissionRate = 10f;
         internal float shapeRadius = 1f;
-        internal bool colorOverLifetimeEnabled;
         internal MinMaxGradient colorOverLifetimeColor = new MinMaxGradient(Color.white);
 
         // Runtime state, advanced from game time whenever the system is used (a plain Component gets no Update):
@@ -694,7 +545,6 @@ namespace UnityEngine
         public int maxParticles { get { return m_MaxParticles; } set { Tick(); m_MaxParticles = Math.Max(0, value); } }
         public bool enableEmission { get { return m_EnableEmission; } set { Tick(); m_EnableEmission = value; } }
         internal bool isPlaying { get { return state == 0 ? playOnAwake : state == 1; } }
-        internal int particleCount { get { Tick(); return Deaths.Count; } }
 
         public ColorOverLifetimeModule colorOverLifetime { get { return new ColorOverLifetimeModule(this); } }
         public ShapeModule shape { get { return new ShapeModule(this); } }
@@ -754,11 +604,6 @@ namespace UnityEngine
 
             public MinMaxGradient(Gradient gradient) { m_Gradient = gradient; m_Color = Color.white; }
             internal MinMaxGradient(Color color) { m_Gradient = null; m_Color = color; }
-
-            internal Gradient gradient { get { return m_Gradient; } set { m_Gradient = value; } }
-            internal Color color { get { return m_Color; } set { m_Color = value; } }
-
-            internal Color Evaluate(float time) { return m_Gradient != null ? m_Gradient.Evaluate(time) : m_Color; }
         }
 
         public struct ColorOverLifetimeModule
@@ -767,7 +612,6 @@ namespace UnityEngine
 
             internal ColorOverLifetimeModule(ParticleSystem system) { this.system = system; }
 
-            internal bool enabled { get { return system.colorOverLifetimeEnabled; } set { system.colorOverLifetimeEnabled = value; } }
             public MinMaxGradient color { get { return system.colorOverLifetimeColor; } set { system.colorOverLifetimeColor = value; } }
         }
 
@@ -809,8 +653,6 @@ namespace UnityEngine
     {
         GUIStyle m_TextArea = new GUIStyle { name = "textarea" };
         internal GUIStyle box = new GUIStyle { name = "box" };
-        internal GUIStyle label = new GUIStyle { name = "label" };
-        internal GUIStyle button = new GUIStyle { name = "button" };
 
         public GUIStyle textArea { get { return m_TextArea; } internal set { m_TextArea = value; } }
     }
@@ -841,8 +683,6 @@ namespace UnityEngine
         }
 
         public static void Box(Rect position, string text, GUIStyle style) { Record("Box", position, text, style ?? skin.box); }
-        internal static void Label(Rect position, string text, GUIStyle style) { Record("Label", position, text, style ?? skin.label); }
-        internal static void Label(Rect position, string text) { Label(position, text, null); }
 
         static void Record(string kind, Rect rect, string text, GUIStyle style)
         {
@@ -874,7 +714,6 @@ namespace UnityStandardAssets.ImageEffects
         public bool excludeFarPixels = true;
         public Shader fogShader;
         public bool heightFog = true;
-        internal bool distanceFog = true;
         public float d;
     }
 

@@ -70,11 +70,7 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Serialization.Clone(original, null, false, Vector3.zero, Quaternion.identity); }
-        internal static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Serialization.Clone(original, parent, false, Vector3.zero, Quaternion.identity); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Serialization.Clone(original, null, true, position, rotation); }
-        internal static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Serialization.Clone(original, parent, true, position, rotation); }
-        internal static Object Instantiate(Object original) { return Serialization.Clone(original, null, false, Vector3.zero, Quaternion.identity); }
-        internal static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Serialization.Clone(original, null, true, position, rotation); }
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -117,7 +113,6 @@ namespace UnityEngine
                 return p == null ? !asset : p.gameObject.activeInHierarchy;
             }
         }
-        internal bool CompareTag(string t) { return objectTag == t; }
 
         public void SetActive(bool value)
         {
@@ -161,7 +156,6 @@ namespace UnityEngine
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         internal T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
         public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
-        internal T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         internal T[] GetComponentsInChildren<T>(bool includeInactive)
         {
@@ -198,8 +192,6 @@ namespace UnityEngine
             return all.FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         }
 
-        internal void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        internal void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
@@ -226,16 +218,11 @@ namespace UnityEngine
         internal override string GetName() { return go == null ? "" : go.name; }
         internal override void SetName(string value) { if (go != null) go.name = value; }
         public string tag { get { return go.tag; } set { go.tag = value; } }
-        internal bool CompareTag(string t) { return go.tag == t; }
 
-        internal Component GetComponent(Type type) { return go.GetComponent(type); }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-        internal T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
         internal T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
-        internal T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
         internal T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-        internal void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
 
         internal virtual void OnCreatedInternal() { }
         internal virtual void OnDestroyedInternal() { }
@@ -255,7 +242,6 @@ namespace UnityEngine
                 else if (!value && awoken && go != null && go.activeInHierarchy) Loop.Send(this, "OnDisable");
             }
         }
-        internal bool isActiveAndEnabled { get { return on && go != null && go.activeInHierarchy; } }
     }
 
     public class ScriptableObject : Object
@@ -280,15 +266,14 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)] public abstract class PropertyAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public sealed class RangeAttribute : PropertyAttribute { internal readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+    public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public class TooltipAttribute : PropertyAttribute { internal readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
+    public class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
         internal Type m_Type0, m_Type1;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        internal RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 
@@ -303,7 +288,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         internal static float timeScale { get; set; } = 1f;
         internal static int frameCount { get { return frames; } }
-        internal static float realtimeSinceStartup { get { return now; } }
     }
 
     public static class Application

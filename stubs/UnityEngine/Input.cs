@@ -37,8 +37,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
         public static bool GetButtonDown(string buttonName) { return buttonsDown.Contains(buttonName); }
-        internal static bool GetButton(string buttonName) { return buttonsDown.Contains(buttonName); }
-        internal static bool GetButtonUp(string buttonName) { return buttonsUp.Contains(buttonName); }
 
         // Mouse axes are this frame's movement (pixels * 0.1) unless the host set them; the key axes add the host's value.
         public static float GetAxis(string axisName)
@@ -55,7 +53,6 @@ namespace UnityEngine
                 default: return set;
             }
         }
-        internal static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
         static float Keys(KeyCode pos, KeyCode pos2, KeyCode neg, KeyCode neg2)
         {
@@ -123,7 +120,6 @@ namespace UnityEngine
 
         public float fieldOfView { get; set; } = 60f;
         internal float nearClipPlane { get; set; } = 0.3f;
-        internal float farClipPlane { get; set; } = 1000f;
         public RenderTexture targetTexture { get; internal set; }
 
         int pixelWidth { get { return targetTexture != null && targetTexture.width > 0 ? targetTexture.width : Screen.width; } }

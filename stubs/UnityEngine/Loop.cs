@@ -21,15 +21,6 @@ namespace UnityEngine
             co.Step();
             return co;
         }
-        internal Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        internal Coroutine StartCoroutine(string methodName, object value)
-        {
-            var m = Loop.FindMessage(GetType(), methodName);
-            return m == null ? null : StartCoroutine((IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }));
-        }
-        internal void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        internal void StopCoroutine(IEnumerator routine) { foreach (var c in Loop.coroutines) if (c.routine == routine) c.done = true; }
-        internal void StopCoroutine(string methodName) { foreach (var c in Loop.coroutines) if (c.owner == this && c.method == methodName) c.done = true; }
         public void StopAllCoroutines() { foreach (var c in Loop.coroutines) if (c.owner == this) c.done = true; }
     }
 

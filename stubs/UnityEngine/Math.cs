@@ -20,26 +20,15 @@ namespace UnityEngine
         public static Vector2 one { get { return new Vector2(1f, 1f); } }
         public static Vector2 up { get { return new Vector2(0f, 1f); } }
         public static Vector2 down { get { return new Vector2(0f, -1f); } }
-        internal static Vector2 left { get { return new Vector2(-1f, 0f); } }
         public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
         internal float sqrMagnitude { get { return x * x + y * y; } }
-        internal float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
-        internal Vector2 normalized { get { var v = this; v.Normalize(); return v; } }
-
-        internal void Normalize()
-        {
-            float m = magnitude;
-            if (m > 1e-5f) { x /= m; y /= m; } else { x = 0f; y = 0f; }
-        }
 
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
         {
             t = Mathf.Clamp01(t);
             return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
         }
-        internal static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-        internal static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
@@ -68,7 +57,6 @@ namespace UnityEngine
         public float z;
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        internal Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
         internal float this[int index]
         {
@@ -138,21 +126,6 @@ namespace UnityEngine
         {
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
-        internal static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-        {
-            Vector3 d = target - current;
-            float sq = d.sqrMagnitude;
-            if (sq == 0f || (maxDistanceDelta >= 0f && sq <= maxDistanceDelta * maxDistanceDelta)) return target;
-            return current + d / (float)Math.Sqrt(sq) * maxDistanceDelta;
-        }
-        internal static Vector3 Project(Vector3 v, Vector3 onNormal)
-        {
-            float sq = Dot(onNormal, onNormal);
-            if (sq < Mathf.Epsilon) return zero;
-            return onNormal * (Dot(v, onNormal) / sq);
-        }
-        internal static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-        internal void Scale(Vector3 s) { x *= s.x; y *= s.y; z *= s.z; }
         internal static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
         internal static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
 
@@ -187,8 +160,6 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-        internal Quaternion normalized { get { return Normalize(this); } }
-        internal void Normalize() { this = Normalize(this); }
         internal static Quaternion Normalize(Quaternion q)
         {
             float m = (float)Math.Sqrt(Dot(q, q));
@@ -270,25 +241,6 @@ namespace UnityEngine
             if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
             var r = new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
             return Normalize(r);
-        }
-
-        internal static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-        internal static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            a = Normalize(a); b = Normalize(b);
-            double cos = Dot(a, b);
-            if (cos < 0) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); cos = -cos; }
-            if (cos > 0.9995) return LerpUnclamped(a, b, t);
-            double th = Math.Acos(cos), sin = Math.Sin(th);
-            float wa = (float)(Math.Sin((1 - t) * th) / sin), wb = (float)(Math.Sin(t * th) / sin);
-            return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-        }
-
-        internal static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0f) return to;
-            return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
         }
 
         internal static Quaternion FromToRotation(Vector3 from, Vector3 to)
@@ -388,11 +340,8 @@ namespace UnityEngine
         public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1f; }
 
         public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
-        internal static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
-        internal static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
         internal static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
-        internal static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
         internal static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
         internal static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
@@ -427,20 +376,7 @@ namespace UnityEngine
         internal float width { get { return m_Width; } set { m_Width = value; } }
         public float height { get { return m_Height; } set { m_Height = value; } }
 
-        internal float xMin { get { return Math.Min(m_X, m_X + m_Width); } set { float old = xMax; m_X = value; m_Width = old - m_X; } }
-        internal float yMin { get { return Math.Min(m_Y, m_Y + m_Height); } set { float old = yMax; m_Y = value; m_Height = old - m_Y; } }
-        internal float xMax { get { return Math.Max(m_X, m_X + m_Width); } set { m_Width = value - m_X; } }
-        internal float yMax { get { return Math.Max(m_Y, m_Y + m_Height); } set { m_Height = value - m_Y; } }
-
-        internal Vector2 position { get { return new Vector2(m_X, m_Y); } set { m_X = value.x; m_Y = value.y; } }
         internal Vector2 size { get { return new Vector2(m_Width, m_Height); } set { m_Width = value.x; m_Height = value.y; } }
-        internal Vector2 center
-        {
-            get { return new Vector2(m_X + m_Width / 2f, m_Y + m_Height / 2f); }
-            set { m_X = value.x - m_Width / 2f; m_Y = value.y - m_Height / 2f; }
-        }
-
-        internal bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
 
         public override string ToString()
         {
@@ -467,36 +403,6 @@ namespace UnityEngine
         }
 
         internal void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
-        internal void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-
-        internal bool Contains(Vector3 p)
-        {
-            Vector3 lo = min, hi = max;
-            return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
-        }
-
-        // Slab test; like Unity, distance is negative when the ray starts inside.
-        internal bool IntersectRay(Ray ray, out float distance)
-        {
-            Vector3 lo = min, hi = max, o = ray.origin, d = ray.direction;
-            double tmin = double.NegativeInfinity, tmax = double.PositiveInfinity;
-            for (int i = 0; i < 3; i++)
-            {
-                if (Math.Abs(d[i]) < 1e-12)
-                {
-                    if (o[i] < lo[i] || o[i] > hi[i]) { distance = 0f; return false; }
-                    continue;
-                }
-                double t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-                if (t1 > t2) { double tmp = t1; t1 = t2; t2 = tmp; }
-                tmin = Math.Max(tmin, t1);
-                tmax = Math.Min(tmax, t2);
-            }
-            if (tmax < tmin || tmax < 0) { distance = 0f; return false; }
-            distance = double.IsNegativeInfinity(tmin) ? 0f : (float)tmin;
-            return true;
-        }
-        internal bool IntersectRay(Ray ray) { float d; return IntersectRay(ray, out d); }
 
         public override string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }
     }
@@ -520,18 +426,12 @@ namespace UnityEngine
         private Vector3 m_Normal;
         private float m_Distance;
 
-        internal Plane(Vector3 inNormal, float d) { m_Normal = inNormal.normalized; m_Distance = d; }
-        internal Plane(Vector3 inNormal, Vector3 inPoint) { m_Normal = inNormal.normalized; m_Distance = -Vector3.Dot(m_Normal, inPoint); }
         public Plane(Vector3 a, Vector3 b, Vector3 c)
         {
             m_Normal = Vector3.Cross(b - a, c - a).normalized;
             m_Distance = -Vector3.Dot(m_Normal, a);
         }
 
-        internal Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-        internal float distance { get { return m_Distance; } set { m_Distance = value; } }
-
-        internal float GetDistanceToPoint(Vector3 p) { return Vector3.Dot(m_Normal, p) + m_Distance; }
         public bool GetSide(Vector3 p) { return Vector3.Dot(m_Normal, p) + m_Distance > 0f; }
 
         public override string ToString() { return "(normal:" + m_Normal + ", distance:" + Fmt.F(m_Distance, "F1") + ")"; }
@@ -541,119 +441,28 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI;
         internal const float Infinity = float.PositiveInfinity;
-        internal const float NegativeInfinity = float.NegativeInfinity;
         internal static readonly float Epsilon = float.Epsilon;
         public const float Deg2Rad = (float)(Math.PI / 180.0);
         public const float Rad2Deg = (float)(180.0 / Math.PI);
 
         public static float Abs(float f) { return Math.Abs(f); }
         public static int Abs(int value) { return Math.Abs(value); }
-        internal static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
         internal static float Tan(float f) { return (float)Math.Tan(f); }
-        internal static float Asin(float f) { return (float)Math.Asin(f); }
-        internal static float Acos(float f) { return (float)Math.Acos(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
-        internal static float Ceil(float f) { return (float)Math.Ceiling(f); }
-        internal static float Round(float f) { return (float)Math.Round(f); }
-        internal static int FloorToInt(float f) { return (int)Math.Floor(f); }
-        internal static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-        internal static int RoundToInt(float f) { return (int)Math.Round(f); }
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 
         internal static float Min(float a, float b) { return a < b ? a : b; }
         public static int Min(int a, int b) { return a < b ? a : b; }
-        internal static float Max(float a, float b) { return a > b ? a : b; }
-        internal static int Max(int a, int b) { return a > b ? a : b; }
-        internal static float Min(params float[] values)
-        {
-            if (values.Length == 0) return 0f;
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
-            return m;
-        }
-        internal static int Min(params int[] values)
-        {
-            if (values.Length == 0) return 0;
-            int m = values[0];
-            for (int i = 1; i < values.Length; i++) if (values[i] < m) m = values[i];
-            return m;
-        }
-        internal static float Max(params float[] values)
-        {
-            if (values.Length == 0) return 0f;
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++) if (values[i] > m) m = values[i];
-            return m;
-        }
-        internal static int Max(params int[] values)
-        {
-            if (values.Length == 0) return 0;
-            int m = values[0];
-            for (int i = 1; i < values.Length; i++) if (values[i] > m) m = values[i];
-            return m;
-        }
 
         public static float Clamp(float value, float min, float max) { return value < min ? min : (value > max ? max : value); }
         public static int Clamp(int value, int min, int max) { return value < min ? min : (value > max ? max : value); }
         public static float Clamp01(float value) { return value < 0f ? 0f : (value > 1f ? 1f : value); }
 
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-        internal static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
-        internal static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
-        internal static float LerpAngle(float a, float b, float t)
-        {
-            float d = Repeat(b - a, 360f);
-            if (d > 180f) d -= 360f;
-            return a + d * Clamp01(t);
-        }
-        internal static float MoveTowards(float current, float target, float maxDelta)
-        {
-            if (Math.Abs(target - current) <= maxDelta) return target;
-            return current + Sign(target - current) * maxDelta;
-        }
-        internal static bool Approximately(float a, float b)
-        {
-            return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
-        }
-        internal static float Repeat(float t, float length) { return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length); }
-        internal static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Math.Abs(t - length);
-        }
-        internal static float DeltaAngle(float current, float target)
-        {
-            float d = Repeat(target - current, 360f);
-            if (d > 180f) d -= 360f;
-            return d;
-        }
-
-        // Unity's overloads without deltaTime read Time.deltaTime; here it must be passed.
-        internal static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-        {
-            smoothTime = Math.Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float change = current - target;
-            float originalTo = target;
-            float maxChange = maxSpeed * smoothTime;
-            change = Clamp(change, -maxChange, maxChange);
-            target = current - change;
-            float temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            float output = target + (change + temp) * exp;
-            if (originalTo - current > 0f == output > originalTo)
-            {
-                output = originalTo;
-                currentVelocity = (output - originalTo) / deltaTime;
-            }
-            return output;
-        }
 
         // Improved Perlin gradient noise on a fixed permutation, mapped to 0..1.
         private static readonly int[] Perm = BuildPerm();
@@ -681,19 +490,6 @@ namespace UnityEngine
                 case 6: return y;
                 default: return -y;
             }
-        }
-        internal static float PerlinNoise(float x, float y)
-        {
-            double fx = Math.Floor(x), fy = Math.Floor(y);
-            int xi = (int)((long)fx & 255), yi = (int)((long)fy & 255);
-            double dx = x - fx, dy = y - fy;
-            double u = Fade(dx), v = Fade(dy);
-            int aa = Perm[Perm[xi] + yi], ab = Perm[Perm[xi] + yi + 1];
-            int ba = Perm[Perm[xi + 1] + yi], bb = Perm[Perm[xi + 1] + yi + 1];
-            double x1 = Grad(aa, dx, dy) + u * (Grad(ba, dx - 1, dy) - Grad(aa, dx, dy));
-            double x2 = Grad(ab, dx, dy - 1) + u * (Grad(bb, dx - 1, dy - 1) - Grad(ab, dx, dy - 1));
-            double n = x1 + v * (x2 - x1);
-            return Clamp01((float)(n * 0.5 + 0.5));
         }
     }
 
@@ -733,11 +529,6 @@ namespace UnityEngine
                 double r = Math.Sqrt(1.0 - z * z);
                 return new Vector3((float)(r * Math.Cos(phi)), (float)(r * Math.Sin(phi)), (float)z);
             }
-        }
-
-        internal static Vector3 insideUnitSphere
-        {
-            get { return onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0); }
         }
 
         public static Quaternion rotationUniform

@@ -51,7 +51,6 @@ namespace UnityEngine.Networking
 
         public NetworkWriter() { m_Writer = new BinaryWriter(m_Stream, new UTF8Encoding(false)); }
 
-        internal short Position { get { return (short)m_Stream.Position; } }
         internal byte[] ToArray() { return m_Stream.ToArray(); }
 
         internal void StartMessage(short msgType) { m_Stream.SetLength(0); Write((ushort)0); Write(msgType); }
@@ -75,10 +74,7 @@ namespace UnityEngine.Networking
         internal void Write(byte value) { m_Writer.Write(value); }
         public void Write(short value) { m_Writer.Write(value); }
         public void Write(ushort value) { m_Writer.Write(value); }
-        internal void Write(int value) { m_Writer.Write(value); }
-        internal void Write(uint value) { m_Writer.Write(value); }
         public void Write(float value) { m_Writer.Write(value); }
-        internal void Write(double value) { m_Writer.Write(value); }
         public void Write(bool value) { m_Writer.Write((byte)(value ? 1 : 0)); }
         public void Write(string value)
         {
@@ -88,16 +84,8 @@ namespace UnityEngine.Networking
             Write((ushort)bytes.Length);
             m_Writer.Write(bytes);
         }
-        internal void WriteBytesFull(byte[] buffer)
-        {
-            if (buffer == null) { Write((ushort)0); return; }
-            Write((ushort)buffer.Length);
-            m_Writer.Write(buffer);
-        }
-        internal void Write(Vector2 value) { Write(value.x); Write(value.y); }
         public void Write(Vector3 value) { Write(value.x); Write(value.y); Write(value.z); }
         public void Write(Quaternion value) { Write(value.x); Write(value.y); Write(value.z); Write(value.w); }
-        internal void Write(Color value) { Write(value.r); Write(value.g); Write(value.b); Write(value.a); }
         public void Write(NetworkInstanceId value) { WritePackedUInt32(value.Value); }
         internal void Write(NetworkIdentity value) { WritePackedUInt32(value == null ? 0 : value.netId.Value); }
         public void Write(GameObject value)
@@ -137,10 +125,7 @@ namespace UnityEngine.Networking
         internal byte ReadByte() { return m_Reader.ReadByte(); }
         internal short ReadInt16() { return m_Reader.ReadInt16(); }
         public ushort ReadUInt16() { return m_Reader.ReadUInt16(); }
-        internal int ReadInt32() { return m_Reader.ReadInt32(); }
-        internal uint ReadUInt32() { return m_Reader.ReadUInt32(); }
         public float ReadSingle() { return m_Reader.ReadSingle(); }
-        internal double ReadDouble() { return m_Reader.ReadDouble(); }
         public bool ReadBoolean() { return ReadByte() == 1; }
         byte[] ReadBytes(int count)
         {
@@ -153,15 +138,8 @@ namespace UnityEngine.Networking
             int count = ReadUInt16();
             return count == 0 ? "" : Encoding.UTF8.GetString(ReadBytes(count));
         }
-        internal byte[] ReadBytesAndSize()
-        {
-            int count = ReadUInt16();
-            return count == 0 ? new byte[0] : ReadBytes(count);
-        }
-        internal Vector2 ReadVector2() { return new Vector2(ReadSingle(), ReadSingle()); }
         public Vector3 ReadVector3() { return new Vector3(ReadSingle(), ReadSingle(), ReadSingle()); }
         public Quaternion ReadQuaternion() { return new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
-        internal Color ReadColor() { return new Color(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
         internal NetworkInstanceId ReadNetworkId() { return new NetworkInstanceId(ReadPackedUInt32()); }
         internal NetworkIdentity ReadNetworkIdentity()
         {
@@ -256,13 +234,6 @@ namespace UnityEngine.Networking
         {
             s_IsActive = true;
             connection = new NetworkConnection(address, -1) { client = this };
-        }
-
-        internal bool Send(short msgType, MessageBase msg)
-        {
-            if (connection == null) { Debug.LogError("NetworkClient Send with no connection"); return false; }
-            if (!connection.isConnected) { Debug.LogError("NetworkClient Send when not connected to a server"); return false; }
-            return connection.Send(msgType, msg);
         }
 
         internal void Receive(NetworkMessage msg)
@@ -412,12 +383,6 @@ namespace UnityEngine.Networking
             return objects.TryGetValue(netId.Value, out id) && id != null ? id : null;
         }
 
-        internal static GameObject FindLocalObject(NetworkInstanceId netId)
-        {
-            var id = FindIdentity(netId);
-            return id == null ? null : id.gameObject;
-        }
-
         static NetworkIdentity Identity(GameObject obj)
         {
             var id = obj.GetComponent<NetworkIdentity>();
@@ -473,18 +438,6 @@ namespace UnityEngine.Networking
                 id.connectionToServer = localClient.connection;
             }
             return true;
-        }
-
-        internal static void UnSpawn(GameObject obj)
-        {
-            var id = obj == null ? null : obj.GetComponent<NetworkIdentity>();
-            if (id != null) { Forget(id); id.ResetState(); }
-        }
-
-        internal static void Destroy(GameObject obj)
-        {
-            UnSpawn(obj);
-            if (obj != null) Object.Destroy(obj);
         }
 
         internal static void Forget(NetworkIdentity id)
@@ -543,8 +496,6 @@ namespace UnityEngine.Networking
         public bool isClient { get { return NetworkClient.active; } }
         public bool isLocalPlayer { get { return identity.isLocalPlayer; } }
         public bool hasAuthority { get { return identity.hasAuthority; } }
-        internal NetworkInstanceId netId { get { return identity.netId; } }
-        internal NetworkConnection connectionToClient { get { return identity.connectionToClient; } }
         internal NetworkConnection connectionToServer { get { return identity.connectionToServer; } }
 
         protected internal uint syncVarDirtyBits { get { return m_SyncVarDirtyBits; } }
@@ -619,7 +570,6 @@ namespace UnityEngine.Networking
         internal GameObject m_PlayerPrefab;
         internal string m_NetworkAddress = "localhost";
         internal int networkPort = 7777;
-        internal List<GameObject> spawnPrefabs = new List<GameObject>();
 
         public GameObject playerPrefab { get { return m_PlayerPrefab; } internal set { m_PlayerPrefab = value; } }
         public string networkAddress { get { return m_NetworkAddress; } set { m_NetworkAddress = value; } }
@@ -705,8 +655,6 @@ namespace UnityEngine.Networking
     // Broadcast discovery on the local network. This machine has no other player, so a client hears nothing.
     public class NetworkDiscovery : MonoBehaviour
     {
-        internal int broadcastPort = 47777;
-        internal int broadcastKey = 2222;
         internal string broadcastData = "HELLO";
         [NonSerialized] internal bool initialized, running, isServer, isClient;
 

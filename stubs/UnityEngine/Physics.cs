@@ -13,7 +13,6 @@ namespace UnityEngine
         float m_AngularDrag = 0.05f;
         bool m_UseGravity = true;
         bool m_IsKinematic;
-        internal Vector3 centerOfMass;
         Vector3 m_Velocity;
         Vector3 m_AngularVelocity;
 
@@ -32,7 +31,6 @@ namespace UnityEngine
         // Inertia of a solid unit sphere of this mass.
         internal float inertia { get { return 0.4f * m_Mass; } }
 
-        internal Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } internal set { transform.rotation = value; } }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -50,12 +48,6 @@ namespace UnityEngine
             if (!m_IsKinematic) pendingAngular += Change(torque, mode, inertia);
         }
 
-        internal void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-            AddTorque(transform.rotation * torque, mode);
-        }
-
-        internal void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
         static Vector3 Change(Vector3 v, ForceMode mode, float inertia)
@@ -198,43 +190,9 @@ namespace UnityEngine
         }
     }
 
-    internal class BoxCollider : Collider
-    {
-        internal Vector3 center;
-        internal Vector3 size = Vector3.one;
-
-        Vector3 HalfExtents()
-        {
-            var s = transform.lossyScale;
-            return new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), Math.Abs(size.z * s.z)) * 0.5f;
-        }
-
-        internal override Bounds WorldBounds()
-        {
-            var h = HalfExtents();
-            var q = transform.rotation;
-            Vector3 ax = q * Vector3.right, ay = q * Vector3.up, az = q * Vector3.forward;
-            var e = new Vector3(
-                Math.Abs(ax.x) * h.x + Math.Abs(ay.x) * h.y + Math.Abs(az.x) * h.z,
-                Math.Abs(ax.y) * h.x + Math.Abs(ay.y) * h.y + Math.Abs(az.y) * h.z,
-                Math.Abs(ax.z) * h.x + Math.Abs(ay.z) * h.y + Math.Abs(az.z) * h.z);
-            return new Bounds(transform.TransformPoint(center), e * 2f);
-        }
-
-        internal override void BoundingSphere(out Vector3 c, out float r) { c = transform.TransformPoint(center); r = HalfExtents().magnitude; }
-
-        internal override Vector3 ClosestPoint(Vector3 p) { return Physics.ClampToBox(p, transform.TransformPoint(center), transform.rotation, HalfExtents()); }
-
-        internal override bool Cast(Ray ray, float radius, float maxDistance, out float distance, out Vector3 point, out Vector3 normal)
-        {
-            return Physics.CastBox(ray, radius, maxDistance, transform.TransformPoint(center), transform.rotation, HalfExtents(), out distance, out point, out normal);
-        }
-    }
-
     public class MeshCollider : Collider
     {
         Mesh m_SharedMesh;
-        internal bool convex;
 
         public Mesh sharedMesh { get { return m_SharedMesh; } set { m_SharedMesh = value; } }
 
@@ -274,7 +232,6 @@ namespace UnityEngine
         internal Vector3 relativeVelocity;
 
         public Transform transform { get { return rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null; } }
-        internal GameObject gameObject { get { var t = transform; return t != null ? t.gameObject : null; } }
     }
 
     public struct RaycastHit
@@ -288,7 +245,6 @@ namespace UnityEngine
         public Vector3 normal { get { return m_Normal; } }
         public float distance { get { return m_Distance; } }
         public Collider collider { get { return m_Collider; } }
-        internal Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
         public Transform transform
         {
             get
@@ -312,8 +268,6 @@ namespace UnityEngine
 
         int m_Mask;
 
-        internal int value { get { return m_Mask; } set { m_Mask = value; } }
-
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 
@@ -322,19 +276,6 @@ namespace UnityEngine
             for (int i = 0; i < 32; i++)
                 if (names[i] != null && names[i] == layerName) return i;
             return -1;
-        }
-
-        internal static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] ?? "" : ""; }
-
-        internal static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (var n in layerNames)
-            {
-                int l = NameToLayer(n);
-                if (l >= 0) mask |= 1 << l;
-            }
-            return mask;
         }
     }
 

@@ -18,8 +18,6 @@ namespace UnityEngine.Events
         internal List<Delegate> calls = new List<Delegate>();
 
         internal void Add(Delegate call) { calls.Add(call); }
-        internal void Remove(Delegate call) { calls.Remove(call); }
-        internal void RemoveAllListeners() { calls.Clear(); }
         // A listener added or removed while invoking takes effect next time, as in Unity.
         internal IEnumerable<T> Listeners<T>() where T : class { return calls.ToArray().Cast<T>(); }
     }
@@ -28,7 +26,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        internal void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke() { foreach (var a in Listeners<UnityAction>()) a(); }
     }
 
@@ -36,7 +33,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
-        internal void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0) { foreach (var a in Listeners<UnityAction<T0>>()) a(arg0); }
     }
 }
@@ -115,7 +111,6 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color { get; set; } = Color.white;
-        internal bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
@@ -144,7 +139,6 @@ namespace UnityEngine.UI
         public FillMethod fillMethod { get; set; }
         public int fillOrigin { get; set; }
         public Type type { get; set; }
-        internal bool preserveAspect { get; set; }
     }
 
     public class RawImage : MaskableGraphic
@@ -157,16 +151,12 @@ namespace UnityEngine.UI
     {
         public Sprite highlightedSprite { get; set; }
         public Sprite pressedSprite { get; set; }
-        internal Sprite disabledSprite { get; set; }
     }
 
     // Pointer handlers of its own, so events bubble no further than the control, as in Unity.
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
     {
         public bool interactable { get; set; } = true;
-        internal SpriteState spriteState { get; set; }
-        internal Graphic targetGraphic { get; set; }
-        internal Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
 
         // A CanvasGroup with interactable false above the control disables it.
         internal bool IsInteractable() { return interactable && CanvasGroup.Allows(gameObject, g => g.interactable); }
@@ -228,8 +218,6 @@ namespace UnityEngine.UI
             foreach (var s in options) this.options.Add(new OptionData(s));
             RefreshShownValue();
         }
-
-        internal void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
 
         void RefreshShownValue()
         {
