@@ -1,6 +1,6 @@
 // The game's assets, as Unity's asset files would hold them: factions, ship components with their fixed ids, ships
-// and their prefabs, projectiles, loadouts, spawner entries, the component shop, the context menu and the scenarios.
-// Art and sound are blank placeholders.
+// and their prefabs, projectiles, loadouts, spawner entries, the component shop, the context menus (the components'
+// and the shop's) and the scenarios. Art and sound are blank placeholders.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -38,7 +38,7 @@ namespace Example
         public static VS.Sensor.Sensor sensor;
         public static List<Szenario> szenarios;
         public static ShopData shop;
-        public static ContextMenuData contextMenu;
+        public static ContextMenuData contextMenu, shopMenu;
         public static List<ShipLoadout> loadouts;
         public static List<EnemySpawner.Entry> spawnerEntries;
 
@@ -63,6 +63,7 @@ namespace Example
             enemyFaction = Asset<Faction>("Pirates", f => f.affection = new List<float> { -1f, 1f });
             factions = Asset<FactionList>("Factions", l => l.factions = new[] { playerFaction, enemyFaction });
 
+            const string info = "Debug.Log(\"Component: \" + VS.UI.ContextMenu.current.component.name);";
             contextMenu = Asset<ContextMenuData>("Component Menu", m =>
             {
                 m.itemPrefab = Make.Prefab("ContextMenuItem", typeof(RectTransform));
@@ -73,13 +74,19 @@ namespace Example
                 Make.Text("Text", m.itemPrefab.transform, "");
                 m.items = new List<ContextMenuData.ContextMenuItem>
                 {
-                    MenuItem("Info", "Debug.Log(\"Component: \" + VS.UI.ContextMenu.current.component.name);"),
+                    MenuItem("Info", info),
                     MenuItem("Equip", "var c = VS.UI.ContextMenu.current.component; var s = VS.Player.local.shipBehaviour;\n" +
                                       "s.inventory.RemoveChild(c); s.AutoEquipItem(c); Debug.Log(\"Equipped \" + c.name);"),
                     // Does not compile (a missing bracket): its error is reported when the menu is loaded. Kept last, as
                     // the compile of the items stops at the first error.
                     MenuItem("Broken", "Debug.Log(\"never\";"),
                 };
+            });
+            // The shop's rows: Info only (a bought entry is equipped through Trade & equip).
+            shopMenu = Asset<ContextMenuData>("Shop Menu", m =>
+            {
+                m.itemPrefab = contextMenu.itemPrefab;
+                m.items = new List<ContextMenuData.ContextMenuItem> { MenuItem("Info", info) };
             });
 
             // Projectiles with their prefabs: a plain round and a hard (shootable, homing) rocket.

@@ -24,11 +24,13 @@ namespace Example
     {
         public static void Build()
         {
-            var engine = Make.Obj("Engine", null).AddComponent<Engine>();
+            // The Engine and its pools sit in the moving universe, so the enemies it parents move with the world.
+            var universe = Make.Obj("Universe", null, typeof(UniverseTranslator)).transform;
+            var engine = Make.Obj("Engine", universe).AddComponent<Engine>();
             engine.factions = Assets.factions;
             engine.enemyFaction = Assets.enemyFaction;
             engine.spawner = new EnemySpawner { entries = Assets.spawnerEntries };
-            engine.pooler.poolStorage = Make.Obj("Pools", null);
+            engine.pooler.poolStorage = Make.Obj("Pools", universe);
             engine.spawnerEnabled = true;
             Assets.Register(engine);
 
@@ -66,7 +68,7 @@ namespace Example
             fade.fadeoutTime = 1f;
             engine.gameBlend = fade;
 
-            World();
+            World(universe);
 
             Make.Obj("StartPosition", null, typeof(NetworkStartPosition));
             var net = Make.Obj("NetworkManager", null, typeof(VSNetworkManager), typeof(VSNetworkDiscovery));
@@ -126,9 +128,8 @@ namespace Example
         }
 
         // The universe moves as a whole (UniverseTranslator); the sun, an orbiting planet, a nebula and an asteroid field.
-        static void World()
+        static void World(Transform universe)
         {
-            var universe = Make.Obj("Universe", null, typeof(UniverseTranslator)).transform;
             var sun = Make.Obj("Sun", universe, typeof(Sun)).transform;
             sun.position = new Vector3(0, 0, 5000);
 

@@ -58,7 +58,7 @@ namespace Example
             var shopSlot = Slot<ItemShopSlotUI>("ItemShopSlot");
             var shopSlotUI = shopSlot.GetComponent<ItemShopSlotUI>();
             shopSlotUI.priceText = Text("Price", shopSlot.transform, "");
-            shopSlotUI.contextMenu = Assets.contextMenu;
+            shopSlotUI.contextMenu = Assets.shopMenu;
             shop.shopEquipment = List("ShopList", shop, shopSlot, skin);
             shop.shopData = Assets.shop;
             shop.priceTotal = Text("PriceTotal", shop.transform, "0");

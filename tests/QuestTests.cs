@@ -10,7 +10,7 @@ public class QuestTests
 {
     // J19: New Game with the tutorial: its quest starts QS_Tutorial under the quest engine; the dialog's timed pages
     // run through the fade and the spawn of the scenario's ship (about 33 s in: once, chase camera on it) to the next
-    // text page (shown from about 36 s for 3 s), which is on screen.
+    // text page (shown from about 36 s for 3 s), which is on screen. Its cooler page hands over a copy of FREEZER!.
     [Fact]
     public void TutorialSpawnsTheShipOnceAndGoesOn()
     {
@@ -25,6 +25,13 @@ public class QuestTests
         Assert.Equal(Engine.szenario.playerShip.name, ship.ship.name);
         Assert.Equal(new[] { ship }, Engine.inst.activeShips);
         Assert.Same(ship.transform, SmoothFollow.inst.target);
+
+        // The asset itself stays out of the cargo.
+        var freezer = Engine.inst.componentDictionary.GetByComponentName("FREEZER!");
+        Dialog.inst.SetCurrentPage(Dialog.inst.pages.Find(p => p.text != null && p.text.StartsWith("Ich transferiere")));
+        Game.Run("frames 160");
+        Assert.Contains(ship.inventory.items, i => i.type.name == "FREEZER!(Clone)" && i.type.Parent == ship.inventory);
+        Assert.Null(freezer.Parent);
     }
 
 

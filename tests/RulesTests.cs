@@ -308,6 +308,8 @@ public class RulesTests
     [InlineData("a=-b^2", Result.GOOD)]
     [InlineData("a = b = c", Result.GOOD)]
     [InlineData("print(a)", Result.GOOD)]
+    [InlineData("y = f(a))", Result.EXPECTING_PARAMETERLIST_IDENTIFIER)]
+    [InlineData("a = b)c(", Result.UNEXPECTED_PARAMETERLIST_END)]
     [InlineData("a+b=c", Result.INVALID_LEFT_SIDE_ASSIGNMENT)]
     [InlineData("ship->speed = 3", Result.INVALID_LEFT_SIDE_ASSIGNMENT)]
     [InlineData("a *= b", Result.INVALID_LEFT_SIDE_ASSIGNMENT)]

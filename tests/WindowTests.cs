@@ -116,7 +116,7 @@ public class WindowTests
 
     // J15: the shop tab lists the entries with price and stock (an entry left at the default stock shows as
     // unlimited); Trade & equip mounts the gun; Ctrl adds the cooler to the selection, the prices summed, and Trade
-    // puts both in the cargo; each trade takes its price.
+    // puts both in the cargo; each trade takes its price. A shop row's right-click menu is the shop's own: Info only.
     [Fact]
     public void ShopTradesForMoneyAndEquipsOnRequest()
     {
@@ -142,6 +142,9 @@ public class WindowTests
         Game.Run("press Trade");
         Assert.Equal(74500, Player.local.money);
         Assert.Equal(new[] { "Chaingun", "FREEZER!" }, ship.inventory.items.Select(i => i.type.name.Replace("(Clone)", "")));
+
+        Game.Run("frames 20", "point ShopList/Viewport/Content/ItemShopSlot(Clone)", "click 1");
+        Assert.Equal(new[] { "Info" }, VS.UI.ContextMenu.current.GetComponentsInChildren<VS.UI.ContextMenuItem>().Select(i => i.Text.text));
     }
 
     // J15 check: with too little money the Trade button is off, and a purchase sent anyway buys nothing.

@@ -94,7 +94,8 @@ public class WorldTests
     // ---- J22 universe ----
 
     // J22: past chunkSize the universe moves by the ship's offset: the ship is back at the origin, the camera near it,
-    // and the sun and the asteroid field keep their places relative to the ship.
+    // and the sun, the asteroid field and an enemy (in the Engine, as the spawner's AI parents it) keep their places
+    // relative to the ship.
     [Fact]
     public void FarFromTheOriginTheUniverseMovesBack()
     {
@@ -104,6 +105,8 @@ public class WorldTests
         var sun = universe.Find("Sun");
         var field = universe.Find("AsteroidField");
         ship.position = new Vector3(300, 0, 1400);
+        var enemy = Engine.inst.spawner.SpawnEnemyEntryAtPosition(Assets.ships[1], ship.position + new Vector3(0, 0, 500), Quaternion.identity).transform;
+        Assert.Same(Engine.inst.transform, enemy.parent);
         var sunOffset = sun.position - ship.position;
         var fieldOffset = field.position - ship.position;
         Game.Run("frames 3");
@@ -114,6 +117,7 @@ public class WorldTests
         Assert.True((universe.position + new Vector3(300, 0, 1400)).magnitude < 1f);
         Assert.True((sun.position - ship.position - sunOffset).magnitude < 1f);
         Assert.True((field.position - ship.position - fieldOffset).magnitude < 1f);
+        Assert.InRange(Vector3.Distance(enemy.position, ship.position), 499f, 501f);
     }
 
     // The planet circles the sun at its distance, 4000 / distance degrees a second, and spins at its angular velocity;

@@ -36,6 +36,9 @@ namespace VS.Scripting{
             
             //Function calls
             result = IsValidFunctionCall();
+            if(result != ExecutionResult.GOOD && result != ExecutionResult.NOT_A_FUNCTION){
+                return result;
+            }
             
             return ExecutionResult.GOOD;
             

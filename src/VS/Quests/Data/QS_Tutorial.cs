@@ -310,7 +310,7 @@ namespace VS.Quests.Data {
 				null,
 				()=>{
 					var magazine=Engine.inst.componentDictionary.GetByComponentName("FREEZER!");
-					Player.local.shipBehaviour.inventory.AddItem(magazine,1);
+					Player.local.shipBehaviour.inventory.AddItem(ShipComponent.CreateInstanceFrom(magazine),1);
 				}
 			);
 
