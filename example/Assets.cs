@@ -59,8 +59,8 @@ namespace Example
             Faction.factions = null;
             components = new List<ShipComponent>();
 
-            playerFaction = Asset<Faction>("Council", f => f.affection = new List<float> { 1f, -1f });
-            enemyFaction = Asset<Faction>("Pirates", f => f.affection = new List<float> { -1f, 1f });
+            playerFaction = Asset<Faction>("Council", f => { f.SetID(0); f.affection = new List<float> { 1f, -1f }; });
+            enemyFaction = Asset<Faction>("Pirates", f => { f.SetID(1); f.affection = new List<float> { -1f, 1f }; });
             factions = Asset<FactionList>("Factions", l => l.factions = new[] { playerFaction, enemyFaction });
 
             const string info = "Debug.Log(\"Component: \" + VS.UI.ContextMenu.current.component.name);";

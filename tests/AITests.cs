@@ -50,7 +50,7 @@ public class AITests
     }
 
     // J11 check: the AI's search takes ships whose faction is hostile (affection below -0.5) and skips friendly ones;
-    // facing sideways, it turns to the found target.
+    // facing sideways, it turns to the found target. A ship at the scene's root is found too.
     [Fact]
     public void AISearchTakesHostileShipsOnlyAndTurnsToThem()
     {
@@ -65,6 +65,28 @@ public class AITests
 
         Game.Run("frames 150");
         Assert.True(Vector3.Dot(hunter.transform.forward, (me.transform.position - hunter.transform.position).normalized) > 0.9f);
+
+        me.transform.SetParent(null, true);
+        ai.targets.Clear();
+        Game.Run("frames 110");
+        Assert.Equal(new[] { me.transform }, ai.targets.Select(t => t.transform));
+    }
+
+    // J11: the inertia compensator the AI brakes with (its target behind it) slows a drifting ship down.
+    [Fact]
+    public void InertiaCompensatorBrakesADriftingShip()
+    {
+        var me = Launch();
+        var ship = Engine.inst.spawner.SpawnEnemyEntryAtPosition(Assets.ships[1], me.transform.position + new Vector3(0, 0, 300), Quaternion.identity, false);
+        Game.Run("frames 60");
+        var rb = ship.GetComponent<Rigidbody>();
+        rb.velocity = new Vector3(5, 0, 20);
+        for (int i = 0; i < 20; i++)
+        {
+            ship.GetComponent<ShipMotor>().InertiaCompensator();
+            Host.Frames(1);
+        }
+        Assert.True(rb.velocity.magnitude < 19f);
     }
 
     // J11: a script (the tutorial's last page) spawns an entry at a point without AI; FlyTestAI flies it straight ahead.
@@ -197,6 +219,14 @@ public class AITests
         Assert.True(target.targetCursorImage.activeSelf);
         Assert.Equal(2f, Vector3.Distance(TargetCamera.inst.transform.position, enemy.transform.position), 3);
 
+        // A second target added keeps each target's shield bar on its own shield (the first at half, the second down).
+        var other = Engine.inst.spawner.SpawnEnemyEntryAtPosition(Assets.ships[1], me.transform.position + new Vector3(10, 0, 100), Quaternion.identity, false);
+        enemy.GetComponent<VS.Shields.ShieldBehaviour>().currAmount = 150;
+        PlayerShipUI.local.SetTarget(other.transform, false);
+        Game.Run("frames 2");
+        Assert.InRange(target.targetShieldsImage.fillAmount, 0.45f, 0.55f);
+        Assert.Equal(0f, PlayerShipUI.local.targets[1].targetShieldsImage.fillAmount);
+
         enemy.transform.position = me.transform.position - new Vector3(0, 0, 100);
         Game.Run("frames 2");
         Assert.False(target.targetCursorImage.activeSelf);
@@ -222,6 +252,12 @@ public class AITests
         Assert.Equal("799", row.ammo.text);
         Assert.True(row.timeout.anchorMax.x < 0.5f);
         Assert.True(row.heat.anchorMax.x > 0f);
+
+        // Set up again for the ship (as the RTS camera's selection does), its one row takes the first place.
+        PlayerShipUI.local.InitFor(me.gameObject);
+        Game.Run("frames 1");
+        var first = ((RectTransform)PlayerShipUI.local.weaponsItemPrefab.transform).anchoredPosition;
+        Assert.Equal(first, ((RectTransform)PlayerShipUI.local.weaponTrackers.Last().transform).anchoredPosition);
     }
 
     // J12 check: the row of a contact that leaves the sensor range goes, and so does the row of a killed contact,

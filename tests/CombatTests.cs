@@ -60,6 +60,18 @@ public class CombatTests
         Assert.InRange(target.armor, 1500 - 200 + shieldBefore, 1500 - 200 + shieldBefore + 10);
     }
 
+    // J7: a number key fires its gun alone, also with no target chosen and the cursor in the bottom-left corner.
+    [Fact]
+    public void ANumberKeyFiresItsGunWithoutATarget()
+    {
+        ShipBehaviour target;
+        var me = Fight(out target);
+        Game.Run("frames 10");
+        int ammo = Ammo(me);
+        Game.Run("mouse 5 5", "hold Alpha1 2");
+        Assert.Equal(ammo - 1, Ammo(me));
+    }
+
     // J7: a rocket (hard projectile) speeds up from its launcher and hits: fired by the target at the player's ship
     // (no shield) it takes the rocket pod's 120 damage off the armor. The next one, shot at by the chainguns, is shot
     // down (50 health, 20 a round) and does no harm.
@@ -214,6 +226,21 @@ public class CombatTests
         shield.currAmount = 50;
         target.Damage(me, gun, gun.projectile, 30);
         Assert.Equal(new[] { 50f, 1430f }, new[] { shield.currAmount, target.armor });
+    }
+
+    // Lethal damage without a damager (from the surroundings) kills the ship, through the armor or the downed shield.
+    [Fact]
+    public void LethalDamageWithoutADamagerKillsTheShip()
+    {
+        ShipBehaviour target;
+        var me = Fight(out target);
+        Game.Run("frames 1");
+        target.Damage(null, null, null, 1000000000, false);
+        me.Damage(null, null, null, 1000000000, true);
+        Game.Run("frames 2");
+        Assert.False(target.gameObject.activeSelf);
+        Assert.True(me == null);
+        Assert.Empty(Engine.inst.activeShips);
     }
 
     // The damage is scaled by the weapon's class against the target's ship class: missiles do 1.5 times against a light

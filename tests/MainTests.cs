@@ -44,14 +44,15 @@ public class MainTests
         Assert.NotNull(player.statusTextures.health);
     }
 
-    // J5: F2, pick the Chimera, Buy (money down by its price, ship set), Launch: spawned at the start position, set up
-    // (its cooler mounted), in Engine.activeShips with its faction and power core, flown by the local player; the
-    // dialog closed, edge panning is on again.
+    // J5: F2, pick the Chimera, Buy (money down by its price, ship set; picking another before the counter has run
+    // does not change it), Launch: spawned at the start position, set up (its cooler mounted), in Engine.activeShips
+    // with its faction and power core, flown by the local player; the dialog closed, edge panning is on again. While
+    // the ship flies, Buy takes no money.
     [Fact]
     public void BuyAndLaunchSpawnsASetUpShip()
     {
         var szenario = StartMain(1);
-        Game.Run("key F2", "press option::Chimera", "press Buy", "frames 400", "press Launch", "frames 2");
+        Game.Run("key F2", "press option::Chimera", "press Buy", "press option::Wraith", "frames 400", "press Launch", "frames 2");
 
         var player = Player.local;
         Assert.Equal(szenario.startMoney - 20000, player.money);
@@ -66,6 +67,9 @@ public class MainTests
         Assert.Same(ship, PlayerShipUI.local.behaviour);
         Assert.Same(ship.transform, SmoothFollow.inst.target);
         Assert.False(RTSCamera.inst.disableMousePanning);
+
+        Game.Run("key F2", "press Buy", "frames 2");
+        Assert.Equal(szenario.startMoney - 20000, player.money);
     }
 
     // J5 check: with less money than the price the Buy button is off; pressing it buys nothing, so nothing launches.
@@ -82,7 +86,8 @@ public class MainTests
     }
 
     // J6: forward thrust raises the forward speed up to the battle-mode limit (2% of the ship's top speed) and
-    // moves the ship; letting go, the inertia compensator brakes it to a stop.
+    // moves the ship; Shift lifts the limit, and letting go of Shift (no longer thrusting) restores it; letting go,
+    // the inertia compensator brakes it to a stop.
     [Fact]
     public void ThrustMovesTheShipUpToTheSpeedLimit()
     {
@@ -96,6 +101,13 @@ public class MainTests
         Game.Run("frames 150");
         Assert.InRange(rb.velocity.z, 30f, 33f);
         Assert.True(rb.transform.position.z > start.z + 20f);
+
+        Input.PressKey(KeyCode.LeftShift);
+        Game.Run("frames 50", "axis Vertical 0");
+        Assert.True(rb.velocity.z > 40f);
+        Input.ReleaseKey(KeyCode.LeftShift);
+        Game.Run("frames 300", "axis Vertical 1", "frames 200");
+        Assert.InRange(rb.velocity.z, 30f, 33f);
 
         Game.Run("axis Vertical 0", "frames 60");
         Assert.Equal(Vector3.zero, rb.velocity);

@@ -195,6 +195,19 @@ public class RulesTests
         Assert.True(Game.Logged("Trying to get affection for NULL faction!"));
     }
 
+    // A faction keeps its serialized id whatever the order factions are enabled in, so affection lists read its entry.
+    [Fact]
+    public void AFactionKeepsItsIdWhateverTheLoadOrder()
+    {
+        Game.Start();
+        var patrol = (Faction)Activator.CreateInstance(typeof(Faction), true);
+        patrol.name = "Patrol";
+        patrol.SetID(Assets.playerFaction.GetID());
+        Loop.Send(patrol, "OnEnable");
+        Assert.True(Assets.playerFaction.isFriendlyTowards(patrol));
+        Assert.True(Assets.enemyFaction.isHostileTowards(patrol));
+    }
+
     // Engine's component registries: keys and values stay paired through add, find and remove.
     [Fact]
     public void ComponentDictionaryAddsFindsAndRemoves()

@@ -113,7 +113,8 @@ namespace VS
         {
             BinaryReader reader = new BinaryReader(stream);
             name = reader.ReadString();
-            faction = Faction.factions[reader.ReadInt32()];
+            int factionID = reader.ReadInt32();
+            faction = Faction.factions.Find(f => f.GetID() == factionID);
             money = reader.ReadInt32();
 
             shipData = Ship.Read(stream);

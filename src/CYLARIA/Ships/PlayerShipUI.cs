@@ -63,6 +63,7 @@ namespace VS.Ships {
 			public Transform t;
 			public Rigidbody rb;
 			public ShipBehaviour ship;
+			public Shields.ShieldBehaviour shield;
 
 			[HideInInspector]
 			public GameObject targetCursorImage;
@@ -181,7 +182,7 @@ namespace VS.Ships {
 			if (n.targetHealthImage == null) {
 				CreateTargetStatus(n);
 			}
-			shield = n.ship.GetComponent<Shields.ShieldBehaviour>();
+			n.shield = n.ship.GetComponent<Shields.ShieldBehaviour>();
 		}
 		void CreateTargetCursor(Target t) {
 			if (Player.local == null || behaviour == null) {
@@ -441,8 +442,8 @@ namespace VS.Ships {
 							t.targetShieldsEmptyImage.transform.position = t.targetShieldsImage.transform.position;
 
 							t.targetHealthImage.fillAmount = t.ship.GetHull() / t.ship.GetMaxHull();
-							if (shield != null) {
-								t.targetShieldsImage.fillAmount = shield.currAmount / (float)shield.shield.amount;
+							if (t.shield != null) {
+								t.targetShieldsImage.fillAmount = t.shield.currAmount / (float)t.shield.shield.amount;
 							}else{
 								t.targetShieldsImage.fillAmount = 0f;
 							}
@@ -569,7 +570,9 @@ namespace VS.Ships {
 			for (int n = 0; n < holder.childCount; n++) {
 				// The template row shares this parent and is kept.
 				if (holder.GetChild(n).gameObject != weaponsItemPrefab) {
-					Destroy(holder.GetChild(n).gameObject);
+					// Removed at once, so the rows of the new ship are laid out without the old ones.
+					DestroyImmediate(holder.GetChild(n).gameObject);
+					n--;
 				}
 				i++;
 			}

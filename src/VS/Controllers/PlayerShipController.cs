@@ -140,12 +140,12 @@ namespace VS.Controllers {
                 }
 
                 // Holding Shift while thrusting forward lifts the custom speed limit; releasing
-                // Shift restores it.
+                // Shift restores it, in battle mode also when no longer thrusting forward.
                 if (Input.GetAxis("Vertical") > 0 && Input.GetKeyDown(KeyCode.LeftShift))
                     motor.useCustomSpeedLimit = false;
                 if (Input.GetAxis("Vertical") > 0 && Input.GetKeyUp(KeyCode.LeftShift))
                     motor.useCustomSpeedLimit = true;
-                if (motor.useCustomSpeedLimit && Input.GetAxis("Vertical") < 0)
+                if (!motor.useCustomSpeedLimit && battleModeEnabled && Input.GetKeyUp(KeyCode.LeftShift))
                     motor.useCustomSpeedLimit = true;
 
                 // Ray is cast with own ship parts moved to ignore-raycast so they cannot block the
@@ -194,9 +194,9 @@ namespace VS.Controllers {
                 }
 
 
-                // With no target screenPos stays zero, so a cursor near the bottom-left screen
-                // corner also counts as targeting.
-                bool isTargeting = (screenCursorPos.x > screenPos.x - shootReticulePixelTolerance && screenCursorPos.x < screenPos.x + shootReticulePixelTolerance && screenCursorPos.y > screenPos.y - shootReticulePixelTolerance && screenCursorPos.y < screenPos.y + shootReticulePixelTolerance);
+                // Targeting needs a target: with none, screenPos stays zero and a cursor near the
+                // bottom-left screen corner would otherwise count.
+                bool isTargeting = targ != null && (screenCursorPos.x > screenPos.x - shootReticulePixelTolerance && screenCursorPos.x < screenPos.x + shootReticulePixelTolerance && screenCursorPos.y > screenPos.y - shootReticulePixelTolerance && screenCursorPos.y < screenPos.y + shootReticulePixelTolerance);
 
                 if (Input.GetMouseButton(1)) {
                     if (PlayerShipUI.local.targets.Count > 0) {

@@ -19,9 +19,8 @@ namespace VS.Factions
                 factions = new List<Faction>();
             if (!factions.Contains(this))
             {
-                // The id is the position in the shared list at first enable, so it depends on load
-                // order; affection lists are indexed by it.
-                id = factions.Count;
+                // The id is the serialized one, whatever the load order; affection lists are
+                // indexed by it.
                 factions.Add(this);
             }
         }

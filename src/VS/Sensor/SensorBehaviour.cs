@@ -131,8 +131,8 @@ namespace VS.Sensor
         // scheduled. For example, at time 3.3 with 2 sensors scheduled, 0.7 + 0.033 gives about
         // 0.733.
         var scheduleDelay = (1 - (Time.time - Mathf.Floor(Time.time))) + ((float)nextUpdaterSchedule / 60);
-        yield return new WaitForSeconds(scheduleDelay);
         nextUpdaterSchedule += 1;
+        yield return new WaitForSeconds(scheduleDelay);
         // The loop ends once this component is destroyed.
         while (this != null)
         {

@@ -422,7 +422,8 @@ namespace VS.Ships {
 				if (CheckArmor ()) {
 					if (damager != null)
 						damager.gameObject.SendMessage ("OnKillObject", this, SendMessageOptions.DontRequireReceiver);
-					CallCmdDie (damager.gameObject);
+					// Without a damager (damage from the surroundings) the ship counts as its own killer.
+					CallCmdDie (damager != null ? damager.gameObject : gameObject);
 				}
 
 			} else {
@@ -434,7 +435,7 @@ namespace VS.Ships {
 						if (CheckArmor ()) {
 							if (damager != null)
 								damager.gameObject.SendMessage ("OnKillObject", this, SendMessageOptions.DontRequireReceiver);
-							CallCmdDie (damager.gameObject);
+							CallCmdDie (damager != null ? damager.gameObject : gameObject);
 						}
 
 						shield.NetworkcurrAmount = 0;
@@ -508,7 +509,8 @@ namespace VS.Ships {
 		void UpdateWeapons () {
 			foreach (WeaponMountShipData wm in mounts) {
 				foreach (ShipComponent component in wm.components) {
-					if (component != null)
+					// A component held by a weapon mount is updated with the mount's children below.
+					if (component != null && !(component.Parent is WeaponMount))
 						component._Update (Time.deltaTime);
 				}
 			}

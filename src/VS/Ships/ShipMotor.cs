@@ -403,7 +403,7 @@ namespace VS.Ships
 
         public void InertiaCompensator()
         {
-            Vector3 inv = -rb.velocity;
+            Vector3 inv = Vector3.zero;
 
             if (rb == null) return;
 
@@ -429,6 +429,8 @@ namespace VS.Ships
                 {
                     inv.z = -Mathf.Clamp(local.z * 0.1f, -1, 1);
                 }
+
+                Thrust(inv);
             }
         }
     }

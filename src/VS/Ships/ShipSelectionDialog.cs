@@ -102,17 +102,20 @@ namespace VS.Ships
 
 		public void Buy()
 		{
-			if ( selected == null ) return;
+			// A ship is bought only while none is spawned, as only then is its data assigned.
+			if ( selected == null || Player.local.ship != null ) return;
 			// Money is cut at once and the counter animates toward it; the price is truncated to
 			// int.
 			Player.local.money -= (int)selected.PriceTotal;
 			UpdateButtonAvailability();
+			// The ship paid for, even if another is selected before the counter has finished.
+			Ship bought = selected;
 			StartCoroutine( WaitForMoneyAnimation( () =>
 			{
 				// The ship data is assigned only if no ship is currently spawned.
 				if ( Player.local.ship == null )
 				{
-					Player.local.shipData = selected;
+					Player.local.shipData = bought;
 					UpdateButtonAvailability();
 				}
 			} ) );

@@ -104,8 +104,8 @@ namespace VS.AI.Ships {
                 foreach (RaycastHit hit in hits) {
                     Transform t = hit.collider.transform;
                     // A ship's tag can sit on a parent of the collider that was hit, so this walks
-                    // up the hierarchy.
-                    while (t != t.root) {
+                    // up the hierarchy, the root included.
+                    while (t != null) {
                         if (t.gameObject.tag == "Ship" && t.gameObject != gameObject) {
                             ShipBehaviour b = t.GetComponent<ShipBehaviour>();
                             if (b != null && !HasTarget(t) && b.faction != null && behaviour.faction != null && b.faction.isHostileTowards(behaviour.faction)) {
@@ -168,8 +168,10 @@ namespace VS.AI.Ships {
             // With the target behind the ship, it brakes instead of thrusting.
             if (dotprod >= 0)
                 thrustDir = transform.InverseTransformVector(dir).normalized;
-            else
+            else {
+                thrustDir = Vector3.zero;
                 motor.InertiaCompensator();
+            }
             
         }
 
@@ -304,9 +306,9 @@ namespace VS.AI.Ships {
                 Vector3 velComp = Vector3.zero;
                 motor.InertiaCompensator(ref velComp); // stabilize the ship so it doesn't spin aimlessly
                 motor.Thrust(velComp);
+                thrustDir = Vector3.zero;
             }
-            // thrustDir keeps its last value, so in the no-target branch the last hunt or flee
-            // direction is still applied.
+            // With no target thrustDir is zero, so the last hunt or flee direction is not applied.
             motor.Thrust(thrustDir);
             // call the motor and give him the direction thrust
             
