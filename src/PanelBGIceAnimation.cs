@@ -46,7 +46,8 @@ public class PanelBGIceAnimation : MonoBehaviour
             if (randomPosition)
             {
                 randomA = Mathf.Lerp(randomA, Random.Range(0, max - min), Time.deltaTime * 20);
-                (transform as RectTransform).anchoredPosition = new Vector2(Random.Range(-img.rectTransform.sizeDelta.x * 0.5f, img.rectTransform.sizeDelta.x * 0.5f), Random.Range(-img.rectTransform.sizeDelta.y * 0.5f, img.rectTransform.sizeDelta.y * 0.5f));
+                if (img != null)
+                    (transform as RectTransform).anchoredPosition = new Vector2(Random.Range(-img.rectTransform.sizeDelta.x * 0.5f, img.rectTransform.sizeDelta.x * 0.5f), Random.Range(-img.rectTransform.sizeDelta.y * 0.5f, img.rectTransform.sizeDelta.y * 0.5f));
             }
         }
 

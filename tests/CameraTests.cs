@@ -1,3 +1,4 @@
+using System.Linq;
 using Example;
 using UnityEngine;
 using VS;
@@ -68,6 +69,17 @@ public class CameraTests
         Game.Run(MouseAt(enemy.transform.position), "click 1");
         var order = Assert.Single(ally.GetComponent<DefaultShipAIController>().targets);
         Assert.Same(enemy.transform, order.transform);
+
+        // A right drag around two hostiles orders an attack on each.
+        var second = Engine.inst.spawner.SpawnEnemyEntryAtPosition(Assets.ships[1], anchor + new Vector3(2, 0, -3), Quaternion.identity);
+        Game.Run("frames 2");
+        Vector3 a = enemy.screenPos, b = second.screenPos;
+        Game.Run("mouse " + (System.Math.Min(a.x, b.x) - 60) + " " + (System.Math.Min(a.y, b.y) - 40));
+        Input.PressMouse(1);
+        Game.Run("frames 1", "mouse " + (System.Math.Max(a.x, b.x) + 60) + " " + (System.Math.Max(a.y, b.y) + 40), "frames 1");
+        Input.ReleaseMouse(1);
+        Game.Run("frames 1");
+        Assert.Equal(new[] { enemy.transform, second.transform }, ally.GetComponent<DefaultShipAIController>().targets.Select(t => t.transform).OrderBy(t => t == second.transform));
     }
 
     // J13: a left drag around a ship above the screen's middle selects it (the box is in top-down pixels, the ship's

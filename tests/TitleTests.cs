@@ -27,6 +27,28 @@ public class TitleTests
         Assert.True(Loop.quit);
     }
 
+    // J1: a menu of four items shows all of them; pressing the mouse on an item that is not the highlighted one fires
+    // only the clicked item (as the button clicks on release).
+    [Fact]
+    public void AllItemsOfAnEvenMenuShowAndAClickFiresOnlyTheClickedItem()
+    {
+        Game.Start();
+        var menu = Object.FindObjectOfType<TitleScreenMenu>();
+        menu.items = menu.items.Take(4).ToArray();
+        Game.Run("frames 30");
+        Assert.All(menu.items, i => Assert.True(i.cg.alpha > 0f, i.displayText));
+
+        var newGame = menu.items[1].instance.gameObject;
+        EventSystem.Point(newGame);
+        Input.PressMouse(0);
+        Game.Run("frames 1");
+        EventSystem.Click(newGame, 0);
+        Input.ReleaseMouse(0);
+        Game.Run("frames 40");
+        Assert.Equal("NewGameMenu", TitleScreenMenu.currentCG.name);
+        Assert.Equal(0f, Object.FindObjectOfType<PlayMenu>().GetComponent<CanvasGroup>().alpha);
+    }
+
     // J2: the dropdown's second option becomes Engine.szenario; Start fades music and menu, loads "main" with a progress
     // bar, and the local player starts with that scenario's money and position.
     [Fact]

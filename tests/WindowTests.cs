@@ -188,6 +188,10 @@ public class WindowTests
         var z = info.shipViewRenderTextureCamera.transform.position.z;
         Game.Run("point ShipPreviewWindow", "scroll 1", "scroll 1", "frames 30");
         Assert.True(info.shipViewRenderTextureCamera.transform.position.z > z + 0.5f);
+
+        info.ShowShip(Assets.ships[0]);
+        Host.Frames(1);
+        Assert.True(preview == null && info.PreviewShip != null);
     }
 
     // J16 rules: the own ship's preview is no live ship (no sensor contact) and, a gun mounted, leaves the live mounts'
@@ -233,6 +237,7 @@ public class WindowTests
         Game.Run("point ComponentShopUI", "point ShopList/Viewport/Content/ItemShopSlot(Clone)", "frames 60");
         Assert.True(image.color.r > 0.99f);
         Assert.Same(cursors.GetProcessed(0), Cursor.current);
+        Assert.False(Cursor.current.dirty);
         EventSystem.Press(image.gameObject, 0);
         Host.Frames(60);
         EventSystem.Release(image.gameObject, 0);
@@ -243,6 +248,25 @@ public class WindowTests
         Game.Run("key Escape");
         Assert.False(shop.Focused());
         Assert.Null(VSWindow.current);
+    }
+
+    // J17: with two windows shown from the start (the dialog on top), F2 hides the dialog: it leaves the stack and
+    // the shop below it is current again.
+    [Fact]
+    public void HidingTheTopWindowMakesTheOneBelowCurrent()
+    {
+        Start();
+        foreach (VSWindow w in new VSWindow[] { ComponentShopUI.inst, ShipSelectionDialog.inst })
+        {
+            var cg = w.GetComponent<CanvasGroup>();
+            cg.alpha = 1;
+            cg.blocksRaycasts = true;
+            VSWindow.StackPush(w);
+        }
+        Game.Run("key F2");
+        Assert.False(ShipSelectionDialog.inst.Focused());
+        Assert.Same(ComponentShopUI.inst, VSWindow.current);
+        Assert.Equal(new VSWindow[] { ComponentShopUI.inst }, VSWindow.stack);
     }
 
     // J17 rules: cursor and sprite textures are recoloured from the inverted texture: neutral grey, enemy red,
@@ -258,6 +282,7 @@ public class WindowTests
         Faction us = Assets.playerFaction, them = Assets.enemyFaction;
 
         var cursors = new Cursors(tex);
+        Assert.DoesNotContain(new[] { cursors.neutral, cursors.enemy, cursors.friendly }, t => t.dirty);
         Assert.Equal(new[] { grey, red, green }, new[] { cursors.neutral, cursors.GetFactioned(us, them), cursors.GetFactioned(us, us) }.Select(t => t.GetPixels()[0]));
         var status = new StatusSprite(tex);
         Assert.Equal(new[] { red, new Color(0, 0.99f, 0.99f), green }, new[] { status.health, status.shields, status.friendly }.Select(s => s.texture.GetPixels()[0]));

@@ -72,6 +72,13 @@ public class WorldTests
         enemy.transform.position = player.ship.transform.position + new Vector3(0, 0, 400);
         Game.Run("frames 60");
         Assert.Equal(MusicStyle.ANTICIPATION, music.currentStyle);
+
+        // A second change within the 3 s fade waits for that fade: the new track starts at the volume it had.
+        enemy.transform.position = player.ship.transform.position + new Vector3(0, 0, 100);
+        var src = music.GetComponent<AudioSource>();
+        for (int i = 0; i < 300 && src.clip.name != "Danger"; i++) Host.Frames(1);
+        Assert.Equal(MusicStyle.DANGER, music.currentStyle);
+        Assert.Equal(1f, src.volume);
     }
 
     // Faster than 100 units/s (here in hyperdrive) with nobody near is travel music; once the player's ship is
@@ -335,6 +342,7 @@ public class WorldTests
         var cam = GameObject.Find("Main Camera").transform;
         var start = cam.eulerAngles;
         var height = line.sizeDelta.y;
+        Example.Build.UI("PanelBG", glow.transform.parent, typeof(PanelBGIceAnimation)); // one without a RawImage
         Game.Run("frames 20", "mouse 0 0", "key S", "key Return", "frames 50");
 
         var ice = glow.GetComponent<PanelBGIceAnimation>();
@@ -350,5 +358,6 @@ public class WorldTests
         Assert.Equal(angle, icon.eulerAngles.z);
         Game.Run("point Start", "frames 100");
         Assert.NotEqual(angle, icon.eulerAngles.z);
+        Assert.False(Game.Logged("PanelBGIceAnimation"));
     }
 }

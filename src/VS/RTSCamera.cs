@@ -510,7 +510,9 @@ namespace VS
             }
             if (boxSelectingRight)
             {
-                // Attack the thing
+                // Attack the thing; without Shift each attacker's list is cleared once, before its
+                // first hostile boxed ship, so it attacks each of them.
+                var cleared = new HashSet<VS.Ships.ShipBehaviour>();
                 foreach (var ship in unitsInSelectBox)
                 {
                     {                        
@@ -519,9 +521,7 @@ namespace VS
                             if (target.ship.faction.isHostileTowards(ship.faction))
                             {
                                 DefaultShipAIController.Target target2 = new DefaultShipAIController.Target(ship.transform, true);
-                                // Without Shift, each hostile boxed ship clears the attacker's
-                                // list again, so only the last matching one remains as its target.
-                                if (!Input.GetKey(KeyCode.LeftShift)) target.ship.GetComponent<DefaultShipAIController>().targets.Clear();
+                                if (!Input.GetKey(KeyCode.LeftShift) && cleared.Add(target.ship)) target.ship.GetComponent<DefaultShipAIController>().targets.Clear();
                                 target.ship.GetComponent<DefaultShipAIController>().targets.Add(target2);
                             }
                         }

@@ -98,7 +98,8 @@ namespace VS.Music {
         }
 
         void PlayChangedStyle() {
-            StartCoroutine(FadeOut(3, PlayCurrentStyle));
+            // A change during a running fade waits for it: that fade ends in the newest style.
+            if (canSwitch) StartCoroutine(FadeOut(3, PlayCurrentStyle));
         }
 
 
@@ -109,6 +110,7 @@ namespace VS.Music {
         /// </summary>
         IEnumerator FadeOut(float fadeTime, UnityAction callback, object[] args = null) {
             float initialVolume = src.volume;
+            canSwitch = false;
             while (src.volume > 0) {
                 src.volume -= initialVolume * Time.deltaTime / fadeTime;
                 yield return new WaitForEndOfFrame();
@@ -116,6 +118,7 @@ namespace VS.Music {
 
             src.Stop();
             src.volume = initialVolume;
+            canSwitch = true;
             callback.DynamicInvoke(args);
         }
 

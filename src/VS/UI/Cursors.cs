@@ -17,18 +17,21 @@ namespace VS.UI
             }
             neutral = new Texture2D(cursor.width, cursor.height, cursor.format, cursor.mipmapCount > 0);
             neutral.SetPixels(n);
+            neutral.Apply();
             for (int i = 0; i < pix.Length; i++)
             {
                 n[i] = new Color((1 - pix[i].r) * 0.99f, (1 - pix[i].g) * 0, (1 - pix[i].b) * 0, pix[i].a);
             }
             enemy = new Texture2D(cursor.width, cursor.height, cursor.format, cursor.mipmapCount > 0);
             enemy.SetPixels(n);
+            enemy.Apply();
             for (int i = 0; i < pix.Length; i++)
             {
                 n[i] = new Color((1 - pix[i].r) * 0, (1 - pix[i].g) * 0.99f, (1 - pix[i].b) * 0, pix[i].a);
             }
             friendly = new Texture2D(cursor.width, cursor.height, cursor.format, cursor.mipmapCount > 0);
             friendly.SetPixels(n);
+            friendly.Apply();
         }
 
         public Texture2D GetFactioned(Faction faction1, Faction faction2)

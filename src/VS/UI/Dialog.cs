@@ -199,7 +199,7 @@ namespace VS.UI{
                 if(cg.alpha < 1){
                     cg.alpha += Time.deltaTime * 4;
                 }else
-                if(cg.alpha > 1){
+                if(cg.alpha >= 1){
                     cg.interactable = true;
                     cg.blocksRaycasts = true;
                     cg.alpha = 1;
@@ -208,7 +208,7 @@ namespace VS.UI{
                 if(cg.alpha > 0){
                     cg.alpha -= Time.deltaTime * 4;
                 }else
-                if(cg.alpha < 0){
+                if(cg.alpha <= 0){
                     cg.interactable = false;
                     cg.blocksRaycasts = false;
                     cg.alpha = 0;

@@ -109,7 +109,7 @@ namespace VS.UI
 				{
 					shieldImage.fillAmount = Mathf.Lerp(shieldImage.fillAmount, 1f - shield.repairTimeout / shield.shield.repairTimeout, Time.deltaTime * 4f);
 				}
-				else if (shieldImage.fillAmount < 0f)
+				else if (shieldImage.fillAmount < 1f)
 				{
 					shieldImage.fillAmount = Mathf.Lerp(shieldImage.fillAmount, 1f - shield.repairTimeout / shield.shield.repairTimeout, Time.deltaTime * 4f);
 				}

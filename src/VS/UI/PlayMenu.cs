@@ -36,12 +36,14 @@ namespace VS.UI
 		/// <summary>
 		/// Ends with a separator, so package and file paths are built by plain concatenation.
 		/// </summary>
-		public static string saveDir = Application.persistentDataPath + Path.DirectorySeparatorChar + "Saves" + Path.DirectorySeparatorChar;
+		public static string saveDir;
 
 
 
 		void Start () 
 		{
+			// The engine allows persistentDataPath only once the behaviour runs, not in initializers.
+			saveDir = Application.persistentDataPath + Path.DirectorySeparatorChar + "Saves" + Path.DirectorySeparatorChar;
 			MakeButtonsInteractable(false);
 
 			saveGameListItems = new List<GameObject>();

@@ -95,9 +95,10 @@ namespace VS.UI
 				{
 					targetImages[i].sprite = clicked ? spriteState[i].pressedSprite : spriteState[i].highlightedSprite;
 				}
-				// Unlike the other handlers, this line has no colorState length check, so
-				// colorState needs at least as many entries as targetImages.
-				currColor[i] = clicked ? colorState[i].pressed : colorState[i].highlighted;
+				if ( colorState.Length > i )
+				{
+					currColor[i] = clicked ? colorState[i].pressed : colorState[i].highlighted;
+				}
 			}
 			// The last argument differs between enter (0) and exit (1).
 			Player.local.wndCursors.ApplyCursor( Player.local.wndCursors._default, 0 );

@@ -147,8 +147,8 @@ namespace VS.UI
 		public void ShowShip ( ShipBehaviour ship )
 		{
 			this.ship = ship;
-			// ShowShip builds a new preview without destroying the old one; only OnMinimize
-			// removes it.
+			// A preview still shown goes before the new one is built.
+			if ( previewShipGameObject != null ) Destroy( previewShipGameObject );
 			CreatePreview( ship );
 			SetPreviewCameraZoom( 1.2f );
 			ShowShipInventory( ship );

@@ -223,9 +223,9 @@ namespace VS.UI {
                     // odd-count layout handle negatives.
                     current = (current - 1) % items.Length;
                 }
-                // A left click anywhere also activates the current item, in addition to the
-                // button's own onClick.
-                if (Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.E) || Input.GetMouseButtonDown(0)) {
+                // A left click off the items also activates the current item; a click on an item
+                // is left to that button's own onClick.
+                if (Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.E) || (Input.GetMouseButtonDown(0) && !Array.Exists(items, i => CustomInputModule.GetPointerEventData(-1).hovered.Contains(i.instance.gameObject)))) {
                     Enter();
                 }
             }
@@ -233,7 +233,7 @@ namespace VS.UI {
             // Even and odd item counts use different layouts: the first half of the items sits at
             // or below the centre, and the second half is stacked above it.
             if(items.Length % 2 == 0) {
-                for(int i = 0; i < items.Length / 2 - 1; i++) {
+                for(int i = 0; i < items.Length / 2; i++) {
                     int diff = Mathf.Abs(i - current);
                     if(i != (items.Length / 2)) {
                         // Alpha target is 1 - sqrt(diff/4). It is 1 at the selection, 0.5 one step

@@ -52,8 +52,7 @@ namespace VS.UI.Windows {
         }
 
         /// <summary>
-        /// This removes index 0, the oldest entry, not the most recently pushed one, and current
-        /// becomes the new first element.
+        /// This removes the most recently pushed entry, and current becomes the new last element.
         /// </summary>
         public static VSWindow StackPop() {
             if(null == stack) {
@@ -61,10 +60,10 @@ namespace VS.UI.Windows {
             }
 
             if(stack.Count > 0) {
-                stack.RemoveAt(0);
+                stack.RemoveAt(stack.Count - 1);
 
                 if(stack.Count > 0) {
-                    current = stack[0];
+                    current = stack[stack.Count - 1];
                 } else {
                     current = null;
                 }
@@ -81,8 +80,9 @@ namespace VS.UI.Windows {
             cg.interactable = false;
             cg.blocksRaycasts = false;
 
+            // Current is the last entry; a window below it only leaves the stack.
             if(removeFromStack) {
-                StackPop();
+                if(current == this) StackPop(); else stack.Remove(this);
             }
 
             // Showing a window turned edge panning off; with no window left it comes back.

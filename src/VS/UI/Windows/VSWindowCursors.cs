@@ -17,8 +17,7 @@ namespace VS.UI.Windows {
 
             /// <summary>
             /// Creates one tinted copy of the texture per entry in colors by multiplying each
-            /// pixel, alpha included. The source texture must be readable. Apply is not called on
-            /// the copies.
+            /// pixel, alpha included. The source texture must be readable.
             /// </summary>
             public void CreateColors() {
                 processed = new Texture2D[colors.Length];
@@ -31,6 +30,7 @@ namespace VS.UI.Windows {
                     }
                     processed[i] = new Texture2D(texture.width, texture.height, texture.format, texture.mipmapCount > 0);
                     processed[i].SetPixels(newPixels);
+                    processed[i].Apply();
                 }
             }
 
