@@ -123,7 +123,8 @@ public class AsteroidGenerator : MonoBehaviour
     void AfterGenerationThread()
     {
         rb = gameObject.AddComponent<Rigidbody>();
-        rb.isKinematic = true;
+        rb.isKinematic = false;
+        rb.useGravity = false;
         rb.angularDrag = 0;
         // Mass grows with the cube of the radius so larger asteroids weigh far more.
         rb.mass = radius * radius * radius * 10 * 51;
@@ -140,6 +141,8 @@ public class AsteroidGenerator : MonoBehaviour
 
 
         meshCollider = gameObject.AddComponent<MeshCollider>();
+        // A moving rigidbody takes only a convex mesh collider.
+        meshCollider.convex = true;
         meshCollider.sharedMesh = mesh;
 
         force = new Vector3((float)r.NextDouble() * 2 - 1, (float)r.NextDouble() * 2 - 1, (float)r.NextDouble() * 2 - 1) * (float)r.NextDouble() * 10;
@@ -177,7 +180,7 @@ public class AsteroidGenerator : MonoBehaviour
                 distortVec += 1f/ (Mathf.Clamp(Mathf.Sqrt((verts[i] - distortsPos[j]).magnitude), 1f, 10f)) * distorts[j]*distortion;
             }
             // Averaged so adding more distortions does not raise the total displacement.
-            distortVec = distortVec * (1f / distorts.Count);
+            distortVec = distortVec * (1f / Math.Max(1, distorts.Count));
 
             verts[i] = new Vector3(verts[i].x + (distortVec.x) + (noiseVec.x), verts[i].y + (distortVec.y) + (noiseVec.y), verts[i].z + (distortVec.z) + (noiseVec.z)) * radius;
 

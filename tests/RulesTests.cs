@@ -344,6 +344,7 @@ public class RulesTests
         Assert.Equal(new[] { 1, 3 }, "a,b,c".GetOccurencesOf(','));
         Assert.Equal(new[] { 1, 3 }, "a+b*c".GetOccurencesOfAll(new[] { '+', '*' }));
         Assert.Equal(new[] { 1, 3 }, "a+b-c".GetOccurencesOfAll(new[] { "+", "-" }));
+        Assert.Equal(new[] { 1, 3, 5 }, "a+b+c-d".GetOccurencesOfAll(new[] { "+", "-" }));
 
         var found = "a=b+c+d".GetOccurencesOfAllDictionarized(new[] { "=", "+", "-" });
         Assert.Equal(new[] { "=", "+" }, found.Keys);

@@ -317,11 +317,15 @@ public class WindowTests
         Assert.DoesNotContain(Debug.history, l => l.StartsWith("[Error]"));
     }
 
-    // J18 rule: a script that ends in its own return compiles (the appended return only warns) and runs.
+    // J18 rule: a script that ends in its own return compiles (the appended return only warns) and runs; so does one
+    // ending in a line comment, with a dynamic assembly loaded.
     [Fact]
     public void ScriptEndingInItsOwnReturnCompiles()
     {
         var script = VoidScript.Compile("return 6 * 7;", null);
+        Assert.Equal(42, script.runMethod.Invoke(script.instance, null));
+        System.AppDomain.CurrentDomain.DefineDynamicAssembly(new System.Reflection.AssemblyName("Dynamic"), System.Reflection.Emit.AssemblyBuilderAccess.Run);
+        script = VoidScript.Compile("return 6 * 7; // the answer", null);
         Assert.Equal(42, script.runMethod.Invoke(script.instance, null));
     }
 }

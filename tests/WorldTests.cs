@@ -181,8 +181,8 @@ public class WorldTests
         return a;
     }
 
-    // J23: the same seed makes the same deformed sphere, another seed another one; each gets its mesh, a collider
-    // on it and a kinematic rigidbody.
+    // J23: the same seed makes the same deformed sphere, another seed another one (also with no distortions); each
+    // gets its mesh, a collider on it and a rigidbody that drifts and spins, with no gravity.
     [Fact]
     public void SeedDecidesTheAsteroidShape()
     {
@@ -190,13 +190,21 @@ public class WorldTests
         var a = Asteroid(7);
         var b = Asteroid(7);
         var c = Asteroid(8);
+        c.distortions = 0;
         Until(() => new[] { a, b, c }.All(x => x.GetComponent<MeshCollider>() != null));
 
         Assert.Equal(a.mesh.vertices, b.mesh.vertices);
         Assert.NotEqual(a.mesh.vertices, c.mesh.vertices);
+        Assert.DoesNotContain(c.mesh.vertices, v => float.IsNaN(v.x));
         Assert.Same(a.mesh, a.GetComponent<MeshFilter>().mesh);
         Assert.Same(a.mesh, a.GetComponent<MeshCollider>().sharedMesh);
-        Assert.True(a.GetComponent<Rigidbody>().isKinematic);
+        var rb = a.GetComponent<Rigidbody>();
+        Host.Frames(1);
+        Vector3 drift = rb.velocity;
+        Host.Frames(5);
+        Assert.NotEqual(Vector3.zero, drift);
+        Assert.Equal(drift, rb.velocity);
+        Assert.NotEqual(Vector3.zero, rb.angularVelocity);
     }
 
     // Vertices that share a place on the base sphere (its seams) still share one on the asteroid: no cracks.
@@ -209,7 +217,8 @@ public class WorldTests
                 if (sphere[i] == sphere[j]) Assert.Equal(v[i], v[j]);
     }
 
-    // The scene's field (a convex unit sphere scaled by 60) holds asteroids inside it, each with its own shape.
+    // The scene's field (a convex unit sphere scaled by 60) places asteroids inside it (they drift from there at their
+    // velocity), each with its own shape.
     [Fact]
     public void FieldAsteroidsEachHaveTheirOwnShapeInsideTheField()
     {
@@ -220,7 +229,7 @@ public class WorldTests
 
         Assert.Equal(9, asteroids.Length);
         Assert.Equal(9, asteroids.Select(a => a.GetComponent<MeshFilter>().mesh.vertices[0]).Distinct().Count());
-        Assert.All(asteroids, a => Assert.InRange(a.transform.localPosition.magnitude, 0f, 60f));
+        Assert.All(asteroids, a => Assert.InRange(a.transform.localPosition.magnitude, 0f, 60f + a.GetComponent<Rigidbody>().velocity.magnitude * Time.time));
         AssertNoCracks(asteroids[0].mesh);
     }
 
@@ -238,10 +247,10 @@ public class WorldTests
         field.generationData.density = 0.01f;
         Host.Frames(1);
         var asteroids = field.GetComponentsInChildren<AsteroidGenerator>();
+        Assert.All(asteroids, a => Assert.InRange(a.transform.localPosition.magnitude, 0f, 60f));
         Until(() => asteroids.All(x => x.GetComponent<MeshCollider>() != null));
 
         Assert.Equal(asteroids.Length, asteroids.Select(a => a.transform.localPosition).Distinct().Count());
-        Assert.All(asteroids, a => Assert.InRange(a.transform.localPosition.magnitude, 0f, 60f));
         Assert.All(asteroids, a => AssertNoCracks(a.mesh));
     }
 

@@ -193,8 +193,10 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         Mesh m_SharedMesh;
+        bool m_Convex;
 
         public Mesh sharedMesh { get { return m_SharedMesh; } set { m_SharedMesh = value; } }
+        public bool convex { get { return m_Convex; } set { m_Convex = value; } }
 
         // World AABB of the mesh bounds (all eight corners transformed).
         internal override Bounds WorldBounds()

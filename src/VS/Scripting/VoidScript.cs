@@ -37,7 +37,10 @@ namespace VS.Scripting{
             //This caused a lot of stuttering
             var currentAssemblies = AppDomain.CurrentDomain.GetAssemblies();
             foreach(var loadedAssembly in currentAssemblies){
-                // References every assembly loaded right now so scripts can use game types.
+                // References every assembly loaded from a file right now so scripts can use game
+                // types; dynamic and in-memory ones (such as earlier scripts) have no file.
+                if(loadedAssembly.IsDynamic || string.IsNullOrEmpty(loadedAssembly.Location))
+                    continue;
                 compilerParams.ReferencedAssemblies.Add(loadedAssembly.Location);
             }
 
@@ -68,9 +71,10 @@ namespace VS.Scripting{
 
             codeBuilder.Append(code); //Code, appended after run command
 
-            // Added after the user code so a script without its own return still compiles; code
-            // that ends with its own return makes this line unreachable.
-            codeBuilder.Append("return null;");
+            // Added on its own line after the user code so a script without its own return still
+            // compiles, even one ending in a line comment; code that ends with its own return makes
+            // this line unreachable.
+            codeBuilder.Append("\nreturn null;");
             codeBuilder.Append("}\n}\n}\n}");
 
             //Compile; the actual compiling process is expensive!

@@ -65,32 +65,32 @@ namespace VS.Utility.String
 		}
 
 		/// <summary>
-		/// Each pass records the first hit of every target in the remaining text, in target order,
-		/// then cuts past a match. Results are not sorted by position.
+		/// Each pass records the nearest hit of any target in the remaining text (the first listed
+		/// on a tie), then cuts past it, so results are sorted by position.
 		/// </summary>
 		public static List<int> GetOccurencesOfAll(this string s, string[] target)
 		{
 			List<int> occurences = new List<int>();
 			int offset = 0;
 			int advance = -1;
+			int nearest = -1;
 			while (true)
 			{
 				for (int i = 0; i < target.Length; i++)
 				{
 					int index = s.IndexOf(target[i]);
-					if (index != -1)
+					if (index != -1 && (nearest == -1 || index < nearest))
 					{
-						occurences.Add(index + offset);
-						if (index > advance)
-						{
-							advance = index + target[i].Length;
-						}
+						nearest = index;
+						advance = index + target[i].Length;
 					}
 				}
 				if (advance == -1)
 				{
 					break;
 				}
+				occurences.Add(nearest + offset);
+				nearest = -1;
 				offset = offset + advance;
 				s = s.Substring(advance);
 				advance = -1;
