@@ -19,6 +19,11 @@ public class TurretBehaviour : MonoBehaviour
         public void Init()
         {
             rot = transform.localEulerAngles;
+            // Euler angles read as 0..360, so an angle just below 0 (-5 reads 355) is taken back
+            // below 0 where that puts it within the clamp range.
+            if (rot.x > maxAngle && rot.x - 360 >= minAngle) rot.x -= 360;
+            if (rot.y > maxAngle && rot.y - 360 >= minAngle) rot.y -= 360;
+            if (rot.z > maxAngle && rot.z - 360 >= minAngle) rot.z -= 360;
         }
 
         public void Rotate(float angle)

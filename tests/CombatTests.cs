@@ -101,6 +101,22 @@ public class CombatTests
         Assert.Equal(1000f - 120f, me.armor);
     }
 
+    // J7: a rocket launched from a ship flying ahead at 250/s starts at the ship's speed less its drop-back (0.8 x its
+    // acceleration of 200: 90/s) and speeds up from there (by 4 a step).
+    [Fact]
+    public void ARocketFromAMovingShipStartsAtItsLaunchSpeed()
+    {
+        ShipBehaviour target;
+        Fight(out target);
+        Game.Run("frames 300");
+        int pod = target.ship.weaponMounts.FindIndex(m => m.MountedWeapon.name.StartsWith("Rocket Pod"));
+        target.GetComponent<Rigidbody>().velocity = target.transform.forward * 250;
+        target.TryShootWeapon(pod, target.transform.position + target.transform.forward * 1000);
+        Host.Frames(1);
+        var rocket = Object.FindObjectOfType<HardProjectileBehaviour>();
+        Assert.Equal(94f, rocket.GetComponent<Rigidbody>().velocity.magnitude, 1);
+    }
+
     // J8: the target's shield (from its loadout: ShieldMount -> Shield.Init -> ShieldBehaviour.Init) sits under its
     // ShieldPivot on the Shield layer. It starts down and comes up after repairTimeout (5 s) at repairStartAmount (10%
     // of 300). Shot to 0 it goes down (its collider off), comes back 5 s later at 30 and regenerates (15/s, slowing
@@ -280,6 +296,27 @@ public class CombatTests
         me.currPower = 5f;
         me.TryShootWeapon(0, target.transform.position);
         Assert.Equal(new object[] { ammo - 1, 15f, 0f }, new object[] { Ammo(me), mount.heat.curr, me.currPower });
+    }
+
+    // The HUD's weapon rows follow the mounted weapons: a weapon set on an armed mount takes the old one's row; one added
+    // to an armed mount while the HUD is not there yet replaces the old one all the same.
+    [Fact]
+    public void WeaponRowsFollowTheMountedWeapons()
+    {
+        ShipBehaviour target;
+        var me = Fight(out target);
+        Game.Run("frames 1");
+        var mounts = me.ship.weaponMounts;
+        var gun = (Weapon)ShipComponent.CreateInstanceFrom(Assets.Component("Chaingun"));
+        mounts[0].MountedWeapon = gun;
+        Assert.Equal(new[] { mounts[1].MountedWeapon, gun }, PlayerShipUI.local.weaponTrackers.Select(w => w.data));
+
+        var hud = PlayerShipUI.local;
+        PlayerShipUI.local = null;
+        var pod = ShipComponent.CreateInstanceFrom(Assets.Component("Rocket Pod"));
+        Assert.True(mounts[1].AddChild(pod));
+        PlayerShipUI.local = hud;
+        Assert.Same(pod, mounts[1].MountedWeapon);
     }
 
     // A ship type whose mount comes with a weapon: the ship's own copy of the weapon is its mount's child (the mount its

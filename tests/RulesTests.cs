@@ -147,6 +147,7 @@ public class RulesTests
         Assert.Same(Assets.playerFaction, DictionarizedScriptableObject.GetByFullName("Faction:Council"));
         Assert.Equal("Faction:Pirates", Assets.enemyFaction.GetFullName());
         Assert.Same(Assets.ships[1], DictionarizedScriptableObject.GetByName("Wraith"));
+        Assert.Same(Assets.Component("Left Gun Mount"), DictionarizedScriptableObject.GetByFullName("WeaponMount:Left Gun Mount"));
         Assert.Equal(new[] { "Chaingun", "Rocket Pod" }, DictionarizedScriptableObject.GetByType(typeof(Weapon)).Select(w => w.name).OrderBy(n => n));
         Assert.All(DictionarizedScriptableObject.GetByType(typeof(VS.Shields.Shield)), s => Assert.IsType<VS.Shields.Shield>(s));
         Assert.Null(DictionarizedScriptableObject.GetByName("Pod"));
@@ -233,15 +234,30 @@ public class RulesTests
         Assert.Empty(d.keys);
         Assert.Empty(d.values);
 
-        // Instances get the current count as id.
+        // Instances get ids counting up from 0; a removed one's id is not handed out again.
         var instances = new Engine.ComponentInstancesDictionary();
         instances.Add(gun);
         instances.Add(ammo);
         Assert.Equal(new uint[] { 0, 1 }, instances.keys);
         Assert.Same(ammo, instances.Get(1));
+        instances.Remove(gun);
+        instances.Add(Assets.Component("Cooler Mk1"));
+        Assert.Equal(new uint[] { 1, 2 }, instances.keys);
     }
 
-    // The whitelist of the example's gun mounts takes guns and missile launchers by type and classification.
+    // Create<T> makes a component of the type and runs its Init with the ship and parent.
+    [Fact]
+    public void CreateMakesAComponentInitialisedWithItsParent()
+    {
+        Game.Start();
+        var mount = Assets.Component("Left Gun Mount");
+        var gun = ShipComponent.Create<Weapon>(null, mount);
+        Assert.IsType<Weapon>(gun);
+        Assert.Same(mount, gun.Parent);
+    }
+
+    // The whitelist of the example's gun mounts takes guns and missile launchers by type and classification; it equals
+    // another entry of its type whose classifications it holds.
     [Fact]
     public void WhitelistAndTypeReferenceMatchByResolvedType()
     {
@@ -251,6 +267,7 @@ public class RulesTests
         Assert.True(weapons.Equals(Assets.Component("Rocket Pod")));
         Assert.False(weapons.Equals(Assets.Component("Cooler Mk1")));
         Assert.False(weapons.Equals((ShipComponent)null));
+        Assert.True(weapons.Equals((object)new ComponentTypeWhiteList(Assets.Component("Rocket Pod"))));
 
         var byName = new SerializedTypeReference { typeName = "VS.Weapons.Weapon" };
         var byType = SerializedTypeReference.FromType(typeof(Weapon));

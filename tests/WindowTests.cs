@@ -51,7 +51,7 @@ public class WindowTests
     // J14: My ship lists the inventory and the mounts (a filled one as its component); a click selects and writes the
     // info, Ctrl adds; a double click opens the cargo (its item's info is still written), Backspace and the middle
     // button go up; dragging the gun onto the free mount moves it there (ReparentMessage) and the list is rebuilt,
-    // the dragged icon having followed the pointer.
+    // the dragged icon having followed the pointer; the HUD's one weapon row is the new mount's.
     [Fact]
     public void EquipmentListSelectsOpensGoesUpAndMovesByDrag()
     {
@@ -87,13 +87,15 @@ public class WindowTests
         Assert.Same(ship.ship.weaponMounts[1], gun.Parent);
         Assert.Same(gun, ship.ship.weaponMounts[1].MountedWeapon);
         Assert.Null(ship.ship.weaponMounts[0].MountedWeapon);
+        Assert.Same(ship.mounts[1], PlayerShipUI.local.weaponTrackers.Single().weaponInst);
         Assert.Equal(new[] { "Cargo Container", "Left Gun Mount", "Chaingun", "Shield Mount", "Utility Mount" }, Names(list));
         Assert.Equal(Input.mousePosition, dragged.icon.rectTransform.anchoredPosition3D);
     }
 
-    // J14 rules: a loadout puts the weapons on the weapon mounts, the shield on the shield mount and the cooler on the
-    // armed mount with the fewest coolers; a mount refuses what its whitelist lacks. Stacks hold at most maxStackSize
-    // (1000 rounds): a stack is topped up only if the amount fits, more is split; removing drains stacks in order.
+    // J14 rules: a loadout puts the weapons on the weapon mounts, the shield on the shield mount (its parent) and the
+    // cooler on the armed mount with the fewest coolers; a mount refuses what its whitelist lacks and shares its heat
+    // with what it takes. Stacks hold at most maxStackSize (1000 rounds): a stack is topped up only if the amount fits,
+    // more is split; removing drains stacks in order; the amount counts every stack.
     [Fact]
     public void MountsTakeWhatTheirWhitelistAllowsAndStacksKeepTheirSize()
     {
@@ -103,15 +105,23 @@ public class WindowTests
         Assert.Equal("Chaingun(Clone)", s.weaponMounts[0].MountedWeapon.name);
         Assert.Equal("Rocket Pod(Clone)", s.weaponMounts[1].MountedWeapon.name);
         Assert.Equal("Shield 1(Clone)", s.mounts[0].MountedComponent.name);
+        Assert.Same(s.mounts[0], s.mounts[0].MountedComponent.Parent);
         Assert.Contains(s.weaponMounts[1].children, c => c.name == "FREEZER!(Clone)");
         Assert.False(s.mounts[1].AddChild(New("Shield 1")));
-        Assert.True(s.mounts[1].AddChild(New("Cooler Mk1")));
+        var cooler = (ShipHeatedComponent)New("Cooler Mk1");
+        Assert.True(s.mounts[1].AddChild(cooler));
+        Assert.Same(s.mounts[1].heat, cooler.heat);
 
         var ammo = Assets.Component("Chaingun 120mm NATO");
         ship.inventory.AddItem(ammo, 2500);
         Assert.Equal(new uint[] { 800, 1000, 1000, 500 }, ship.inventory.items.Select(i => i.amount));
         Assert.True(ship.inventory.RemoveItem(ammo, 1200));
         Assert.Equal(new uint[] { 600, 1000, 500 }, ship.inventory.items.Select(i => i.amount));
+        Assert.Equal(2100u, ship.inventory.GetAmount(ammo));
+        // Shots (RemoveAny) empty a stack, then go on to the next.
+        Assert.True(ship.inventory.RemoveAny(new System.Collections.Generic.List<ShipComponent> { ammo }, 600));
+        Assert.True(ship.inventory.RemoveAny(new System.Collections.Generic.List<ShipComponent> { ammo }, 1));
+        Assert.Equal(new uint[] { 999, 500 }, ship.inventory.items.Select(i => i.amount));
     }
 
     // J15: the shop tab lists the entries with price and stock (an entry left at the default stock shows as

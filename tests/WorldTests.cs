@@ -337,6 +337,13 @@ public class WorldTests
         Game.Run("frames 100");
         Assert.NotEqual(yaw, turret.rotators[0].transform.localEulerAngles.y);
         Assert.Equal(turret.rotators[1].maxAngle, turret.rotators[1].rot.x);
+
+        // A part starting just below 0 within a clamp range around 0 turns on from there.
+        var arm = new TurretBehaviour.Rotator { axisToRotate = Vector3.right, transform = new GameObject("Arm").transform, minAngle = -30, maxAngle = 30 };
+        arm.transform.localEulerAngles = new Vector3(-5, 0, 0);
+        arm.Init();
+        arm.Rotate(1);
+        Assert.Equal(-4f, arm.rot.x, 3);
     }
 
     // The title's effects: the panel glow between min and max, the line's height jitter within 4, the flash light

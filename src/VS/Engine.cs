@@ -205,9 +205,10 @@ namespace VS{
 		[Serializable] public class ComponentAssetDictionary : ComponentDictionary<string>{}
 		[Serializable] public class ComponentInstancesDictionary : ComponentDictionary<uint>{
 
+			uint nextId;
+
 			/// <summary>
-			/// Ids are the current count, so after a removal the next id can repeat one still in
-			/// use.
+			/// Ids count up from 0 and are never handed out again, also after a removal.
 			/// </summary>
 			public void Add(ShipComponent value){
 
@@ -215,7 +216,7 @@ namespace VS{
 					return;
 
 				//Setup id
-				value.id = (uint) keys.Count;
+				value.id = nextId++;
 				
 				//Add
 				keys.Add(value.id);

@@ -58,10 +58,12 @@ namespace VS
         }
         public uint GetAmount(ShipComponent item)
         {
+            // Sums every stack of the item.
+            uint amount = 0;
             for (int i = 0; i < items.Count; i++)
                 if (item == items[i].type)
-                    return items[i].amount;
-            return 0;
+                    amount += items[i].amount;
+            return amount;
         }
 
         public ItemStack FindItem(ShipComponent item)
@@ -138,6 +140,9 @@ namespace VS
                 if (s != null && s.amount >= amount)
                 {
                     s.amount -= amount;
+                    // An emptied stack goes, as in RemoveItem, so FindItem finds the next one.
+                    if (s.amount <= 0)
+                        this.items.Remove(s);
                     return true;
                 }
             }

@@ -128,10 +128,10 @@ namespace VS
 
         public static ShipComponent Create<T>(ShipBehaviour ship, ShipComponent parent) where T : ShipComponent
         {
-            // Init is found by name through reflection; because Init has two overloads,
-            // GetMethod("Init") throws AmbiguousMatchException.
+            // Init is found through reflection by name and by the (ship, parent) overload's
+            // parameters, as Init has two overloads.
             T instance = CreateInstance<T>();
-            var method = instance.GetType().GetMethod("Init");
+            var method = instance.GetType().GetMethod("Init", new[] { typeof(ShipBehaviour), typeof(ShipComponent) });
             method.Invoke(instance, new object[] { ship, parent });
             Debug.Log("CREATED: " + instance.name);
             return instance;
@@ -279,14 +279,21 @@ namespace VS
             // instance, so the shared asset is not put in (or parented to) the inventory.
             ShipComponent c = GetByID(id);
             if (!referenceTypes.Contains(c.GetType()))
+            {
                 c = CreateInstanceFrom(c);
+                // The copy holds the saved children only, not also those it copied from the asset.
+                c.children.Clear();
+            }
 
             int componentsCount = br.ReadInt32();
 
             for (int i = 0; i < componentsCount; i++)
             {
                 ShipComponent read = ReadShipComponent(stream);
-                c.children.Add(read);
+                // A reference type is the shared asset itself, whose own children were saved: they
+                // are read past, not added to it again.
+                if (!referenceTypes.Contains(c.GetType()))
+                    c.children.Add(read);
             }
 
             return c;

@@ -27,6 +27,7 @@ namespace VS
         public override void Init(ShipBehaviour ship, HeatData data)
         {
             this.ship = ship;
+            this.heat = data;
         }
     }
 }

@@ -29,7 +29,7 @@ namespace VS.Heat {
                     // second of cooling costs 0.2 power. Nothing is cooled if the ship lacks the
                     // power.
                     if (target.curr >= target.min && ship.UsePower(rate * dt * (1 / powerEffeciency))) {
-                        if (target.curr < amnt)
+                        if (target.curr < -amnt)
                             target.Add(-target.curr);
                         else
                             target.Add(amnt);

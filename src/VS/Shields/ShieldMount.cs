@@ -12,8 +12,8 @@ namespace VS.Shields
 		#endregion
 	    #region Accessors
 	    /// <summary>
-	    /// Setting a non-null shield also adds it to children, so assigning the same shield twice
-	    /// adds it twice.
+	    /// Setting a non-null shield also parents it here and adds it to children, so assigning
+	    /// the same shield twice adds it twice.
 	    /// </summary>
 	    public Shield Mounted
 		{
@@ -26,6 +26,8 @@ namespace VS.Shields
 				this.mountedComponent = value;
 			    if (this.mountedComponent != null)
 			    {
+			        // As ShipComponent.AddChild does: the old parent drops it first.
+			        this.mountedComponent.SetParent(this);
 			        this.children.Add(this.mountedComponent);
 			    }
 
@@ -55,7 +57,8 @@ namespace VS.Shields
 			}
 		}
 		/// <summary>
-		/// An allowed shield becomes Mounted here, and the base adds it to children again as well.
+		/// An allowed shield becomes Mounted here, which parents it and adds it to children; the
+		/// base finds it listed already and initialises it.
 		/// </summary>
 		public override bool AddChild(ShipComponent newChild)
 		{

@@ -58,7 +58,7 @@ namespace VS.Utility
                     }
                 }
             }
-            return componentType == other.componentType && allowedClassificationsEquals;
+            return componentType.Equals(other.componentType) && allowedClassificationsEquals;
         }
 
         public bool Equals(ShipComponent other)

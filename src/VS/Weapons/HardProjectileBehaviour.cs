@@ -35,6 +35,8 @@ namespace VS.Weapons
       // and acceleration 20, the offset would be 16 but is clamped to 10, giving a start velocity
       // of zero.
       rb.velocity = ownerVel - Vector3.ClampMagnitude(ownerVel.normalized * acceleration * 0.8f, ownerVel.magnitude);
+      // FixedUpdate sets the velocity from currSpeed, so it speeds up from this launch speed ahead.
+      currSpeed = Vector3.Dot(rb.velocity, transform.forward);
     }
 
     private void Update()

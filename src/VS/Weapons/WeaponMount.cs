@@ -19,10 +19,11 @@ namespace VS.Weapons
             set
             {
                 // IsAssignableFrom on the value's type accepts Weapon itself but not its
-                // subclasses. The UI update runs whether or not the value was accepted.
+                // subclasses. The UI update runs whether or not the value was accepted, before it
+                // is mounted, so that it drops the weapon mounted until now.
+                this.AddWeaponToLocalShipUI(value);
                 if (this.IsComponentAllowed(value) && value.GetType().IsAssignableFrom(typeof(Weapon)))
                     this.mountedComponent = value;
-                this.AddWeaponToLocalShipUI(value);
             }
         }
 
@@ -46,7 +47,8 @@ namespace VS.Weapons
             if (this.mountedComponent != null)
             {
                 this.children.Remove(this.mountedComponent);
-                PlayerShipUI.local.RemoveWeaponTracker(this.MountedWeapon);
+                if (PlayerShipUI.local != null)
+                    PlayerShipUI.local.RemoveWeaponTracker(this.MountedWeapon);
             }
             if (PlayerShipUI.local == null)
                 return;
@@ -70,13 +72,26 @@ namespace VS.Weapons
         public override bool RemoveChild(ShipComponent child)
         {
             bool flag = base.RemoveChild(child);
-            if (child.GetType().IsAssignableFrom(typeof(Weapon)))
-                this.AddWeaponToLocalShipUI(null);
+            // The removed weapon's HUD row for this mount goes; the row that a move to another
+            // mount has already given it stays.
+            if (child.GetType().IsAssignableFrom(typeof(Weapon)) && this.ship == Player.local.shipBehaviour && PlayerShipUI.local != null)
+            {
+                var mountData = this.ship.mounts.Find(m => m.spot == this.mountSpot);
+                foreach (var row in PlayerShipUI.local.weaponTrackers.FindAll(w => w.data == child && w.weaponInst == mountData))
+                {
+                    PlayerShipUI.local.weaponTrackers.Remove(row);
+                    DestroyImmediate(row.gameObject);
+                }
+                PlayerShipUI.local.OrganizeWeapons();
+            }
             return flag;
         }
 
         private void OnEnable()
         {
+            // Unity invokes only the most derived OnEnable, so base setup runs only through this
+            // call.
+            base.OnEnable();
         }
     }
 }
