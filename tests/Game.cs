@@ -18,6 +18,7 @@ static class Game
         VS.UI.PlayMenu.saveToLoad = null;
         VS.UI.Windows.VSWindow.current = null;
         VS.UI.Windows.VSWindow.stack.Clear();
+        typeof(VS.Sensor.SensorBehaviour).GetField("nextUpdaterSchedule", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
         Debug.quiet = true;
         Host.Start();
     }
