@@ -24,9 +24,9 @@ namespace Unity
             {
                 // The ushort cast wraps above 65535: 70000 elements send a count of 4464 and only
                 // that many entries.
-                ushort num = (ushort)value.Length;
-                writer.Write(num);
-                for (ushort i = 0; i < num; i = (ushort)(i + 1))
+                ushort count = (ushort)value.Length;
+                writer.Write(count);
+                for (ushort i = 0; i < count; i = (ushort)(i + 1))
                 {
                     writer.Write(value[i]);
                 }
@@ -41,9 +41,9 @@ namespace Unity
             }
             else
             {
-                ushort num = (ushort)value.Length;
-                writer.Write(num);
-                for (ushort i = 0; i < num; i = (ushort)(i + 1))
+                ushort count = (ushort)value.Length;
+                writer.Write(count);
+                for (ushort i = 0; i < count; i = (ushort)(i + 1))
                 {
                     // Packed encoding; the reader must use ReadPackedUInt32 in the same order.
                     writer.WritePackedUInt32(value[i]);
@@ -53,47 +53,47 @@ namespace Unity
 
         public static string[] _ReadArrayString_None(NetworkReader reader)
         {
-            string[] strs;
-            int num = reader.ReadUInt16();
+            string[] result;
+            int count = reader.ReadUInt16();
             // Count 0 gives an empty array, never null.
-            if (num == 0)
+            if (count == 0)
             {
-                strs = new string[0];
+                result = new string[0];
             }
             else
             {
-                string[] str = new string[num];
-                ushort num1 = 0;
-                while (num1 < num)
+                string[] array = new string[count];
+                ushort i = 0;
+                while (i < count)
                 {
-                    str[num1] = reader.ReadString();
-                    num1 = (ushort)(num1 + 1);
+                    array[i] = reader.ReadString();
+                    i = (ushort)(i + 1);
                 }
-                strs = str;
+                result = array;
             }
-            return strs;
+            return result;
         }
 
         public static uint[] _ReadArrayUInt32_None(NetworkReader reader)
         {
-            uint[] num;
-            int num1 = reader.ReadUInt16();
-            if (num1 == 0)
+            uint[] result;
+            int count = reader.ReadUInt16();
+            if (count == 0)
             {
-                num = new uint[0];
+                result = new uint[0];
             }
             else
             {
-                uint[] num2 = new uint[num1];
-                ushort num3 = 0;
-                while (num3 < num1)
+                uint[] array = new uint[count];
+                ushort i = 0;
+                while (i < count)
                 {
-                    num2[num3] = reader.ReadPackedUInt32();
-                    num3 = (ushort)(num3 + 1);
+                    array[i] = reader.ReadPackedUInt32();
+                    i = (ushort)(i + 1);
                 }
-                num = num2;
+                result = array;
             }
-            return num;
+            return result;
         }
     }
 }
