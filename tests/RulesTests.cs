@@ -67,7 +67,7 @@ public class RulesTests
     public void DistanceUnits(DistanceUnit unit, string text, double perRawUnit)
     {
         var c = Distance.GetDistanceUnitConversion(unit);
-        Assert.Equal(text, c.str);
+        Assert.Equal(text, c.symbol);
         Near(perRawUnit, c.modFromVSDist);
     }
 
@@ -83,7 +83,7 @@ public class RulesTests
     public void MassUnits(MassUnit unit, string text, double perRawUnit)
     {
         var c = Mass.GetMassUnitConversion(unit);
-        Assert.Equal(text, c.str);
+        Assert.Equal(text, c.symbol);
         Near(perRawUnit, c.modFromVSMass);
     }
 
@@ -98,7 +98,7 @@ public class RulesTests
     public void SpeedUnits(SpeedUnit unit, string text, double perRawUnit)
     {
         var c = Velocity.GetSpeedUnitConversion(unit);
-        Assert.Equal(text, c.str);
+        Assert.Equal(text, c.symbol);
         Near(perRawUnit, c.modFromMetresPerSecond);
     }
 
@@ -119,8 +119,8 @@ public class RulesTests
     [InlineData("speed", 2e6f, "%LS")]
     public void SmartConversionsPickTheUnitBySize(string family, float raw, string text)
     {
-        string got = family == "distance" ? Distance.GetDistanceSmartConversion(raw).str
-            : family == "mass" ? Mass.GetMassSmartConversion(raw).str : Velocity.GetVelocitySmartConversion(raw).str;
+        string got = family == "distance" ? Distance.GetDistanceSmartConversion(raw).symbol
+            : family == "mass" ? Mass.GetMassSmartConversion(raw).symbol : Velocity.GetVelocitySmartConversion(raw).symbol;
         Assert.Equal(text, got);
     }
 

@@ -750,10 +750,10 @@ namespace VS.Ships {
 	                // chosen speed unit.
 	                speedText.text = string.Format("{0:0.00%} HDS", (spd / VS.VSMath.Math.HDS * 10d));
             	}else{
-					speedText.text = (spd * speedConv.modFromMetresPerSecond).ToString("0.0") + " " + speedConv.str;
+					speedText.text = (spd * speedConv.modFromMetresPerSecond).ToString("0.0") + " " + speedConv.symbol;
 				}
 			}else{
-				speedText.text = "0 " + speedConv.str;
+				speedText.text = "0 " + speedConv.symbol;
 			}
 			UpdateSensor();
         }

@@ -49,7 +49,7 @@ namespace VS.Metrics
 
 		/// <summary>
 		/// Multiply by modFromVSDist; for every unit one raw unit is 10 m. VSMeter is returned
-		/// only on request. An unlisted value yields a null str and 0.
+		/// only on request. An unlisted value yields a null symbol and 0.
 		/// </summary>
 		public static DistanceUnitConversion GetDistanceUnitConversion(DistanceUnit unit)
 		{
@@ -58,37 +58,37 @@ namespace VS.Metrics
 			{
 				case DistanceUnit.Meter:
 				{
-					distanceUnitConversion.str = "m";
+					distanceUnitConversion.symbol = "m";
 					distanceUnitConversion.modFromVSDist = 10f;
 					break;
 				}
 				case DistanceUnit.VSMeter:
 				{
-					distanceUnitConversion.str = "?";
+					distanceUnitConversion.symbol = "?";
 					distanceUnitConversion.modFromVSDist = 1f;
 					break;
 				}
 				case DistanceUnit.Kilometer:
 				{
-					distanceUnitConversion.str = "km";
+					distanceUnitConversion.symbol = "km";
 					distanceUnitConversion.modFromVSDist = 0.01f;
 					break;
 				}
 				case DistanceUnit.Astronomical:
 				{
-					distanceUnitConversion.str = "au";
+					distanceUnitConversion.symbol = "au";
 					distanceUnitConversion.modFromVSDist = 6.684587E-11f;
 					break;
 				}
 				case DistanceUnit.Lightyear:
 				{
-					distanceUnitConversion.str = "ly";
+					distanceUnitConversion.symbol = "ly";
 					distanceUnitConversion.modFromVSDist = 1.05700083E-15f;
 					break;
 				}
 				case DistanceUnit.Parsec:
 				{
-					distanceUnitConversion.str = "pc";
+					distanceUnitConversion.symbol = "pc";
 					distanceUnitConversion.modFromVSDist = 3.240779E-16f;
 					break;
 				}

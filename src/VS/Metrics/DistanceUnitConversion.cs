@@ -2,7 +2,7 @@ namespace VS.Metrics
 {
 	public struct DistanceUnitConversion
 	{
-		public string str;
+		public string symbol;
 
 		public float modFromVSDist;
 	}

@@ -44,7 +44,7 @@ namespace VS.Metrics
 		/// <summary>
 		/// Multiply the raw value by modFromVSMass to get the labelled amount; for every unit one
 		/// raw unit is 10 kg. Gigatonne, VSGram and Solar come only from a direct request. An
-		/// unlisted value returns a null str and 0.
+		/// unlisted value returns a null symbol and 0.
 		/// </summary>
 		public static MassUnitConversion GetMassUnitConversion(MassUnit unit)
 		{
@@ -53,43 +53,43 @@ namespace VS.Metrics
 			{
 				case MassUnit.Gram:
 				{
-					massUnitConversion.str = "g";
+					massUnitConversion.symbol = "g";
 					massUnitConversion.modFromVSMass = 10000f;
 					break;
 				}
 				case MassUnit.Kilogram:
 				{
-					massUnitConversion.str = "kg";
+					massUnitConversion.symbol = "kg";
 					massUnitConversion.modFromVSMass = 10f;
 					break;
 				}
 				case MassUnit.VSGram:
 				{
-					massUnitConversion.str = "?";
+					massUnitConversion.symbol = "?";
 					massUnitConversion.modFromVSMass = 1f;
 					break;
 				}
 				case MassUnit.Tonne:
 				{
-					massUnitConversion.str = "t";
+					massUnitConversion.symbol = "t";
 					massUnitConversion.modFromVSMass = 0.01f;
 					break;
 				}
 				case MassUnit.Megatonne:
 				{
-					massUnitConversion.str = "mt";
+					massUnitConversion.symbol = "mt";
 					massUnitConversion.modFromVSMass = 1E-08f;
 					break;
 				}
 				case MassUnit.Gigatonne:
 				{
-					massUnitConversion.str = "gt";
+					massUnitConversion.symbol = "gt";
 					massUnitConversion.modFromVSMass = 1E-11f;
 					break;
 				}
 				case MassUnit.Solar:
 				{
-					massUnitConversion.str = "M" + '☉';
+					massUnitConversion.symbol = "M" + '☉';
 					massUnitConversion.modFromVSMass = 1f / (1.98892f * Mathf.Pow(10f, 29f));
 					break;
 				}

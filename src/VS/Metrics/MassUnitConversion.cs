@@ -2,7 +2,7 @@ namespace VS.Metrics
 {
 	public struct MassUnitConversion
 	{
-		public string str;
+		public string symbol;
 
 		public float modFromVSMass;
 	}

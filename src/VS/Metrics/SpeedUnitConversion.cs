@@ -2,7 +2,7 @@ namespace VS.Metrics
 {
 	public struct SpeedUnitConversion
 	{
-		public string str;
+		public string symbol;
 
 		public float modFromMetresPerSecond;
 	}

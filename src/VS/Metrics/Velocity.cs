@@ -61,37 +61,37 @@ namespace VS.Metrics
 			{
 				case SpeedUnit.MetresPerSecond:
 				{
-					speedUnitConversion.str = "m/s";
+					speedUnitConversion.symbol = "m/s";
 					speedUnitConversion.modFromMetresPerSecond = 10f;
 					break;
 				}
 				case SpeedUnit.MilesPerHour:
 				{
-					speedUnitConversion.str = "mph";
+					speedUnitConversion.symbol = "mph";
 					speedUnitConversion.modFromMetresPerSecond = 22.3694f;
 					break;
 				}
 				case SpeedUnit.KilometresPerHour:
 				{
-					speedUnitConversion.str = "km/h";
+					speedUnitConversion.symbol = "km/h";
 					speedUnitConversion.modFromMetresPerSecond = 36f;
 					break;
 				}
 				case SpeedUnit.KilometresPerSecond:
 				{
-					speedUnitConversion.str = "km/s";
+					speedUnitConversion.symbol = "km/s";
 					speedUnitConversion.modFromMetresPerSecond = 0.01f;
 					break;
 				}
 				case SpeedUnit.HyperdriveSpeed:
 				{
-					speedUnitConversion.str = "%HDS";
+					speedUnitConversion.symbol = "%HDS";
 					speedUnitConversion.modFromMetresPerSecond = 1000f / (float)VS.VSMath.Math.HDS;
 					break;
 				}
 				case SpeedUnit.Lightspeed:
 				{
-					speedUnitConversion.str = "%LS";
+					speedUnitConversion.symbol = "%LS";
 					speedUnitConversion.modFromMetresPerSecond = 1000f / (float)VS.VSMath.Math.C;
 					break;
 				}

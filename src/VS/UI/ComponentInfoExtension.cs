@@ -33,7 +33,7 @@ namespace VS.UI
                     MassUnitConversion mconv = Mass.GetMassSmartConversion(component.mass);
 
                     yield return callingBehaviour.StartCoroutine(constr.Text("<<<General Info>>>", "Text::Head_Component", TextAnchor.UpperCenter));
-                    yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Mass: {0:0.0} {1}", (component.mass * mconv.modFromVSMass), mconv.str), "Text::Mass"));
+                    yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Mass: {0:0.0} {1}", (component.mass * mconv.modFromVSMass), mconv.symbol), "Text::Mass"));
                     if (typeof(ShipHeatedComponent).IsAssignableFrom(component.GetType()))
                     {
                         ShipHeatedComponent hcomp = component as ShipHeatedComponent;
@@ -63,11 +63,11 @@ namespace VS.UI
                     }
                     yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Ammo: {0}", ammos == string.Empty ? "Power" : ammos)));
                     DistanceUnitConversion dconv = Distance.GetDistanceSmartConversion(w.projectile.maxDist);
-                    yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Max. range: {0:0.0}{1}", (w.projectile.maxDist * dconv.modFromVSDist), dconv.str)));
+                    yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Max. range: {0:0.0}{1}", (w.projectile.maxDist * dconv.modFromVSDist), dconv.symbol)));
                     dconv = Distance.GetDistanceSmartConversion(w.projectile.hitSize);
-                    yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Projectile size: {0:0.00}{1}", (w.projectile.hitSize * dconv.modFromVSDist), dconv.str)));
+                    yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Projectile size: {0:0.00}{1}", (w.projectile.hitSize * dconv.modFromVSDist), dconv.symbol)));
                     SpeedUnitConversion vconv = Velocity.GetVelocitySmartConversion(w.projectile.speed);
-                    yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Projectile speed: {0:0.}{1}", (w.projectile.speed * vconv.modFromMetresPerSecond), vconv.str)));
+                    yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Projectile speed: {0:0.}{1}", (w.projectile.speed * vconv.modFromMetresPerSecond), vconv.symbol)));
                     yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Spread: {0:0.}", w.spread)));
                 }
             }
@@ -101,7 +101,7 @@ namespace VS.UI
                 MassUnitConversion mconv = Mass.GetMassSmartConversion(mass);
 
                 yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Hull: {0:0} / {1:0}", ship.GetHull(), ship.GetMaxHull()), "Text::Hull"));
-                yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Mass: {0:0.0} {1}", (mass * mconv.modFromVSMass), mconv.str), "Text::Mass"));
+                yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Mass: {0:0.0} {1}", (mass * mconv.modFromVSMass), mconv.symbol), "Text::Mass"));
 
                 ShipMotor motor = ship.GetComponent<ShipMotor>();
                 if (motor != null)
@@ -110,7 +110,7 @@ namespace VS.UI
                     yield return callingBehaviour.StartCoroutine(constr.Text("<<<Thruster Info>>>", "Text::Head_Thruster", TextAnchor.UpperCenter));
                     yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Power usage: {0:0.00}/Thrust", ship.ship.thrusterPowerConsumption), "Text::Thrust::Power"));
                     SpeedUnitConversion vconv = Velocity.GetVelocitySmartConversion(motor.customSpeedLimit.forward);
-                    yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Battle speed: {0:0} {1}\n", (motor.customSpeedLimit.forward * vconv.modFromMetresPerSecond), vconv.str), "Text::Thrust::Speed"));
+                    yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Battle speed: {0:0} {1}\n", (motor.customSpeedLimit.forward * vconv.modFromMetresPerSecond), vconv.symbol), "Text::Thrust::Speed"));
                     yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Forward thrust: {0:0}({1:0.0})", ship.ship.thrust.forward, ship.ship.thrust.forward / mass), "Text::Thrust::F"));
                     yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Backward thrust: {0:0}({1:0.0})", ship.ship.thrust.backward, ship.ship.thrust.backward / mass), "Text::Thrust::B"));
                     yield return callingBehaviour.StartCoroutine(constr.Text(string.Format("Left thrust: {0:0}({1:0.0})", ship.ship.thrust.left, ship.ship.thrust.left / mass), "Text::Thrust::L"));

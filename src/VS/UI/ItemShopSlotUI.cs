@@ -26,7 +26,7 @@ namespace VS.UI
 			MassUnitConversion conversion = Mass.GetMassUnitConversion(MassUnit.Kilogram);
 			// Shop weight covers the whole bought bundle: mass times quantityBought, converted to
 			// kilograms.
-			weightText.text = string.Format("{0:0.0} {1}", component.mass * (float)entry.quantityBought * conversion.modFromVSMass, conversion.str);
+			weightText.text = string.Format("{0:0.0} {1}", component.mass * (float)entry.quantityBought * conversion.modFromVSMass, conversion.symbol);
 			parentNameText.text = component.Parent == null ? string.Empty : component.Parent.name.Replace("(Clone)", string.Empty);
 			priceText.text = entry.cost.ToString();
 		}

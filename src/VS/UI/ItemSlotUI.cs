@@ -108,11 +108,11 @@ namespace VS.UI
 			// weight is not multiplied by it.
 			if (amount <= 1 || amount == int.MaxValue)
 			{
-				weightText.text = string.Format("{0:0.0} {1}", component.mass * conversion.modFromVSMass, conversion.str);
+				weightText.text = string.Format("{0:0.0} {1}", component.mass * conversion.modFromVSMass, conversion.symbol);
 			}
 			else
 			{
-				weightText.text = string.Format("{0:0.0} {1}", component.mass * (float)amount * conversion.modFromVSMass, conversion.str);
+				weightText.text = string.Format("{0:0.0} {1}", component.mass * (float)amount * conversion.modFromVSMass, conversion.symbol);
 			}
 			parentNameText.text = component.Parent == null ? string.Empty : component.Parent.name.Replace("(Clone)", string.Empty);
 		}
