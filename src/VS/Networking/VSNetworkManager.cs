@@ -74,7 +74,7 @@ namespace VS.Networking
 
         public override void OnServerAddPlayer(NetworkConnection conn, short playerControllerId)
         {
-            var player = (GameObject)Instantiate(playerPrefab, Vector3.zero, Quaternion.identity);
+            var player = Instantiate(playerPrefab, Vector3.zero, Quaternion.identity);
 
             NetworkServer.AddPlayerForConnection(conn, player, playerControllerId);
             var playerScript = player.GetComponent<Player>();
