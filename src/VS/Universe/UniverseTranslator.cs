@@ -30,11 +30,11 @@ namespace VS.Universe
             if (Camera.main.transform.position.magnitude > chunkSize)
             {
                 Debug.Log("Universe has to move!");
-                Vector3 dist = Player.local.ship.transform.position;
+                Vector3 offset = Player.local.ship.transform.position;
 
                 // The whole universe moves by the ship's offset, then camera and ship shift so
                 // they keep their place relative to it.
-                transform.Translate(-dist);
+                transform.Translate(-offset);
 
                 Camera.main.transform.position -= Player.local.ship.transform.position;
                 Player.local.ship.transform.position = Vector3.zero;

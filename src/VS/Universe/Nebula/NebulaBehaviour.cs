@@ -121,27 +121,27 @@ namespace VS.Universe.Nebula
             {
                 parent.gameObject.SetActive(true);
             }
-            ParticleSystem[] sms = parent.GetComponents<ParticleSystem>();
+            ParticleSystem[] systems = parent.GetComponents<ParticleSystem>();
 
-            foreach (ParticleSystem sm in sms)
+            foreach (ParticleSystem system in systems)
             {
-                if (sm.enableEmission != enabled && enabled)
+                if (system.enableEmission != enabled && enabled)
                 {
-                    if (sm.playOnAwake)
+                    if (system.playOnAwake)
                     {
                         // Prewarms with half the maximum particles so the effect does not start
                         // empty.
-                        sm.Emit(sm.maxParticles / 2);
+                        system.Emit(system.maxParticles / 2);
                     }
-                    sm.Play();
+                    system.Play();
                 }
 
-                if (!enabled && sm.enableEmission)
+                if (!enabled && system.enableEmission)
                 {
-                    sm.Stop();
+                    system.Stop();
                 }
 
-                sm.enableEmission = enabled;
+                system.enableEmission = enabled;
             }
 
             for (var i = 0; i < parent.childCount; i++)
@@ -155,22 +155,22 @@ namespace VS.Universe.Nebula
         {
             if (Camera.main != null)
             {
-                float dist;
+                float radiusRatio;
 
 
                 // Ratio of nebula radius to camera distance: above 1 means the camera is inside
                 // the radius, below 1 outside.
-                dist = outerTotal.shape.radius / Vector3.Distance(Camera.main.transform.position, transform.position);
+                radiusRatio = outerTotal.shape.radius / Vector3.Distance(Camera.main.transform.position, transform.position);
 
 
 
                 // Outside the nebula: inner effects and fog are turned off.
-                if (Mathf.Abs(dist) < 1)
+                if (Mathf.Abs(radiusRatio) < 1)
                 {
                     EnableAllParticleSystemEmissionDownwards(inner.transform, false);
                     EnableAllParticleSystemEmissionDownwards(innerParentToCamera.transform, false);
 
-                    dist = 0;
+                    radiusRatio = 0;
                     RenderSettings.fog = false;
                     if (fog != null) Destroy(fog);
                 }
@@ -179,7 +179,7 @@ namespace VS.Universe.Nebula
                     
                     // Inner particles start only once the camera is some way inside, scaled by 50
                     // over the radius; e.g. radius 500 needs a ratio above 1.1.
-                    if (Mathf.Abs(dist) > 1+50/(outerTotal.shape.radius))
+                    if (Mathf.Abs(radiusRatio) > 1+50/(outerTotal.shape.radius))
                     {
                         ParentInner();
                         EnableAllParticleSystemEmissionDownwards(inner.transform, true);
@@ -202,7 +202,7 @@ namespace VS.Universe.Nebula
                     }
                     RenderSettings.fog = true;
                     // Fog rises with depth into the nebula, capped at 1 by Clamp01.
-                    float fogFac = Mathf.Clamp01(Mathf.Sqrt((Mathf.Abs(dist) - 1) * (outerTotal.shape.radius * 0.00008f)));
+                    float fogFac = Mathf.Clamp01(Mathf.Sqrt((Mathf.Abs(radiusRatio) - 1) * (outerTotal.shape.radius * 0.00008f)));
                     // Outer alpha floors at 0.01 so the gradient key never reaches zero.
                     SetOuterAlpha(Mathf.Clamp(1f - fogFac * 1.1f, 0.01f, 1f));
                     fog.d = fogFac * farMaxDensity - 0.001f;
