@@ -114,8 +114,7 @@ namespace VS.Scripting{
             string[] operators = script.Operators();
             StringOccurenceDictionary stringOccurences = StringUtils.GetOccurencesOfAllDictionarized(this.code, operators);
 
-            ExecutionResult result = IsValidAssignment(stringOccurences);
-                return result;
+            return IsValidAssignment(stringOccurences);
             
         }
 
@@ -132,10 +131,10 @@ namespace VS.Scripting{
                 //Valid, as one single assignOperator can be at end
 
                 //Check if all other operators are prior to index of last assign operator
-                foreach(var j in operatorOccurences){
+                foreach(var entry in operatorOccurences){
                     // Only the first occurrence of each other operator is checked, and "=+" style
                     // operators start before their '='.
-                    if(j.Key != VoidScriptDefinition.assignOperator+string.Empty && j.Value[0] < assignOperatorIndex){
+                    if(entry.Key != VoidScriptDefinition.assignOperator+string.Empty && entry.Value[0] < assignOperatorIndex){
                         return ExecutionResult.INVALID_LEFT_SIDE_ASSIGNMENT;
                     }
                 }
