@@ -12,9 +12,9 @@ namespace VS.Utility.String
 		/// <summary>
 		/// Looks up a character through its one-character string key.
 		/// </summary>
-		public bool TryGetValue(char c, out List<int> l)
+		public bool TryGetValue(char c, out List<int> occurences)
 		{
-			return TryGetValue(string.Empty + c, out l);
+			return TryGetValue(string.Empty + c, out occurences);
 		}
 	}
 }

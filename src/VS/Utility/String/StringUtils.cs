@@ -102,12 +102,12 @@ namespace VS.Utility.String
 		/// Keys only the targets that occur. A matching target listed twice throws on the second
 		/// Add.
 		/// </summary>
-		public static StringOccurenceDictionary GetOccurencesOfAllDictionarized(this string ss, string[] target)
+		public static StringOccurenceDictionary GetOccurencesOfAllDictionarized(this string s, string[] target)
 		{
 			StringOccurenceDictionary stringOccurenceDictionary = new StringOccurenceDictionary();
 			for (int i = 0; i < target.Length; i++)
 			{
-				List<int> occurencesOf = GetOccurencesOf(ss, target[i]);
+				List<int> occurencesOf = GetOccurencesOf(s, target[i]);
 				if (occurencesOf.Count > 0)
 				{
 					stringOccurenceDictionary.Add(target[i], occurencesOf);
