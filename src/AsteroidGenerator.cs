@@ -66,18 +66,18 @@ public class AsteroidGenerator : MonoBehaviour
             {
                 if (mesh.vertices[i] == mesh.vertices[j] && i != j)
                 {
-                    var f = res.Find(d => d.vertexID == i);
-                    if (f == null)
+                    var sameVertex = res.Find(d => d.vertexID == i);
+                    if (sameVertex == null)
                     {
-                        f = new SameVertexData();
-                        f.vertexID = i;
-                        f.similarVertexID = new List<int>();
-                        f.similarVertexID.Add(j);
-                        res.Add(f);
+                        sameVertex = new SameVertexData();
+                        sameVertex.vertexID = i;
+                        sameVertex.similarVertexID = new List<int>();
+                        sameVertex.similarVertexID.Add(j);
+                        res.Add(sameVertex);
                     }
                     else
                     {
-                        f.similarVertexID.Add(j);
+                        sameVertex.similarVertexID.Add(j);
                     }
                 }
             }
