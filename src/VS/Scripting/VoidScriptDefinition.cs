@@ -28,22 +28,22 @@ namespace VS.Scripting{
         //Creates full set of operands
         public static void SetupOperators(){
 
-            List<string> operandList = new List<string>();
+            List<string> operatorList = new List<string>();
 
             //=
-            operandList.Add(assignOperator+string.Empty);
+            operatorList.Add(assignOperator+string.Empty);
 
             //->
-            operandList.Add(referenceOperator);
+            operatorList.Add(referenceOperator);
 
             //Math with and without assign op in front; "+", "=+"; "-", "=-"; "/", "=/"; "*", "=*"; "^", "=^"
             foreach(char c in mathOperators){
-                operandList.Add(c+string.Empty);
-                operandList.Add(assignOperator+string.Empty+c);
+                operatorList.Add(c+string.Empty);
+                operatorList.Add(assignOperator+string.Empty+c);
             }
 
             //Cast
-            operators = operandList.ToArray();
+            operators = operatorList.ToArray();
 
         }
 
