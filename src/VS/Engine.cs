@@ -65,7 +65,7 @@ namespace VS{
 			// Saves go under Saves/<local player name>/ with a timestamp file name, so every save
 			// makes a new file.
 			var path = Application.persistentDataPath+Path.DirectorySeparatorChar+"Saves"+Path.DirectorySeparatorChar+Player.local.name+Path.DirectorySeparatorChar+string.Format("{0:yyyyy-MM-dd-HH-mm-ss}", DateTime.Now)+".vss";
-			SaveGame save = SaveGame.WriteToFile(path);
+			SaveGame.WriteToFile(path);
 			lastSavedGame = path;
 			// Written here too: at quit, Engine.OnDestroy may run before the player's OnDestroy saves.
 			WriteSettings();
@@ -186,9 +186,7 @@ namespace VS{
 
 		public override bool OnSerialize(NetworkWriter writer, bool forceAll){
 
-					bool result = false;
-
-					return result;
+					return false;
 
 		}
 
@@ -298,11 +296,11 @@ namespace VS{
 				RemoveAt(i);
 			}
 
-			public void RemoveAt(int id){
+			public void RemoveAt(int index){
 
 				//Remove
-				values.RemoveAt(id);
-				keys.RemoveAt(id);
+				values.RemoveAt(index);
+				keys.RemoveAt(index);
 
 			}
 
