@@ -216,9 +216,9 @@ namespace VS{
         /// <summary>
         /// Takes the prefab as its key; a full pool grows before it hands out an instance.
         /// </summary>
-        public static GameObject Instantiate(GameObject pooled){
+        public static GameObject Instantiate(GameObject prefab){
             
-            var pool = GetPool(pooled);
+            var pool = GetPool(prefab);
             var fromPool = pool.GetAvailable();
 
             fromPool.SetActive(true);
