@@ -37,7 +37,7 @@ namespace VS
         /// </summary>
         public List<int> GetPath()
         {
-            List<int> list = new List<int>();
+            List<int> path = new List<int>();
             var currComponent = this;
 
             while (currComponent != null)
@@ -59,7 +59,7 @@ namespace VS
                     break;
                 }
 
-                list.Add(index);
+                path.Add(index);
 
                 if (currComponent.GetType() == typeof(Inventory))
                 {
@@ -69,7 +69,7 @@ namespace VS
                 currComponent = currComponent.parent;
             }
 
-            return list;
+            return path;
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace VS
         /// </summary>
         public static string PathToString(List<int> path, ShipComponent resolveOn)
         {
-            var str = string.Empty;
+            var pathText = string.Empty;
 
             var currComponent = resolveOn;
 
@@ -88,12 +88,12 @@ namespace VS
             {
                 var deeper = currComponent.children[path[i]];
 
-                str = Path.Combine(str, deeper.name);
+                pathText = Path.Combine(pathText, deeper.name);
 
                 currComponent = deeper;
             }
 
-            return str;
+            return pathText;
         }
 
         /// <summary>
@@ -106,9 +106,7 @@ namespace VS
 
             for (int i = 0; i < path.Count; i++)
             {
-                var deeper = currComponent.children[path[i]];
-
-                currComponent = deeper;
+                currComponent = currComponent.children[path[i]];
             }
 
             return currComponent;
@@ -277,26 +275,26 @@ namespace VS
             
             // As a bought item is, a component of a type that is not a reference type is a new
             // instance, so the shared asset is not put in (or parented to) the inventory.
-            ShipComponent c = GetByID(id);
-            if (!referenceTypes.Contains(c.GetType()))
+            ShipComponent component = GetByID(id);
+            if (!referenceTypes.Contains(component.GetType()))
             {
-                c = CreateInstanceFrom(c);
+                component = CreateInstanceFrom(component);
                 // The copy holds the saved children only, not also those it copied from the asset.
-                c.children.Clear();
+                component.children.Clear();
             }
 
             int componentsCount = br.ReadInt32();
 
             for (int i = 0; i < componentsCount; i++)
             {
-                ShipComponent read = ReadShipComponent(stream);
+                ShipComponent child = ReadShipComponent(stream);
                 // A reference type is the shared asset itself, whose own children were saved: they
                 // are read past, not added to it again.
-                if (!referenceTypes.Contains(c.GetType()))
-                    c.children.Add(read);
+                if (!referenceTypes.Contains(component.GetType()))
+                    component.children.Add(child);
             }
 
-            return c;
+            return component;
         }
     }
 }
