@@ -63,11 +63,9 @@ namespace VS
 				return true;
 			}
 
-			bool ret = (allowedComponentTypes.FindIndex ((ComponentTypeWhiteList a) => {
-				return a.Equals (component);
+			return (allowedComponentTypes.FindIndex ((ComponentTypeWhiteList entry) => {
+				return entry.Equals (component);
 			}) >= 0);
-
-			return ret;
 		}
 		#endregion
 		#region PublicMethods
@@ -158,12 +156,9 @@ namespace VS
 			}
 
 			
-			bool ret = (mountedComponentTypes.FindIndex ((ComponentTypeWhiteList a) => {
-				return a.Equals (component);
+			return (mountedComponentTypes.FindIndex ((ComponentTypeWhiteList entry) => {
+				return entry.Equals (component);
 			}) >= 0);
-
-			
-			return ret;
 		}
 
 		public override bool AddChild(ShipComponent newChild)
@@ -189,7 +184,7 @@ namespace VS
 
         public override bool RemoveChild(ShipComponent child)
         {
-            bool ret = base.RemoveChild(child);
+            bool removed = base.RemoveChild(child);
 
             // Matches by id, so another instance with the same id also clears the mount.
             if (this.MountedComponent != null && child != null && this.MountedComponent.id == child.id)
@@ -197,7 +192,7 @@ namespace VS
                 this.MountedComponent = null;
             }
 
-            return ret;
+            return removed;
         }
 
 		#endregion

@@ -70,7 +70,7 @@ namespace VS.Shields
 		}
 	    public override bool RemoveChild(ShipComponent child)
 	    {
-	        bool ret = base.RemoveChild(child);
+	        bool removed = base.RemoveChild(child);
 
             // Only an exact Shield type clears Mounted; subclasses of Shield stay mounted.
             if (child.GetType() == typeof(Shield))
@@ -78,7 +78,7 @@ namespace VS.Shields
                 this.Mounted = null;
             }
 
-            return ret;
+            return removed;
 	    }
 		#endregion
 	}

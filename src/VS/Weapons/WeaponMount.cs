@@ -71,7 +71,7 @@ namespace VS.Weapons
 
         public override bool RemoveChild(ShipComponent child)
         {
-            bool flag = base.RemoveChild(child);
+            bool removed = base.RemoveChild(child);
             // The removed weapon's HUD row for this mount goes; the row that a move to another
             // mount has already given it stays.
             if (child.GetType().IsAssignableFrom(typeof(Weapon)) && this.ship == Player.local.shipBehaviour && PlayerShipUI.local != null)
@@ -84,7 +84,7 @@ namespace VS.Weapons
                 }
                 PlayerShipUI.local.OrganizeWeapons();
             }
-            return flag;
+            return removed;
         }
 
         private void OnEnable()
