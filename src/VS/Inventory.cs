@@ -49,10 +49,10 @@ namespace VS
             }
             return false;
         }
-        public bool Contains(ShipComponent o)
+        public bool Contains(ShipComponent item)
         {
             for (int i = 0; i < items.Count; i++)
-                if (o == items[i].type && items[i].amount > 0)
+                if (item == items[i].type && items[i].amount > 0)
                     return true;
             return false;
         }
@@ -84,14 +84,14 @@ namespace VS
 
         public void Write(Stream stream)
         {
-            BinaryWriter br = new BinaryWriter(stream);
+            BinaryWriter bw = new BinaryWriter(stream);
             // Format: an Int32 count, then per stack a UInt32 amount followed by the component's
             // own data. Read must mirror this order.
-            br.Write(items.Count);
+            bw.Write(items.Count);
             Debug.Log("Saving " + items.Count + " items.");
             for (int i = 0; i < items.Count; i++)
             {
-                br.Write(items[i].amount);
+                bw.Write(items[i].amount);
                 items[i].type.Write(stream);
             }
         }
@@ -103,9 +103,9 @@ namespace VS
             for (int i = 0; i < itemCount; i++)
             {
                 uint amount = br.ReadUInt32();
-                ShipComponent c = ShipComponent.ReadShipComponent(stream);
+                ShipComponent item = ShipComponent.ReadShipComponent(stream);
                 // Loaded stacks are merged through AddItem, so stacks may be regrouped on load.
-                AddItem(c, amount);
+                AddItem(item, amount);
             }
         }
 
@@ -134,15 +134,15 @@ namespace VS
         {
             // Takes the whole amount from a single stack; amounts spread across several stacks do
             // not satisfy it.
-            foreach (var i in items)
+            foreach (var item in items)
             {
-                var s = FindItem(i);
-                if (s != null && s.amount >= amount)
+                var stack = FindItem(item);
+                if (stack != null && stack.amount >= amount)
                 {
-                    s.amount -= amount;
+                    stack.amount -= amount;
                     // An emptied stack goes, as in RemoveItem, so FindItem finds the next one.
-                    if (s.amount <= 0)
-                        this.items.Remove(s);
+                    if (stack.amount <= 0)
+                        this.items.Remove(stack);
                     return true;
                 }
             }
@@ -155,17 +155,17 @@ namespace VS
             // Drains matching stacks in list order until the amount is covered; false if they run
             // out, with the earlier stacks already removed.
             while (amount > 0) {
-                ItemStack s = items.Find(stack => { return stack.type == component; });
-                if (s == null)
+                ItemStack found = items.Find(stack => { return stack.type == component; });
+                if (found == null)
                     return false;
-                if (s.amount < amount) {
-                    amount -= s.amount;
-                    items.Remove(s);
+                if (found.amount < amount) {
+                    amount -= found.amount;
+                    items.Remove(found);
                 }
                 else {
-                    s.amount -= amount;
-                    if (s.amount <= 0)
-                        items.Remove(s);
+                    found.amount -= amount;
+                    if (found.amount <= 0)
+                        items.Remove(found);
                     return true;
                 }
             }
@@ -175,8 +175,8 @@ namespace VS
         public float GetMass()
         {
             float mass = 0;
-            foreach(var i in items) 
-                mass += i.type.mass * i.amount;
+            foreach(var stack in items) 
+                mass += stack.type.mass * stack.amount;
             return mass;
         }
 
