@@ -66,7 +66,7 @@ namespace VS.Weapons
       collider.enabled = false;
       if (projectile.prefabOnHit != null)
       {
-        GameObject deathEff = Instantiate(projectile.prefabOnHit, transform.position, Quaternion.LookRotation(transform.forward)) as GameObject;
+        GameObject deathEff = Instantiate(projectile.prefabOnHit, transform.position, Quaternion.LookRotation(transform.forward));
         // Parenting to the hit transform makes the effect follow the object it struck.
         deathEff.transform.SetParent(who, true);
         deathEff.transform.rotation = Quaternion.LookRotation(transform.forward);

@@ -87,7 +87,7 @@ namespace VS.Weapons
       {
         if (projectile.prefabOnHit != null)
         {
-          GameObject deathEff = Instantiate(projectile.prefabOnHit, hits[0].point, Quaternion.LookRotation(hits[0].normal)) as GameObject;
+          GameObject deathEff = Instantiate(projectile.prefabOnHit, hits[0].point, Quaternion.LookRotation(hits[0].normal));
           // The effect is aligned to the surface normal and parented to the collider it hit.
           deathEff.transform.SetParent(hits[0].collider.transform, true);
           deathEff.transform.rotation = Quaternion.LookRotation(hits[0].normal);
