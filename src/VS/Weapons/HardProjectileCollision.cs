@@ -16,12 +16,12 @@ namespace VS.Weapons
 
     }
 
-    private void OnCollisionEnter(Collision c)
+    private void OnCollisionEnter(Collision collision)
     {
       // Contacts within the first 0.08 seconds are ignored, so the projectile does not detonate on
       // the ship that launched it.
       if (behaviour.lifeTime > 0.08f)
-        behaviour.Detonate(c.transform);
+        behaviour.Detonate(collision.transform);
     }
   }
 }

@@ -137,10 +137,10 @@ namespace VS.Weapons
       Quaternion look = Quaternion.LookRotation(lookDir.normalized);
       Vector3 diff = Vector3.Cross(transform.forward, lookDir.normalized);
       if (diff.magnitude > 1) diff.Normalize();
-      float test = Vector3.Dot(transform.forward, (lookDir));
+      float forwardDist = Vector3.Dot(transform.forward, (lookDir));
       // Turns only when the target is off the nose; within about 0.1% of straight ahead, the
       // angular velocity is left as it is.
-      if (test * 1.001f < lookDir.magnitude)
+      if (forwardDist * 1.001f < lookDir.magnitude)
       {
         var d = diff;
         var vel = new Vector3(
@@ -163,13 +163,13 @@ namespace VS.Weapons
       {
         // Shield layer objects must carry ShieldLinkDamageBehaviour; the shield flashes even when
         // no damage follows.
-        var sh = who.GetComponent<ShieldLinkDamageBehaviour>();
-        sh.shieldBehaviour.Hit();
+        var shieldLink = who.GetComponent<ShieldLinkDamageBehaviour>();
+        shieldLink.shieldBehaviour.Hit();
         if (owner != null &&
               projectile != null &&
               weapon != null &&
-        sh.ship.GetHull() > 0)
-          sh.ship.Damage(ownerShipBehaviour, weapon, projectile, weapon.damage, false);
+        shieldLink.ship.GetHull() > 0)
+          shieldLink.ship.Damage(ownerShipBehaviour, weapon, projectile, weapon.damage, false);
       }
       else
       {
@@ -210,9 +210,8 @@ namespace VS.Weapons
 
     public override bool OnSerialize(NetworkWriter writer, bool forceAll)
     {
-      bool dirty = default(bool);
       // Writes nothing; projectiles sync no state over the network.
-      return dirty;
+      return false;
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState)
