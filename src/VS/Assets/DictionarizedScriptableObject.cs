@@ -27,26 +27,24 @@ namespace VS.Assets
             {
                 DictionarizedScriptableObject.dictionary = new Dictionary<string, DictionarizedScriptableObject>();
             }
-            string name = string.Concat(base.GetType().Name, ":", base.name);
+            string key = string.Concat(base.GetType().Name, ":", base.name);
             // First registration wins; a later asset with the same key is not stored.
-            if (!DictionarizedScriptableObject.dictionary.ContainsKey(name))
+            if (!DictionarizedScriptableObject.dictionary.ContainsKey(key))
             {
-                DictionarizedScriptableObject.dictionary.Add(name, this);
+                DictionarizedScriptableObject.dictionary.Add(key, this);
             }
         }
 
         public static List<DictionarizedScriptableObject> GetByType(Type type)
         {
             List<DictionarizedScriptableObject> dictionarizedScriptableObjects = new List<DictionarizedScriptableObject>();
-            Dictionary<string, DictionarizedScriptableObject>.Enumerator enumerator = DictionarizedScriptableObject.dictionary.GetEnumerator();
-            while (enumerator.MoveNext())
+            foreach (KeyValuePair<string, DictionarizedScriptableObject> entry in DictionarizedScriptableObject.dictionary)
             {
-                KeyValuePair<string, DictionarizedScriptableObject> current = enumerator.Current;
                 // The type part of the key must match whole. Subclass assets are keyed by their own
                 // type name, so asking for a base type does not find them.
-                if (current.Key.StartsWith(type.Name + ":"))
+                if (entry.Key.StartsWith(type.Name + ":"))
                 {
-                    dictionarizedScriptableObjects.Add(current.Value);
+                    dictionarizedScriptableObjects.Add(entry.Value);
                 }
             }
             return dictionarizedScriptableObjects;
@@ -54,15 +52,13 @@ namespace VS.Assets
 
         public static DictionarizedScriptableObject GetByName(string name)
         {
-            Dictionary<string, DictionarizedScriptableObject>.Enumerator enumerator = DictionarizedScriptableObject.dictionary.GetEnumerator();
-            while (enumerator.MoveNext())
+            foreach (KeyValuePair<string, DictionarizedScriptableObject> entry in DictionarizedScriptableObject.dictionary)
             {
-                KeyValuePair<string, DictionarizedScriptableObject> current = enumerator.Current;
                 // The name part of the key must match whole. With several types holding that name,
                 // the result depends on dictionary enumeration order.
-                if (current.Key.EndsWith(":" + name))
+                if (entry.Key.EndsWith(":" + name))
                 {
-                    return current.Value;
+                    return entry.Value;
                 }
             }
             return null;
@@ -70,14 +66,12 @@ namespace VS.Assets
 
         public static DictionarizedScriptableObject GetByFullName(string name)
         {
-            Dictionary<string, DictionarizedScriptableObject>.Enumerator enumerator = DictionarizedScriptableObject.dictionary.GetEnumerator();
-            while (enumerator.MoveNext())
+            foreach (KeyValuePair<string, DictionarizedScriptableObject> entry in DictionarizedScriptableObject.dictionary)
             {
-                KeyValuePair<string, DictionarizedScriptableObject> current = enumerator.Current;
                 // Exact key comparison, such as "Weapon:Laser".
-                if (current.Key == name)
+                if (entry.Key == name)
                 {
-                    return current.Value;
+                    return entry.Value;
                 }
             }
             return null;
@@ -89,19 +83,17 @@ namespace VS.Assets
         }
 
         /// <summary>
-        /// Returns the registered asset with o's key. This can be a different instance than o when
-        /// another asset took that key first.
+        /// Returns the registered asset with the given asset's key. This can be a different instance
+        /// than the given one when another asset took that key first.
         /// </summary>
-        public static DictionarizedScriptableObject Get(DictionarizedScriptableObject o)
+        public static DictionarizedScriptableObject Get(DictionarizedScriptableObject asset)
         {
-            string str = string.Concat(o.GetType().Name, ":", o.name);
-            Dictionary<string, DictionarizedScriptableObject>.Enumerator enumerator = DictionarizedScriptableObject.dictionary.GetEnumerator();
-            while (enumerator.MoveNext())
+            string key = string.Concat(asset.GetType().Name, ":", asset.name);
+            foreach (KeyValuePair<string, DictionarizedScriptableObject> entry in DictionarizedScriptableObject.dictionary)
             {
-                KeyValuePair<string, DictionarizedScriptableObject> current = enumerator.Current;
-                if (current.Key == str)
+                if (entry.Key == key)
                 {
-                    return current.Value;
+                    return entry.Value;
                 }
             }
             return null;
