@@ -25,20 +25,20 @@ namespace VS.Serialization
       // A missing file returns null instead of throwing.
       if (!File.Exists(path))
         return null;
-      var go = new SaveGame();
+      var save = new SaveGame();
       FileStream file = File.OpenRead(path);
       if (file == null)
         return null;
       BinaryFormatter bf = new BinaryFormatter();
       // If Read throws, the file is never closed.
-      go.Read(bf, file);
+      save.Read(bf, file);
       file.Close();
-      return go;
+      return save;
     }
     public static SaveGame WriteToFile(string path)
     {
       Debug.Log("Creating save @ " + path);
-      var go = new SaveGame();
+      var save = new SaveGame();
 
       if (!Directory.Exists(Path.GetDirectoryName(path)))
         Directory.CreateDirectory(Path.GetDirectoryName(path));
@@ -49,9 +49,9 @@ namespace VS.Serialization
       if (file == null)
         return null;
       BinaryFormatter bf = new BinaryFormatter();
-      go.Write(bf, file);
+      save.Write(bf, file);
       file.Close();
-      return go;
+      return save;
     }
 
 
