@@ -70,12 +70,11 @@ namespace VS.Utility
 		/// </summary>
 		public static SerializedTypeReference FromType(Type type)
 		{
-			SerializedTypeReference serializedTypeReference = new SerializedTypeReference()
+			return new SerializedTypeReference()
 			{
 				type = type,
 				typeName = type.FullName
 			};
-			return serializedTypeReference;
 		}
 
 		public void Resolve()
