@@ -100,11 +100,11 @@ public class TurretBehaviour : MonoBehaviour
 
         foreach (var r in rotators)
         {
-            var ba = Vector3.Dot(normedAxis, r.axis.normalized);
+            var alignment = Vector3.Dot(normedAxis, r.axis.normalized);
 
             // A rotator responds only when its axis exactly matches or is exactly opposite the
             // requested axis; any other angle is ignored.
-            if (Mathf.Abs(ba) == 1)
+            if (Mathf.Abs(alignment) == 1)
             {
                 r.Rotate(angle);
             }
