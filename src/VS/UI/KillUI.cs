@@ -19,7 +19,7 @@ namespace VS.UI
 		{
 			// Each entry is offset 40 units down per existing child and destroyed after 10 s. The
 			// offset is taken before parenting, so a new entry lands below the ones present.
-			GameObject newMsg = (GameObject)Instantiate(local.messagePrefab);
+			GameObject newMsg = Instantiate(local.messagePrefab);
 			RectTransform t = newMsg.transform as RectTransform;
 			t.anchoredPosition += Vector2.down * 40 * local.transform.childCount;
 			t.SetParent(local.transform, false);

@@ -123,7 +123,7 @@ namespace VS.UI
 
 		void AddSaveGameItem(string text)
 		{
-			GameObject item = (GameObject)Instantiate(saveGameListItemPrefab);
+			GameObject item = Instantiate(saveGameListItemPrefab);
 			item.transform.SetParent(saveGameListContent);
 			RectTransform t = (RectTransform)item.transform;
 			// Rows are stacked by their index times the row height, and the index is captured per
