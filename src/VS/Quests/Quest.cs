@@ -24,8 +24,7 @@ namespace VS.Quests
     {
       // The script name is resolved only inside the VS.Quests.Data namespace and this assembly; an
       // unknown name gives null.
-      Type questObjectType = Type.GetType("VS.Quests.Data." + questScriptFileName);
-      return questObjectType;
+      return Type.GetType("VS.Quests.Data." + questScriptFileName);
     }
   }
 }

@@ -31,9 +31,7 @@ namespace VS.UI
             text.text = "|";
             text.alignment = align;
 
-            var t = text.rectTransform;
-
-            PositionElement(t, new Vector2(text.preferredWidth, text.preferredHeight));
+            PositionElement(text.rectTransform, new Vector2(text.preferredWidth, text.preferredHeight));
 
             while (true)
             {

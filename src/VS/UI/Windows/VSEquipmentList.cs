@@ -120,9 +120,7 @@ namespace VS.UI.Windows {
         }
 
         public ItemSlotUI AddItemSlot(ItemStack stack, Transform target) {
-            ItemSlotUI added = AddItemSlot(stack.type, target, stack.amount);
-
-            return added;
+            return AddItemSlot(stack.type, target, stack.amount);
         }
 
         /// <summary>
