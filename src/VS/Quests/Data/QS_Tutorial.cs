@@ -69,7 +69,7 @@ namespace VS.Quests.Data {
 			pages = UI.Dialog.AddLinkedPage(
 				pages[1],
 				null,
-				ITrigger=>UI.Dialog.inst.CurrentPage.GetTimeDisplayedFor()>=Engine.inst.gameBlend.fadeoutTime+.2f,
+				p=>UI.Dialog.inst.CurrentPage.GetTimeDisplayedFor()>=Engine.inst.gameBlend.fadeoutTime+.2f,
 				null,
 				()=>{
 					Engine.inst.gameBlend.FadeIn();
@@ -309,8 +309,8 @@ namespace VS.Quests.Data {
 				p=>UI.Dialog.inst.CurrentPage.GetTimeDisplayedFor()>=3f,
 				null,
 				()=>{
-					var magazine=Engine.inst.componentDictionary.GetByComponentName("FREEZER!");
-					Player.local.shipBehaviour.inventory.AddItem(ShipComponent.CreateInstanceFrom(magazine),1);
+					var cooler=Engine.inst.componentDictionary.GetByComponentName("FREEZER!");
+					Player.local.shipBehaviour.inventory.AddItem(ShipComponent.CreateInstanceFrom(cooler),1);
 				}
 			);
 
@@ -381,7 +381,7 @@ namespace VS.Quests.Data {
 			pages = UI.Dialog.AddLinkedPage(
 				pages[1],
 				null,
-				ITrigger=>UI.Dialog.inst.CurrentPage.GetTimeDisplayedFor()>=Engine.inst.gameBlend.fadeoutTime+.2f,
+				p=>UI.Dialog.inst.CurrentPage.GetTimeDisplayedFor()>=Engine.inst.gameBlend.fadeoutTime+.2f,
 				null,
 				()=>{
 					// Position, rotation and both velocities are zeroed so the ship starts the
@@ -389,9 +389,9 @@ namespace VS.Quests.Data {
 					// then set to a fixed state.
 					Player.local.ship.transform.localPosition=Vector3.zero;
 					Player.local.ship.transform.localEulerAngles=Vector3.zero;
-					var rb=Player.local.ship.GetComponent<VS.Ships.ShipMotor>();
-					rb.rb.velocity=Vector3.zero;
-					rb.rb.angularVelocity=Vector3.zero;
+					var motor=Player.local.ship.GetComponent<VS.Ships.ShipMotor>();
+					motor.rb.velocity=Vector3.zero;
+					motor.rb.angularVelocity=Vector3.zero;
 					Controllers.PlayerShipController.local.angularCompensatorEnabled=true;
 					Controllers.PlayerShipController.local.inertiaCompensatorEnabled=true;
 					Controllers.PlayerShipController.local.battleModeEnabled=true;
@@ -399,11 +399,11 @@ namespace VS.Quests.Data {
 					// The opponent appears 3 units ahead of the ship. LookRotation of ship minus
 					// spawn turns it toward the player. For example, a ship at (0,0,0) facing +z
 					// gives a spawn at (0,0,3), looking along -z.
-					var spawnPos=rb.transform.position+rb.transform.forward*3;
+					var spawnPos=motor.transform.position+motor.transform.forward*3;
 					var enemy=Engine.inst.spawner.SpawnEnemyEntryAtPosition(
 						Assets.DictionarizedScriptableObject.GetByFullName("Ship:Chimera") as VS.Ships.Ship,
 						spawnPos,
-						Quaternion.LookRotation(rb.transform.position-spawnPos),
+						Quaternion.LookRotation(motor.transform.position-spawnPos),
 						false
 					);
 					var shield=Engine.inst.componentDictionary.GetByComponentName("Shield 1");
