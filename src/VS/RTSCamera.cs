@@ -256,10 +256,10 @@ namespace VS
         // Rays reach 100 units and only hit the Clickable layer. Hits on child colliders are
         // resolved to their owning ship.
         RaycastHit[] hits = Physics.RaycastAll(Camera.main.ScreenPointToRay(Input.mousePosition), 100f, clickableLayer);
-            foreach (RaycastHit hit2 in hits)
+            foreach (RaycastHit hit in hits)
             {
-                VS.Ships.ShipBehaviour sb2 = VS.Weapons.ProjectileBehaviour.GetOwningShip(hit2.transform).GetComponent<VS.Ships.ShipBehaviour>();
-                if (sb2 != null)
+                VS.Ships.ShipBehaviour sb = VS.Weapons.ProjectileBehaviour.GetOwningShip(hit.transform).GetComponent<VS.Ships.ShipBehaviour>();
+                if (sb != null)
                 {
                     return true;
                 }
@@ -320,12 +320,12 @@ namespace VS
                         VS.Ships.PlayerShipUI.local.InitFor(sb.gameObject);
 
                         // make all friendly units of that type have that unit as a target
-                        foreach(var ships in unitsOnScreen)
+                        foreach(var unit in unitsOnScreen)
                         {
-                            if(ships.ship.name == sb.ship.name)
+                            if(unit.ship.name == sb.ship.name)
                             {
                                 
-                                VS.Ships.PlayerShipUI.local.SetTarget(ships.transform, false);
+                                VS.Ships.PlayerShipUI.local.SetTarget(unit.transform, false);
                                 
                             }
                         }
@@ -419,20 +419,20 @@ namespace VS
                 // check if player is doing an attack command on an enemy ship
                 if (VS.Ships.PlayerShipUI.local.targets.Count > 0)
                 {
-                    foreach (RaycastHit hit2 in hits)
+                    foreach (RaycastHit hit in hits)
                     {
-                        VS.Ships.ShipBehaviour sb2 = VS.Weapons.ProjectileBehaviour.GetOwningShip(hit2.transform).GetComponent<VS.Ships.ShipBehaviour>();
-                        if (sb2 != null)
+                        VS.Ships.ShipBehaviour sb = VS.Weapons.ProjectileBehaviour.GetOwningShip(hit.transform).GetComponent<VS.Ships.ShipBehaviour>();
+                        if (sb != null)
                         {
                             
                             // Attack the thing under mouse cursor
                             foreach(var target in VS.Ships.PlayerShipUI.local.targets)
                             {
-                                if (sb2.faction.isHostileTowards(target.ship.faction))
+                                if (sb.faction.isHostileTowards(target.ship.faction))
                                 {
-                                    DefaultShipAIController.Target target2 = new DefaultShipAIController.Target(sb2.transform, true);
+                                    DefaultShipAIController.Target attackTarget = new DefaultShipAIController.Target(sb.transform, true);
                                     if(!Input.GetKey(KeyCode.LeftShift)) target.ship.GetComponent<DefaultShipAIController>().targets.Clear();
-                                    target.ship.GetComponent<DefaultShipAIController>().targets.Add(target2);
+                                    target.ship.GetComponent<DefaultShipAIController>().targets.Add(attackTarget);
                                     foundShip = true;
                                 }
                             }
@@ -520,9 +520,9 @@ namespace VS
                         {
                             if (target.ship.faction.isHostileTowards(ship.faction))
                             {
-                                DefaultShipAIController.Target target2 = new DefaultShipAIController.Target(ship.transform, true);
+                                DefaultShipAIController.Target attackTarget = new DefaultShipAIController.Target(ship.transform, true);
                                 if (!Input.GetKey(KeyCode.LeftShift) && cleared.Add(target.ship)) target.ship.GetComponent<DefaultShipAIController>().targets.Clear();
-                                target.ship.GetComponent<DefaultShipAIController>().targets.Add(target2);
+                                target.ship.GetComponent<DefaultShipAIController>().targets.Add(attackTarget);
                             }
                         }
                     }
