@@ -144,7 +144,7 @@ namespace VS.UI
                     continue;
                 }
 
-                ShipBehaviour player = message.target.GetComponent<ShipBehaviour>();
+                ShipBehaviour targetShip = message.target.GetComponent<ShipBehaviour>();
                 ShipComponent newInstance = toSend;
                 if (!ShipComponent.referenceTypes.Contains(newInstance.GetType()))
                     newInstance = ShipComponent.CreateInstanceFrom(toSend);
@@ -152,11 +152,11 @@ namespace VS.UI
                 if (message.autoEquip)
                 {
                     //Auto put the component into appropriate item slots
-                    player.AutoEquipItem(ShipComponent.CreateInstanceFrom(newInstance));
+                    targetShip.AutoEquipItem(ShipComponent.CreateInstanceFrom(newInstance));
                 }
                 else
                 {
-                    player.inventory.AddItem(newInstance, message.amount[i]);
+                    targetShip.inventory.AddItem(newInstance, message.amount[i]);
                 }
             }
             if (isLocal)

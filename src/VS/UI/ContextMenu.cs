@@ -81,13 +81,13 @@ namespace VS.UI {
 		ContextMenuItem AddOption(int cmid)
 		{
 			ContextMenuData.ContextMenuItem data = this.data.items[cmid];
-			GameObject prefab = GameObject.Instantiate<GameObject>(this.data.itemPrefab);
-			ContextMenuItem setup = prefab.GetComponent<ContextMenuItem>();
+			GameObject itemObject = GameObject.Instantiate<GameObject>(this.data.itemPrefab);
+			ContextMenuItem setup = itemObject.GetComponent<ContextMenuItem>();
 			setup.parent = this;
 			setup.item = data;
-			prefab.transform.SetParent(transform);
-			prefab.transform.localScale = Vector3.one;
-			RectTransform rt = prefab.transform as RectTransform;
+			itemObject.transform.SetParent(transform);
+			itemObject.transform.localScale = Vector3.one;
+			RectTransform rt = itemObject.transform as RectTransform;
 			rt.anchoredPosition = new Vector2(0, -(transform.childCount - 1) * rt.rect.height);
 			setup.Initialize();
 			

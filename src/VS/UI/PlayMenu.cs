@@ -163,11 +163,11 @@ namespace VS.UI
 				// The folder name is the player name, taken after the saveDir prefix.
 				SaveGamePackage newPackage = new SaveGamePackage(package.Substring(saveDir.Length));
 
-				string[] saveFile = Directory.GetFiles(package + Path.DirectorySeparatorChar);
-				Debug.Log("Found " + saveFile.Length + " files");
+				string[] files = Directory.GetFiles(package + Path.DirectorySeparatorChar);
+				Debug.Log("Found " + files.Length + " files");
 
 
-				foreach(string fPath in saveFile)
+				foreach(string fPath in files)
 				{
 
 					if (Path.GetExtension(fPath) == ".vss")

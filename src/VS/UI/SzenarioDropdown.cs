@@ -12,24 +12,23 @@ namespace VS.UI
 
 		void Start()
 		{
-			List<string> s = new List<string>();
+			List<string> names = new List<string>();
 			// Fills the dropdown with the scenario names, in the same order, so an option index is
 			// a list index.
 			for (int i=0; i<TitleScreenMenu.inst.szenarios.Count; i++)
 			{
-				Szenario sz = TitleScreenMenu.inst.szenarios[i];
-				s.Add( sz.name );
+				names.Add( TitleScreenMenu.inst.szenarios[i].name );
 			}
 			dropDown.onValueChanged.AddListener( ChangeSzenario );
-			dropDown.AddOptions( s );
+			dropDown.AddOptions( names );
 
 			// Defaults to the first scenario, so the list must not be empty.
 			Engine.szenario = TitleScreenMenu.inst.szenarios[0];
 		}
 
-		void ChangeSzenario(int ddid)
+		void ChangeSzenario(int index)
 		{
-			Engine.szenario = TitleScreenMenu.inst.szenarios[ddid];
+			Engine.szenario = TitleScreenMenu.inst.szenarios[index];
 		}
 	}
 }

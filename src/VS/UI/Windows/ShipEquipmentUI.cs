@@ -76,12 +76,12 @@ namespace VS.UI.Windows
 				// Inventory
 				if ( currentParentComponent.GetType() == typeof(Inventory) )
 				{
-					Inventory i = currentParentComponent as Inventory;
-					for (int j=0; j< i.items.Count; j++)
+					Inventory inventory = currentParentComponent as Inventory;
+					for (int j=0; j< inventory.items.Count; j++)
 					{
-						ItemStack s = i.items[ j ];
+						ItemStack stack = inventory.items[ j ];
 						// Inventory items have no transform, so they never get a preview button.
-						AddItemSlot( s.type, null, s.amount );
+						AddItemSlot( stack.type, null, stack.amount );
 					}
 				}
 			}
