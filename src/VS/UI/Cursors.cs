@@ -10,27 +10,27 @@ namespace VS.UI
         public Cursors(Texture2D cursor)
         {
             Color[] pix = cursor.GetPixels();
-            Color[] n = new Color[pix.Length];
+            Color[] tinted = new Color[pix.Length];
             for(int i = 0; i < pix.Length; i++)
             {
-                n[i] = new Color((1 - pix[i].r) * 0.88f, (1 - pix[i].g) * 0.88f, (1 - pix[i].b) * 0.88f, pix[i].a);
+                tinted[i] = new Color((1 - pix[i].r) * 0.88f, (1 - pix[i].g) * 0.88f, (1 - pix[i].b) * 0.88f, pix[i].a);
             }
             neutral = new Texture2D(cursor.width, cursor.height, cursor.format, cursor.mipmapCount > 0);
-            neutral.SetPixels(n);
+            neutral.SetPixels(tinted);
             neutral.Apply();
             for (int i = 0; i < pix.Length; i++)
             {
-                n[i] = new Color((1 - pix[i].r) * 0.99f, (1 - pix[i].g) * 0, (1 - pix[i].b) * 0, pix[i].a);
+                tinted[i] = new Color((1 - pix[i].r) * 0.99f, (1 - pix[i].g) * 0, (1 - pix[i].b) * 0, pix[i].a);
             }
             enemy = new Texture2D(cursor.width, cursor.height, cursor.format, cursor.mipmapCount > 0);
-            enemy.SetPixels(n);
+            enemy.SetPixels(tinted);
             enemy.Apply();
             for (int i = 0; i < pix.Length; i++)
             {
-                n[i] = new Color((1 - pix[i].r) * 0, (1 - pix[i].g) * 0.99f, (1 - pix[i].b) * 0, pix[i].a);
+                tinted[i] = new Color((1 - pix[i].r) * 0, (1 - pix[i].g) * 0.99f, (1 - pix[i].b) * 0, pix[i].a);
             }
             friendly = new Texture2D(cursor.width, cursor.height, cursor.format, cursor.mipmapCount > 0);
-            friendly.SetPixels(n);
+            friendly.SetPixels(tinted);
             friendly.Apply();
         }
 

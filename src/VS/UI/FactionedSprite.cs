@@ -13,29 +13,29 @@ namespace VS.UI
             tex.Apply();
             Sprite s = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.zero, 100);
             Color[] pix = s.texture.GetPixels();
-            Color[] n = new Color[pix.Length];
+            Color[] tinted = new Color[pix.Length];
             for (int i = 0; i < pix.Length; i++)
             {
-                n[i] = new Color((1 - pix[i].r) * 0.88f, (1 - pix[i].g) * 0.88f, (1 - pix[i].b) * 0.88f, pix[i].a);
+                tinted[i] = new Color((1 - pix[i].r) * 0.88f, (1 - pix[i].g) * 0.88f, (1 - pix[i].b) * 0.88f, pix[i].a);
             }
             Texture2D t = Texture2D.Instantiate<Texture2D>(tex);
-            t.SetPixels(n);
+            t.SetPixels(tinted);
             t.Apply();
             neutral = Sprite.Create(t, new Rect(0, 0, s.texture.width, s.texture.height), Vector2.zero, 100);
             for (int i = 0; i < pix.Length; i++)
             {
-                n[i] = new Color((1 - pix[i].r) * 0.99f, (1 - pix[i].g) * 0, (1 - pix[i].b) * 0, pix[i].a);
+                tinted[i] = new Color((1 - pix[i].r) * 0.99f, (1 - pix[i].g) * 0, (1 - pix[i].b) * 0, pix[i].a);
             }
             t = Texture2D.Instantiate<Texture2D>(tex);
-            t.SetPixels(n);
+            t.SetPixels(tinted);
             t.Apply();
             enemy = Sprite.Create(t, new Rect(0, 0, s.texture.width, s.texture.height), Vector2.zero, 100);
             for (int i = 0; i < pix.Length; i++)
             {
-                n[i] = new Color((1 - pix[i].r) * 0, (1 - pix[i].g) * 0.99f, (1 - pix[i].b) * 0, pix[i].a);
+                tinted[i] = new Color((1 - pix[i].r) * 0, (1 - pix[i].g) * 0.99f, (1 - pix[i].b) * 0, pix[i].a);
             }
             t = Texture2D.Instantiate<Texture2D>(tex);
-            t.SetPixels(n);
+            t.SetPixels(tinted);
             t.Apply();
             friendly = Sprite.Create(t, new Rect(0, 0, s.texture.width, s.texture.height), Vector2.zero, 100);
         }
