@@ -76,17 +76,17 @@ namespace VS.Ships {
 		#endregion
 
 		#region METHODS
-		void OnPowerChange(string val) {
-			if (!string.IsNullOrEmpty(val)) {
-				NetworkpowerCoreName = val;
-				SetPowerCore(val);
+		void OnPowerChange(string componentGUID) {
+			if (!string.IsNullOrEmpty(componentGUID)) {
+				NetworkpowerCoreName = componentGUID;
+				SetPowerCore(componentGUID);
 			}
 		}
 
-		void OnFactionChange(string val) {
-			if (!string.IsNullOrEmpty(val)) {
-				NetworkfactionName = val;
-				SetFaction(val);
+		void OnFactionChange(string fullName) {
+			if (!string.IsNullOrEmpty(fullName)) {
+				NetworkfactionName = fullName;
+				SetFaction(fullName);
 			}
 		}
 
@@ -963,20 +963,20 @@ namespace VS.Ships {
 				powerCoreName = reader.ReadString ();
 				return;
 			}
-			int num = (int)reader.ReadPackedUInt32 ();
-			if ((num & 1) != 0)
+			int dirtyBits = (int)reader.ReadPackedUInt32 ();
+			if ((dirtyBits & 1) != 0)
 			{
 				armor = reader.ReadSingle ();
 			}
-			if ((num & 2) != 0)
+			if ((dirtyBits & 2) != 0)
 			{
 				temperature = reader.ReadSingle ();
 			}
-			if ((num & 4) != 0)
+			if ((dirtyBits & 4) != 0)
 			{
 				OnFactionChange (reader.ReadString ());
 			}
-			if ((num & 8) != 0)
+			if ((dirtyBits & 8) != 0)
 			{
 				OnPowerChange (reader.ReadString ());
 			}
