@@ -71,8 +71,6 @@ namespace VS.Ships {
 		[System.NonSerialized, HideInInspector]
 		public SensorBehaviour sensor;
 
-		private static System.Predicate<ShipComponent> hq;
-
 		#endregion
 
 		#region METHODS
