@@ -443,7 +443,7 @@ namespace VS.Ships {
 
 							t.targetHealthImage.fillAmount = t.ship.GetHull() / t.ship.GetMaxHull();
 							if (t.shield != null) {
-								t.targetShieldsImage.fillAmount = t.shield.currAmount / (float)t.shield.shield.amount;
+								t.targetShieldsImage.fillAmount = t.shield.currAmount / t.shield.shield.amount;
 							}else{
 								t.targetShieldsImage.fillAmount = 0f;
 							}
@@ -529,7 +529,7 @@ namespace VS.Ships {
 					// removed). A missing row is created on the first pass,
 					// and later passes only refresh its distance text.
 					if (sensorItemPrefab.transform.parent.FindChild(transformId.ToString()) == null) {
-						GameObject go = (GameObject) GameObject.Instantiate(sensorItemPrefab);
+						GameObject go = GameObject.Instantiate(sensorItemPrefab);
 						go.name = transformId.ToString();
 						go.transform.SetParent(sensorItemPrefab.transform.parent, false);
 						// A local copy is captured so each button's listener selects its own
@@ -542,7 +542,7 @@ namespace VS.Ships {
 					
 						
 	                    
-						((Text)go.transform.FindChild("TextL").GetComponent<Text>()).text = t.transform.gameObject.name;
+						go.transform.FindChild("TextL").GetComponent<Text>().text = t.transform.gameObject.name;
 						go.SetActive(true);
 					}else{
 						// The sensor value times 10 is treated as metres. The thresholds pick the
@@ -550,13 +550,13 @@ namespace VS.Ships {
 						// exceeds 10,000,000, when it switches to Mm.
 						float distance = sensor.GetDistance(t) * 10f;
 						if (distance > 10000000000f) {
-							((Text)sensorItemPrefab.transform.parent.FindChild(transformId.ToString()).FindChild("TextR").GetComponent<Text>()).text = string.Format("{0:0.###}ly", VS.VSMath.Math.MetresToLightYear(distance));
+							sensorItemPrefab.transform.parent.FindChild(transformId.ToString()).FindChild("TextR").GetComponent<Text>().text = string.Format("{0:0.###}ly", VS.VSMath.Math.MetresToLightYear(distance));
 						}else if (distance > 10000000f) {
-							((Text)sensorItemPrefab.transform.parent.FindChild(transformId.ToString()).FindChild("TextR").GetComponent<Text>()).text = string.Format("{0:0.##}Mm", distance * 0.000001f);
+							sensorItemPrefab.transform.parent.FindChild(transformId.ToString()).FindChild("TextR").GetComponent<Text>().text = string.Format("{0:0.##}Mm", distance * 0.000001f);
 						}else if (distance > 10000f) {
-							((Text)sensorItemPrefab.transform.parent.FindChild(transformId.ToString()).FindChild("TextR").GetComponent<Text>()).text = string.Format("{0:0.#}km", distance * 0.001f);
+							sensorItemPrefab.transform.parent.FindChild(transformId.ToString()).FindChild("TextR").GetComponent<Text>().text = string.Format("{0:0.#}km", distance * 0.001f);
 						}else{
-							((Text)sensorItemPrefab.transform.parent.FindChild(transformId.ToString()).FindChild("TextR").GetComponent<Text>()).text = string.Format("{0:0.}m", distance);
+							sensorItemPrefab.transform.parent.FindChild(transformId.ToString()).FindChild("TextR").GetComponent<Text>().text = string.Format("{0:0.}m", distance);
 						}
 					}
 				}
@@ -602,7 +602,7 @@ namespace VS.Ships {
 		}
 
 		public void AddWeaponTracker(Weapon weapon, WeaponMountShipData mountData) {
-			GameObject go = (GameObject) GameObject.Instantiate(weaponsItemPrefab);
+			GameObject go = GameObject.Instantiate(weaponsItemPrefab);
 			go.name = weapon.name;
 			go.transform.SetParent(weaponsItemPrefab.transform.parent, false);
 			// Instantiated weapons carry "(Clone)" in their name, which is removed for display.

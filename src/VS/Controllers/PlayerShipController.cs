@@ -156,7 +156,7 @@ namespace VS.Controllers {
                 RaycastHit rh;
                 // Excludes own ship, unhittable, shield, clickable and ignore-raycast layers from
                 // the aim ray.
-                LayerMask mask = (int)~((1 << LayerMask.NameToLayer("LocalPlayer")) | (1 << LayerMask.NameToLayer("Unhittable")) | (1 << LayerMask.NameToLayer("Shield")) | (1 << 2) | (1 << LayerMask.NameToLayer("Clickable")));
+                LayerMask mask = ~((1 << LayerMask.NameToLayer("LocalPlayer")) | (1 << LayerMask.NameToLayer("Unhittable")) | (1 << LayerMask.NameToLayer("Shield")) | (1 << 2) | (1 << LayerMask.NameToLayer("Clickable")));
                 if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out rh, 1000f, mask)) {
                     shootDir = rh.point;
                 }

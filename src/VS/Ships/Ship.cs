@@ -113,7 +113,7 @@ namespace VS.Ships
 		{
 			// Position and rotation are set before parenting with worldPositionStays false, so
 			// they act as local to the parent.
-			GameObject go = (GameObject)GameObject.Instantiate(ship.shipPrefab);
+			GameObject go = GameObject.Instantiate(ship.shipPrefab);
 			Transform startPos = UnityEngine.Networking.NetworkManager.singleton.GetStartPosition();
 			go.transform.localPosition = startPos.position;
 			go.transform.localRotation = startPos.rotation;

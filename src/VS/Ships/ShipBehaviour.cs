@@ -341,7 +341,7 @@ namespace VS.Ships {
 		[ClientRpc]
 		void RpcDie (GameObject killer) {
 			if (ship.onDeathPrefab != null) {
-				GameObject deathVisual = (GameObject)Instantiate (ship.onDeathPrefab, transform.position, transform.rotation);
+				GameObject deathVisual = Instantiate (ship.onDeathPrefab, transform.position, transform.rotation);
 
 				if (Player.local.ship == gameObject) {
 					Player.local.StartCoroutine (Player.local.EnableRespawn(1.5f));
@@ -627,7 +627,7 @@ namespace VS.Ships {
 			ship.weaponMounts [slot].heat.Add (ship.weaponMounts [slot].MountedWeapon.heatGenerationPerShot);
 			inventory.RemoveAny<VS.Weapons.Ammo> (ship.weaponMounts [slot].MountedWeapon.ammoUsed, 1);
 
-			GameObject projectile = (GameObject)Instantiate (ship.weaponMounts [slot].MountedWeapon.projectile.prefab);
+			GameObject projectile = Instantiate (ship.weaponMounts [slot].MountedWeapon.projectile.prefab);
 
 			ProjectileBehaviour pb = projectile.GetComponent<ProjectileBehaviour> ();
 			if (pb == null) {
@@ -644,7 +644,7 @@ namespace VS.Ships {
 
 			projectile.transform.position = ship.weaponMounts [slot].mountSpot.position;
 
-			GameObject checker = (GameObject)Instantiate (ship.weaponMounts [slot].MountedWeapon.projectile.prefabOnExit);
+			GameObject checker = Instantiate (ship.weaponMounts [slot].MountedWeapon.projectile.prefabOnExit);
 			checker.transform.SetParent (ship.weaponMounts [slot].mountSpot, true);
 			checker.transform.position = projectile.transform.position;
 
