@@ -168,21 +168,21 @@ namespace VS.Ships {
 			if (overwriteSelection) {
 				ClearTargets();
 			}
-			var n = new Target();
-			n.t = t;
-			n.rb = t.GetComponent<Rigidbody>();
-			n.ship = t.GetComponent<ShipBehaviour>();
+			var target = new Target();
+			target.t = t;
+			target.rb = t.GetComponent<Rigidbody>();
+			target.ship = t.GetComponent<ShipBehaviour>();
 			
-			targets.Add(n);
+			targets.Add(target);
 			// Cursor and status images are created only when the local player and the owning ship
 			// are known; otherwise they stay null and UpdateTarget skips the target.
-			if (n.targetCursorImage == null) {
-				CreateTargetCursor(n);
+			if (target.targetCursorImage == null) {
+				CreateTargetCursor(target);
 			}
-			if (n.targetHealthImage == null) {
-				CreateTargetStatus(n);
+			if (target.targetHealthImage == null) {
+				CreateTargetStatus(target);
 			}
-			n.shield = n.ship.GetComponent<Shields.ShieldBehaviour>();
+			target.shield = target.ship.GetComponent<Shields.ShieldBehaviour>();
 		}
 		void CreateTargetCursor(Target t) {
 			if (Player.local == null || behaviour == null) {
@@ -319,12 +319,12 @@ namespace VS.Ships {
 			Vector3 dir = cpos;
 			dir.Normalize();
 			
-			Vector3 cpos2 = new Vector3(Mathf.Abs(dir.x), Mathf.Abs(dir.y), 0);
+			Vector3 absDir = new Vector3(Mathf.Abs(dir.x), Mathf.Abs(dir.y), 0);
 			
 			// Example on a 1920x1080 screen: a point at (2400, 540) gives dir (1, 0). With a 64 px
 			// element, x becomes 960 - 32 = 928, and the result is (1888, 540).
-			if (cpos2.x > cpos2.y) {
-				dir.x = dir.x/cpos2.x*scrSize.x*0.5f;
+			if (absDir.x > absDir.y) {
+				dir.x = dir.x/absDir.x*scrSize.x*0.5f;
 				if(Mathf.Sign(dir.x) > 0f){
 					dir.x -= element.sizeDelta.x*0.5f;
 				}else{
@@ -333,7 +333,7 @@ namespace VS.Ships {
 
 				dir.y *= scrSize.y*0.5f;
 			}else{
-				dir.y = dir.y/cpos2.y*scrSize.y*0.5f;
+				dir.y = dir.y/absDir.y*scrSize.y*0.5f;
 				if(Mathf.Sign(dir.y) > 0f){
 					dir.y -= element.sizeDelta.y*0.5f;
 				}else{
@@ -354,10 +354,10 @@ namespace VS.Ships {
 			return ret;
 		}
 
-		public void SetOwner(ShipBehaviour b) {
-			Debug.Log("Setowner to " + b.name);
-			behaviour = b;
-			motor = b.GetComponent<ShipMotor>();
+		public void SetOwner(ShipBehaviour owner) {
+			Debug.Log("Setowner to " + owner.name);
+			behaviour = owner;
+			motor = owner.GetComponent<ShipMotor>();
 			rb = motor.rb;
 		}
 
@@ -381,7 +381,7 @@ namespace VS.Ships {
 				if (this != null) {
 					if (behaviour != null) {
 						
-						float s = Vector3.Distance(behaviour.transform.position, t.t.position);
+						float distance = Vector3.Distance(behaviour.transform.position, t.t.position);
 						Weapon fastestWeapon = null;
 					 	// The weapon with the highest projectile speed sets the lead, so the
 					 	// cursor matches the fastest mounted gun. Empty mounts are skipped.
@@ -403,10 +403,10 @@ namespace VS.Ships {
 							bulletSpeed = fastestWeapon.projectile.speed;
 						}
 						// Lead aim: the target is moved along its velocity for the projectile's
-						// travel time, s / bulletSpeed, then taken relative to our own ship. For
+						// travel time, distance / bulletSpeed, then taken relative to our own ship. For
 						// example, at 600 m with 300 m/s projectiles the travel time is 2 s, so a
 						// target crossing at 20 m/s gets its cursor 40 m ahead of it.
-						Vector3 shootVector = t.t.position + t.rb.velocity*s/bulletSpeed - motor.transform.position;
+						Vector3 shootVector = t.t.position + t.rb.velocity*distance/bulletSpeed - motor.transform.position;
 						// The aim vector is clamped to 50 units while keeping its direction, so
 						// the cursor is projected from a point near our ship. A 600 unit vector
 						// becomes the same direction at length 50.
@@ -415,30 +415,30 @@ namespace VS.Ships {
 						}
 						// The unled vector is clamped the same way, and the health and shield bars
 						// follow this point rather than the lead point.
-						Vector3 shootVector2 = t.t.position - motor.transform.position;
-						if (shootVector2.magnitude > 50f) {
-							shootVector2 = shootVector2.normalized * 50f;
+						Vector3 unledVector = t.t.position - motor.transform.position;
+						if (unledVector.magnitude > 50f) {
+							unledVector = unledVector.normalized * 50f;
 						}
-						Vector3 pt = motor.transform.position + shootVector;
+						Vector3 leadPoint = motor.transform.position + shootVector;
 						Vector3 point = t.t.position - Camera.main.transform.position;
 						
 						// This is the cosine of the full field of view. With a 60° field the value
 						// is 0.5, and any target within 60° of the camera's forward axis counts as
 						// in front.
 						float cone = Mathf.Cos(Mathf.Deg2Rad*Camera.main.fieldOfView);
-						Vector3 point2 = Camera.main.WorldToScreenPoint(motor.transform.position + shootVector2);
+						Vector3 barScreenPoint = Camera.main.WorldToScreenPoint(motor.transform.position + unledVector);
 						// The dot product of two unit vectors is the cosine of the angle between
 						// them, so a result above the cone means the target lies inside that
 						// angle.
 						if (Vector3.Dot(Camera.main.transform.forward, point.normalized) > cone) {					
 							ShowTargetInFront(t);
-							t.targetCursorImage.transform.position = Camera.main.WorldToScreenPoint(pt);
+							t.targetCursorImage.transform.position = Camera.main.WorldToScreenPoint(leadPoint);
 							// The health bar sits 32 px left of the target and the shield bar 32
 							// px right of it. Each empty background image copies its bar's
 							// position so the two overlap.
-							t.targetHealthImage.transform.position = point2 - Vector3.right*32;
+							t.targetHealthImage.transform.position = barScreenPoint - Vector3.right*32;
 							t.targetHealthEmptyImage.transform.position = t.targetHealthImage.transform.position;
-							t.targetShieldsImage.transform.position = point2 + Vector3.right*32;
+							t.targetShieldsImage.transform.position = barScreenPoint + Vector3.right*32;
 							t.targetShieldsEmptyImage.transform.position = t.targetShieldsImage.transform.position;
 
 							t.targetHealthImage.fillAmount = t.ship.GetHull() / t.ship.GetMaxHull();
