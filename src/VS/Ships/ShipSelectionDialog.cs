@@ -49,21 +49,21 @@ namespace VS.Ships
 			prices = new float[ships.Length];
 			for (int shipIndex=0; shipIndex<ships.Length; shipIndex++)
 			{
-				GameObject obj = Instantiate( shipSelectionButtonPrefab );
-				obj.name = "option::"+ships[shipIndex].name;
-				obj.transform.FindChild( "Name" ).GetComponent<Text>().text = ships[shipIndex].name;
-				RectTransform t = obj.transform as RectTransform;
+				GameObject option = Instantiate( shipSelectionButtonPrefab );
+				option.name = "option::"+ships[shipIndex].name;
+				option.transform.FindChild( "Name" ).GetComponent<Text>().text = ships[shipIndex].name;
+				RectTransform t = option.transform as RectTransform;
 				t.SetParent( content, false );
 				// Stacks each option one row height below the previous.
 				t.Translate( Vector3.down * t.rect.height * shipIndex * 1 );
 
-				int i2 = shipIndex;
-				// i2 is a per-iteration copy, so each button's listener keeps its own index.
-				obj.transform.FindChild( "Shekels" ).GetChild( 0 ).GetComponent<Text>().text = string.Format( "{0:0.}", ships[i2].PriceTotal );
-				prices[i2] = ships[i2].PriceTotal;
-				obj.GetComponent<Button>().onClick.AddListener( () =>
+				int index = shipIndex;
+				// index is a per-iteration copy, so each button's listener keeps its own index.
+				option.transform.FindChild( "Shekels" ).GetChild( 0 ).GetComponent<Text>().text = string.Format( "{0:0.}", ships[index].PriceTotal );
+				prices[index] = ships[index].PriceTotal;
+				option.GetComponent<Button>().onClick.AddListener( () =>
 				{
-					SelectShip( ships[i2] );
+					SelectShip( ships[index] );
 				} );
 			}
 		}
