@@ -219,13 +219,13 @@ namespace VS.Controllers {
                 }
                 // Number keys 1..9 and beyond fire mounts individually; at most 10 mounts are
                 // mapped, starting at Alpha1.
-                for (int i = Mathf.Clamp(behaviour.ship.weaponMounts.Count, 0, 10), i2 = 0; i2 < i; i2++) {
-                    if (Input.GetKey((KeyCode)(i2 + (int)KeyCode.Alpha1))) {
+                for (int keyCount = Mathf.Clamp(behaviour.ship.weaponMounts.Count, 0, 10), slot = 0; slot < keyCount; slot++) {
+                    if (Input.GetKey((KeyCode)(slot + (int)KeyCode.Alpha1))) {
                         if (isTargeting) {
-                            behaviour.TryShootWeapon(i2, ShipBehaviour.GetIdealAim(behaviour.transform, targ.t, targ.rb, behaviour.ship.weaponMounts[i2].GetWeapon().projectile.speed), target);
+                            behaviour.TryShootWeapon(slot, ShipBehaviour.GetIdealAim(behaviour.transform, targ.t, targ.rb, behaviour.ship.weaponMounts[slot].GetWeapon().projectile.speed), target);
                         }
                         else {
-                            behaviour.TryShootWeapon(i2, shootDir, target);
+                            behaviour.TryShootWeapon(slot, shootDir, target);
                         }
                     }
                 }
