@@ -107,8 +107,8 @@ namespace VS.AI.Ships {
                     // up the hierarchy, the root included.
                     while (t != null) {
                         if (t.gameObject.tag == "Ship" && t.gameObject != gameObject) {
-                            ShipBehaviour b = t.GetComponent<ShipBehaviour>();
-                            if (b != null && !HasTarget(t) && b.faction != null && behaviour.faction != null && b.faction.isHostileTowards(behaviour.faction)) {
+                            ShipBehaviour otherShip = t.GetComponent<ShipBehaviour>();
+                            if (otherShip != null && !HasTarget(t) && otherShip.faction != null && behaviour.faction != null && otherShip.faction.isHostileTowards(behaviour.faction)) {
                                 targets.Add(new Target(t, true));
                             }
                         }
@@ -222,13 +222,13 @@ namespace VS.AI.Ships {
             Ray ray = new Ray(origin, (target - origin).normalized);
             RaycastHit[] hits = Physics.RaycastAll(ray, Vector3.Distance(target, origin), layerMask);
             foreach (RaycastHit hit in hits) {
-                ShipBehaviour b = ShipBehaviour.GetFromChildObject(hit.transform);
-                if (b != null && b != behaviour) {
+                ShipBehaviour otherShip = ShipBehaviour.GetFromChildObject(hit.transform);
+                if (otherShip != null && otherShip != behaviour) {
                     // Compares the hit point with the other ship's centre as predicted one frame
                     // ahead. Hits within 1 unit of it do not count.
-                    float hitPointDist = ((b.transform.position + b.GetComponent<Rigidbody>().velocity * Time.deltaTime) - ray.GetPoint(hit.distance)).magnitude;
-                    if (hitPointDist > 1 && behaviour.faction.isFriendlyTowards(b.faction)) {
-                        return b;
+                    float hitPointDist = ((otherShip.transform.position + otherShip.GetComponent<Rigidbody>().velocity * Time.deltaTime) - ray.GetPoint(hit.distance)).magnitude;
+                    if (hitPointDist > 1 && behaviour.faction.isFriendlyTowards(otherShip.faction)) {
+                        return otherShip;
                     }
                 }
             }
@@ -317,7 +317,7 @@ namespace VS.AI.Ships {
         /// <summary>
         /// Dropping all targets means the next Update takes the search branch.
         /// </summary>
-        public void OnKillObject(ShipBehaviour b) {
+        public void OnKillObject(ShipBehaviour killed) {
             targets.Clear();
         }
 
