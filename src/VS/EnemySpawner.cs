@@ -35,11 +35,11 @@ namespace VS
                 {
                     // Weighted pick: with weights 1 and 3, a roll below 1 gives the first item and
                     // 1 to 4 the second.
-                    float accance = UnityEngine.Random.Range(0, totalLoadoutWeighting);
+                    float roll = UnityEngine.Random.Range(0, totalLoadoutWeighting);
                     for (var i = 0; i < items.Length; i++)
                     {
-                        if (accance < items[i].weighting) return items[i].loadout;
-                        accance -= items[i].weighting;
+                        if (roll < items[i].weighting) return items[i].loadout;
+                        roll -= items[i].weighting;
                     }
                     // Reached only through float rounding at the top of the range; throws if items
                     // is empty.
