@@ -263,14 +263,12 @@ namespace VS
 
         private Cursors CreateCursors(Texture2D cursor)
         {
-            Cursors cursors_ = new Cursors(cursor);
-            return cursors_;
+            return new Cursors(cursor);
         }
 
         private FactionedSprite CreateFactionedSprite(Texture2D tex)
         {
-            FactionedSprite fSprite = new FactionedSprite(tex);
-            return fSprite;
+            return new FactionedSprite(tex);
         }
 
         public IEnumerator EnableRespawn(float delay = 0f)
@@ -345,11 +343,11 @@ namespace VS
             {
                 ship.layer = LayerMask.NameToLayer("LocalPlayer");
                 // move all colliders in the default layer to the local player layer
-                int invincibleLayer = LayerMask.NameToLayer("Default");
-                Collider[] cld = ship.GetComponentsInChildren<Collider>();
-                foreach(Collider c in cld)
+                int defaultLayer = LayerMask.NameToLayer("Default");
+                Collider[] colliders = ship.GetComponentsInChildren<Collider>();
+                foreach(Collider c in colliders)
                 {
-                    if (c.gameObject.layer == invincibleLayer)
+                    if (c.gameObject.layer == defaultLayer)
                         c.gameObject.layer = ship.layer;
                 }
 
