@@ -13,25 +13,25 @@ namespace VS.Phys
         /// Returns hits nearest first, one pass per input hit, each pass taking the smallest
         /// distance above the previous pick. Null or empty input returns null.
         /// </summary>
-        public static RaycastHit[] SortHitsClosest(RaycastHit[] hit, Vector3 from, Vector3 to)
+        public static RaycastHit[] SortHitsClosest(RaycastHit[] hits, Vector3 from, Vector3 to)
         {
-            if (hit == null)
+            if (hits == null)
             {
                 return null;
             }
-            if (hit.Length == 0)
+            if (hits.Length == 0)
             {
                 return null;
             }
             List<RaycastHit> sortedHits = new List<RaycastHit>();
             float lastDistance = 0f;
-            RaycastHit closestHit = hit[0];
-            for (int i = 0; i < hit.Length; i++)
+            RaycastHit closestHit = hits[0];
+            for (int i = 0; i < hits.Length; i++)
             {
                 float closestDistance = 99999f;
-                for (int j = 0; j < hit.Length; j++)
+                for (int j = 0; j < hits.Length; j++)
                 {
-                    RaycastHit candidate = hit[j];
+                    RaycastHit candidate = hits[j];
                     if (candidate.distance < closestDistance && candidate.distance > lastDistance)
                     {
                         closestDistance = candidate.distance;

@@ -83,16 +83,16 @@ namespace VS.Sensor
       ValidateCurrentTargets();
       // Search
       int newTargets = 0; // Return Number of new additions
-      foreach (var s in Engine.inst.activeShips)
+      foreach (var ship in Engine.inst.activeShips)
       {
-        if (s == null)
+        if (ship == null)
           continue;
         // Every ship found is added as an enemy.
-        if (s.transform != transform && !HasTarget(s.transform)) // Is not this ship and not already being watched
-          if (s.transform != transform)
-            if (GetDistance(s.transform) < sensorData.range)
+        if (ship.transform != transform && !HasTarget(ship.transform)) // Is not this ship and not already being watched
+          if (ship.transform != transform)
+            if (GetDistance(ship.transform) < sensorData.range)
             {
-              targets.Add(new Target(s.transform, true));
+              targets.Add(new Target(ship.transform, true));
               newTargets += 1;
             }
       }
