@@ -278,14 +278,14 @@ namespace VS.Ships {
 			}
 
 			for (int i = 0; i < mounts.Count; i++) {
-				WeaponMountShipData wmm = mounts [i];
-				for (int j = 0; j < wmm.components.Length; j++) { //Loop for components (coolers mostly)
-					if (wmm.components[j] == null)
+				WeaponMountShipData mountData = mounts [i];
+				for (int j = 0; j < mountData.components.Length; j++) { //Loop for components (coolers mostly)
+					if (mountData.components[j] == null)
 						continue;
 					
-					wmm.components [j] = ShipComponent.CreateInstanceFrom(wmm.components [j]);
+					mountData.components [j] = ShipComponent.CreateInstanceFrom(mountData.components [j]);
 					// With its mount as parent: the copy kept the original's (for a preview, the live mount).
-					wmm.components [j].Init (this, ship.weaponMounts[i]);
+					mountData.components [j].Init (this, ship.weaponMounts[i]);
 				} 
 			}
 
